@@ -1,0 +1,65 @@
+using UnityEngine;
+
+public class RememberPillDispensery : Remember
+{
+	public class SaveLoadData
+	{
+		public bool isDone;
+	}
+
+	public override void Save()
+	{
+		SaveLoadData objectData = GetObjectData();
+
+		if (objectData != null)
+		{
+			SaveObject(objectData);
+		}
+		else
+		{
+			Debug.Log("SaveLoad component missing", gameObject);
+		}
+	}
+
+	public override void Load()
+	{
+		SaveLoadData objectData = LoadObject<SaveLoadData>();
+
+		if (objectData == null)
+		{
+			return;
+		}
+
+		bool result = SetObjectData(objectData);
+
+		if (!result)
+		{
+			Debug.Log("SaveLoad component missing", gameObject);
+		}
+	}
+
+	SaveLoadData GetObjectData()
+	{
+		if (GetComponent<PillDispensery>() == null)
+		{
+			return null;
+		}
+
+		SaveLoadData objectData = new SaveLoadData();
+		objectData.isDone = GetComponent<PillDispensery>().IsDone();
+
+		return objectData;
+	}
+
+	bool SetObjectData(SaveLoadData objectData)
+	{
+		if (GetComponent<PillDispensery>() == null)
+		{
+			return false;
+		}
+
+		GetComponent<PillDispensery>().ResetPuzzle(objectData.isDone);
+
+		return true;
+	}
+}

@@ -1,0 +1,49 @@
+public class RememberFirefly : Remember
+{
+    public override void Save()
+    {
+        SaveLoadData objectData = GetObjectData();
+
+        if (objectData != null)
+            SaveObject(objectData);
+        else
+            UnityEngine.Debug.Log("SaveLoad component missing", gameObject);
+    }
+
+    public override void Load()
+    {
+        SaveLoadData objectData = LoadObject<SaveLoadData>();
+
+        if (objectData == null)
+            return;
+
+        bool success = SetObjectData(objectData);
+
+        if (!success)
+            UnityEngine.Debug.Log("SaveLoad component missing", gameObject);
+    }
+
+    private SaveLoadData GetObjectData()
+    {
+        if (GetComponent<Firefly>() == null)
+            return null;
+
+        SaveLoadData objectData = new SaveLoadData();
+
+        return objectData;
+    }
+
+    private bool SetObjectData(SaveLoadData objectData)
+    {
+        if (GetComponent<Firefly>() == null)
+            return false;
+
+        GetComponent<Firefly>().ResetFirefly();
+
+        return true;
+    }
+
+    public class SaveLoadData
+    {
+    }
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+using System.Collections;
+
+public class SwitchableDoorCloseontrigger : SwitchableDoor {
+
+    private bool isOpen = false;
+    public Vector3 triggerCenter;
+    public Vector3 triggerDimensions;
+
+    void Start()
+    {
+        startPosition = transform.position;
+
+        StartCoroutine(CheckPlayer());
+    }
+    
+    public override void OnSwitch(Switch newSwitch)
+    {
+        lastSwitch = newSwitch;
+
+        if (isOpen == false)
+        {
+            StartCoroutine(OpenDoor());
+            isOpen = true;
+        }
+    }
+
+    IEnumerator CheckPlayer()
+    {
+        while (isBlocked == false)
+        {
+            if (isOpen == true)
+            {
+                Collider[] colliders = Physics.OverlapBox(transform.position + triggerCenter, triggerDimensions / 2f);
+                
+                foreach (Collider col in colliders)
+                {
+                    if (isOpen == true && col.gameObject.Equals(Samuel.samuel) == true)
+                    {
+                        lastSwitch.ResetSwitch();
+
+                        StartCoroutine(CloseDoor());
+                        isOpen = false;
+                    }
+                }
+            }
+           
+            yield return new WaitForSeconds(0.1f);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+
+public class SpawnCapsule : MonoBehaviour
+{
+
+    void Start()
+    {
+        GetComponent<Renderer>().enabled = false;
+    }
+}
