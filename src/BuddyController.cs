@@ -455,7 +455,7 @@ public class BuddyController : MonoBehaviour
 		StartCoroutine(MoveToPositionIE(targetPosition, 0.5f, canControlAfter));
 	}
 
-	public IEnumerator MoveToPositionIE(Vector3 targetPosition, float speed, bool canControlAfter)
+	public IEnumerator MoveToPositionIE(Vector3 targetPosition, float speed = 1f, bool canControlAfter = false)
 	{
 		yield return new WaitForFixedUpdate();
 

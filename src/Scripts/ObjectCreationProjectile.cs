@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class ObjectCreationProjectile : MonoBehaviour
 {
-    public void Setup(Vector3 startPos, Vector3 endPos, float startDelay, bool fromUI, int sketchTypeIndex)
+    public void Setup(Vector3 startPos, Vector3 endPos, float startDelay, bool fromUI, int sketchTypeIndex = 0)
     {
         if(sketchTypeIndex == 1)
         {
@@ -59,7 +59,7 @@ public class ObjectCreationProjectile : MonoBehaviour
         Destroy(gameObject);
     }
 
-    public static void CreateProjectile(int sketchTypeIndex, Vector3 position, bool fromUI, float startDelay)
+    public static void CreateProjectile(int sketchTypeIndex, Vector3 position, bool fromUI = false, float startDelay = 0f)
     {
         int index = ObjectsScript.ChargesLeft(sketchTypeIndex);
         if(sketchTypeIndex != 0)

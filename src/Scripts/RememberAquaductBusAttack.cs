@@ -2,8 +2,6 @@ using System.Diagnostics;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine.UI;
 using Rewired;
-using ProBuilder2.Common;
-using ProBuilder2.MeshOperations;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

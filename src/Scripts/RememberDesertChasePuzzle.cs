@@ -1,8 +1,6 @@
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine.UI;
 using Rewired;
-using ProBuilder2.Common;
-using ProBuilder2.MeshOperations;
 using UnityEngine;
 
 // data persistency of an element

@@ -1,6 +1,5 @@
 using UnityEngine;
 using FMODUnity;
-using MonsterLove.StateMachine;
 
 [RequireComponent(typeof(Rigidbody))]
 public class SnapOnUndergroundSpinner : SnapOnBase

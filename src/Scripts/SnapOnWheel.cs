@@ -1,6 +1,5 @@
 using UnityEngine;
 using FMODUnity;
-using MonsterLove.StateMachine;
 
 [RequireComponent(typeof(Rigidbody))]
 public class SnapOnWheel : SnapOnBase
@@ -20,7 +19,8 @@ public class SnapOnWheel : SnapOnBase
     public enum WheelPhase
     {
         Free,
-        OnWell
+        OnWell,
+        OnHinge
     }
 
     private Vector3 camForward;

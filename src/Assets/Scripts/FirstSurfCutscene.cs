@@ -84,7 +84,7 @@ public class FirstSurfCutscene : RememberIsDone {
 			go.SetActive (false);
 		}
 		isDone = true;
-		Surfboard.CheckAchievement ();
+		Surfboard.CheckAchievement (0);
 		CameraFollow.SetTargetOffset (new Vector3(5f, 0f, 5f));
 		Vector3 samOffset = Samuel.samuelTran.position - surfBoard.transform.position;
 		while (!endTriggerBounds.Contains(Samuel.samuelTran.position)) {

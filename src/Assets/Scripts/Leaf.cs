@@ -1,5 +1,4 @@
 using UnityEngine;
-using Spine.Unity;
 using System.Collections;
 
 public class Leaf : MonoBehaviour, IBlowable

@@ -561,7 +561,7 @@ public class SamuelController : MonoBehaviour {
         StartCoroutine(MoveToPositionIE(targetPosition, 0.5f, canControlAfter));
     }
 
-    public IEnumerator MoveToPositionIE(Vector3 targetPosition, float speed, bool canControlAfter) {
+    public IEnumerator MoveToPositionIE(Vector3 targetPosition, float speed = 1f, bool canControlAfter = false) {
         yield return new WaitForFixedUpdate();
         Vector3 lastPosition = 1000 * Vector3.up;
         while (!canControl && Vector3.Distance(targetPosition, transform.position) > 0.1f) {

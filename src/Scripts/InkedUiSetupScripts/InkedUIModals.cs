@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using IEASplines;
-using Cinemachine;
 using FMODUnity;
 
 public class InkedUIModals : MonoBehaviour {

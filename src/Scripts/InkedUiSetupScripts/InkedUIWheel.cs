@@ -57,7 +57,7 @@ public class InkedUIWheel : MonoBehaviour {
 		wheelBase.color = Color.Lerp(wheelBase.color, wheelBaseColor, 10*Time.unscaledDeltaTime);
 	}
 
-	public static void Refresh(bool[] wheelObjectsActive, bool isTurbine, int selectedIndex) {
+	public static void Refresh(bool[] wheelObjectsActive, bool isTurbine, int selectedIndex = -1) {
 		for (int i=0; i<6; i++) {
 			wheel.RefreshWheelObject(i, wheelObjectsActive[i], i == (selectedIndex), isTurbine);
 		}

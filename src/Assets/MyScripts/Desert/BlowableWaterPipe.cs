@@ -1,5 +1,4 @@
 using FMODUnity;
-using Galsafen;
 using UnityEngine;
 
 [RequireComponent(typeof(Rigidbody))]

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using FMODUnity;
-using Galsafen;
 using UnityEngine;
 
 public class BurnableObject : MonoBehaviour, IBurnable

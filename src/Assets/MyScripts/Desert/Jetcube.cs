@@ -1,4 +1,3 @@
-using Galsafen;
 using UnityEngine;
 
 [RequireComponent(typeof(Rigidbody))]

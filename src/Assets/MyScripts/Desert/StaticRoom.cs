@@ -1,6 +1,5 @@
 using System.Collections;
 using FMODUnity;
-using Galsafen;
 using UnityEngine;
 
 public class StaticRoom : Switchable

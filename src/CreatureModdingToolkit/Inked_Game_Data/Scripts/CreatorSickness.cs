@@ -36,7 +36,7 @@ public class CreatorSickness : MonoBehaviour
     /// <summary>
     /// Starts creator sickness animation.
     /// </summary>
-    public static void StartSickness(float duration, AnimationCurve soundVolume, AnimationCurve soundPitch, AudioClip audioClip)
+    public static void StartSickness(float duration, AnimationCurve soundVolume = null, AnimationCurve soundPitch = null, AudioClip audioClip = null)
     {
         creatorSickness.StartCoroutine(creatorSickness.StartSicknessIE(duration, soundVolume, soundPitch, audioClip));
         creatorSickness.StartCoroutine(creatorSickness.HeadBobIE());

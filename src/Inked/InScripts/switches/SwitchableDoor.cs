@@ -63,7 +63,7 @@ public class SwitchableDoor : Switchable {
         }
     }
     
-    public override void OnSwitch(Switch newSwitch)
+    public override void OnSwitch(Switch newSwitch = null)
     {
         if (isAtStart == true)
         {

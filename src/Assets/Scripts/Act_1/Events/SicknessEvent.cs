@@ -64,7 +64,7 @@ public class SicknessEvent : Switchable
         strengthYApartmentBackup = fisheyeApartment.strengthY;
     }
 
-    public override void OnSwitch(Switch newSwitch)
+    public override void OnSwitch(Switch newSwitch = null)
     {
         if (showCreatorArms)
         {

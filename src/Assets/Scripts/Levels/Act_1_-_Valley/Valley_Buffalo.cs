@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using InControl;
 using UnityEngine;
 
 [RequireComponent(typeof(Rigidbody))]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using InControl;
 using UnityEngine;
 
 public abstract class SwampBoatBase : MonoBehaviour

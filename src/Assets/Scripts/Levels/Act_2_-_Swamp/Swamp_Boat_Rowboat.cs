@@ -1,4 +1,3 @@
-using InControl;
 using UnityEngine;
 
 public class SwampBoatRowboat : SwampBoatBase

@@ -241,7 +241,7 @@ public class DesertInkedu : MonoBehaviour
         InkedUI.SetCanRestartCheckpoint(true);
         DeathValley.OnDeathValleyEnter();
         DeathValley.OnWaterDrink();
-        if (snapOnWheel.wheelPhase == SnapOnWheel.WheelState.Pumping || snapOnWheel.WellAngle() <= 150f)
+        if (snapOnWheel.wheelPhase == SnapOnWheel.WheelPhase.Free || snapOnWheel.WellAngle() <= 150f)
         {
             DeathValley.OnInkeduEnd();
         }

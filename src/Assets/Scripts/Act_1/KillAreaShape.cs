@@ -1,0 +1,5 @@
+public enum KillAreaShape
+{
+    Sphere,
+    Box
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Something the freeze ray freezes.
+/// </summary>
+public interface IFreezable {
+	void Freeze();
+}

@@ -1,0 +1,5 @@
+public enum InkStainShape
+{
+    Sphere,
+    Box
+}

@@ -1,0 +1,5 @@
+public enum ExitShape
+{
+    Sphere,
+    Box
+}
