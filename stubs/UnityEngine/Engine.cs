@@ -51,6 +51,15 @@ namespace UnityEngine
             }
         }
 
+        // A prefab: an asset object outside the scene (never active there) that the game
+        // instantiates; a test builds it as the prefab file would.
+        public static GameObject Prefab(string name)
+        {
+            GameObject go = new GameObject(name, false, false);
+            go.isAsset = true;
+            return go;
+        }
+
         internal static bool IsRegistered(GameObject go) { return registered.Contains(go); }
 
         internal static List<GameObject> AllGameObjects() { return objects.Where(go => !go.isDestroyed).ToList(); }

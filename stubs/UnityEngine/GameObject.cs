@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
         internal bool keptOnLoad;
+        internal bool isAsset;
         private Transform ownTransform;
 
         public GameObject() : this("New Game Object")
@@ -63,7 +64,7 @@ namespace UnityEngine
                     return false;
                 }
                 Transform parent = ownTransform.parent;
-                return parent == null || parent.gameObject.activeInHierarchy;
+                return parent == null ? !isAsset : parent.gameObject.activeInHierarchy;
             }
         }
 

@@ -320,6 +320,55 @@ namespace UnityEngine
 
         // ---- The fixed step ----
 
+        // The one collision response: a moving (non-kinematic) body does not sink into a solid
+        // collider that no moving body holds. It is pushed back out along the axis of least
+        // overlap of their bounds, and its velocity into that collider is dropped.
+        private static void PushOut(List<Collider> live)
+        {
+            foreach (Collider mover in live)
+            {
+                Rigidbody body = mover.attachedRigidbody;
+                if (mover.isTrigger || body == null || body.isKinematic)
+                {
+                    continue;
+                }
+                foreach (Collider solid in live)
+                {
+                    Rigidbody other = solid.attachedRigidbody;
+                    if (solid.isTrigger || (other != null && !other.isKinematic))
+                    {
+                        continue;
+                    }
+                    Bounds a = mover.WorldBounds(), b = solid.WorldBounds();
+                    if (!a.Intersects(b))
+                    {
+                        continue;
+                    }
+                    int axis = 0;
+                    float push = 0f;
+                    for (int i = 0; i < 3; i++)
+                    {
+                        float up = b.max[i] - a.min[i], down = a.max[i] - b.min[i];
+                        float shortest = up < down ? up : -down;
+                        if (i == 0 || Math.Abs(shortest) < Math.Abs(push))
+                        {
+                            axis = i;
+                            push = shortest;
+                        }
+                    }
+                    Vector3 offset = Vector3.zero;
+                    offset[axis] = push;
+                    body.transform.position += offset;
+                    Vector3 v = body.velocity;
+                    if (v[axis] * push < 0f)
+                    {
+                        v[axis] = 0f;
+                        body.velocity = v;
+                    }
+                }
+            }
+        }
+
         internal static void Simulate()
         {
             float dt = Time.fixedDeltaTime;
@@ -339,6 +388,7 @@ namespace UnityEngine
             }
 
             List<Collider> live = LiveColliders();
+            PushOut(live);
             Rigidbody[] bodies = new Rigidbody[live.Count];
             Bounds[] extents = new Bounds[live.Count];
             for (int i = 0; i < live.Count; i++)

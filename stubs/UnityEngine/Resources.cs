@@ -33,7 +33,18 @@ namespace UnityEngine
 
         static Resources()
         {
-            Engine.onReset += loaded.Clear;
+            Engine.onReset += () =>
+            {
+                // the assets of the last run are gone, as when the game starts again
+                foreach (Object asset in loaded.Values)
+                {
+                    if (asset != null)
+                    {
+                        asset.isDestroyed = true;
+                    }
+                }
+                loaded.Clear();
+            };
         }
 
         public static Object Load(string path)
