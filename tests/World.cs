@@ -60,15 +60,32 @@ namespace Inked.Tests
             InkedPrefabs prefabs = managers.AddComponent<InkedPrefabs>();
             prefabs.creationProjectilePrefab = Engine.Prefab("CreationProjectile");
             prefabs.creationProjectilePrefab.AddComponent<ObjectCreationProjectile>();
+            prefabs.creationProjectilePrefab.AddComponent<ParticleSystem>();
             prefabs.splatterParticlePrefab = Engine.Prefab("SplatterParticle");
+            prefabs.splatterParticlePrefab.AddComponent<ParticleSystem>();
+            prefabs.splatterParticlePrefab.AddComponent<SplatterParticle>();
             prefabs.inkChargePickupParticlePrefab = Engine.Prefab("InkChargePickupParticle");
+            prefabs.inkChargePickupParticlePrefab.AddComponent<ParticleSystem>();
             prefabs.inkChargePickupLoopParticlePrefab = Engine.Prefab("InkChargePickupLoopParticle");
+            prefabs.inkChargePickupLoopParticlePrefab.AddComponent<ParticleSystem>();
             prefabs.footstepSplatterPrefab = Engine.Prefab("FootstepSplatter");
             prefabs.interactIconPrefab = Engine.Prefab("InteractIcon");
+            InteractIcon icon = prefabs.interactIconPrefab.AddComponent<InteractIcon>();
+            icon.interactableIcon = Child(prefabs.interactIconPrefab, "Interactable");
+            icon.notInteractableIcon = Child(prefabs.interactIconPrefab, "NotInteractable");
             prefabs.samuelPhysicsMaterial = new PhysicMaterial();
             prefabs.zerofrictionPhysicsMaterial = new PhysicMaterial();
             prefabs.maxfrictionPhysicsMaterial = new PhysicMaterial();
             managers.AddComponent<InkedFonts>();
+            InkedCurves curves = managers.AddComponent<InkedCurves>();
+            foreach (System.Reflection.FieldInfo curve in typeof(InkedCurves).GetFields())
+            {
+                if (curve.FieldType == typeof(AnimationCurve))
+                {
+                    bool fadeOut = curve.Name.StartsWith("fadeOut");
+                    curve.SetValue(curves, new AnimationCurve(new Keyframe(0f, fadeOut ? 1f : 0f), new Keyframe(1f, fadeOut ? 0f : 1f)));
+                }
+            }
             RememberGameState state = managers.AddComponent<RememberGameState>();
             state.isGlobal = true;
             state.id = 1;
@@ -90,8 +107,9 @@ namespace Inked.Tests
             {
                 UIChild(canvas, image).AddComponent<Image>();
             }
-            Slots(canvas, "SamHurtDesert", 3);
-            Slots(canvas, "SamHurtFrostland", 3);
+            // the overlays that a hurt fades out as a whole, and shows one of 12 by the heat or frost
+            Slots(canvas, "SamHurtDesert", 12).gameObject.AddComponent<Image>();
+            Slots(canvas, "SamHurtFrostland", 12).gameObject.AddComponent<Image>();
             Child(canvas, "white fade").AddComponent<MeshRenderer>();
 
             InkedUI ui = canvas.AddComponent<InkedUI>();
@@ -128,9 +146,190 @@ namespace Inked.Tests
             inkedWheel.activeNormal = Slots(wheel, "ActiveNormal", 9);
             inkedWheel.activeZoom = Slots(wheel, "ActiveZoom", 9);
 
-            UIChild(canvas, "SecretsCounter").AddComponent<InkedUISecretsCounter>();
+            GameObject counter = UIChild(canvas, "SecretsCounter");
+            InkedUISecretsCounter secretsCounter = counter.AddComponent<InkedUISecretsCounter>();
+            secretsCounter.backgroundImage = counter.AddComponent<Image>();
+            secretsCounter.countText = UIChild(counter, "Count").AddComponent<Text>();
+            secretsCounter.birdsText = UIChild(counter, "Birds").AddComponent<Text>();
+            secretsCounter.secretsText = UIChild(counter, "Secrets").AddComponent<Text>();
+            secretsCounter.birdImage = UIChild(counter, "BirdImage").AddComponent<Image>();
+            secretsCounter.secretsImage = UIChild(counter, "SecretsImage").AddComponent<Image>();
             canvas.SetActive(true);
             return ui;
+        }
+
+        // The pause menu canvas (InkedUIMenu) with its modals (InkedUIModals) and the EventSystem:
+        // its panels hidden as the scene holds them, its buttons, toggles and sliders wired to the
+        // menu's methods as the inspector wires them. The menu reaches for Sam, the camera and the
+        // eyes, so it goes in a level (World.Level()).
+        public static InkedUIMenu Menu()
+        {
+            // the menu times its switches on the host's clock, which starts again with each run
+            typeof(InkedUIMenu).GetField("lastPauseTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            GameObject canvas = new GameObject("Menu", typeof(RectTransform));
+            canvas.SetActive(false);
+            canvas.AddComponent<CanvasGroup>();
+            InkedUIMenu menu = canvas.AddComponent<InkedUIMenu>();
+            menu.backgroundMask = MenuGroup(canvas, "BackgroundMask");
+            menu.backgroundFull = MenuGroup(canvas, "BackgroundFull");
+            menu.settingsOverlay = MenuGroup(canvas, "SettingsOverlay");
+
+            menu.pauseGroup = MenuGroup(canvas, "Pause");
+            GameObject pause = menu.pauseGroup.gameObject;
+            UIChild(pause, "BirdsText").AddComponent<Text>();
+            menu.continueButton = MenuButton(pause, "Continue", menu.PauseButtonContinue);
+            menu.newGameButton = MenuButton(pause, "New game", menu.PauseButtonNewGame);
+            menu.reloadCheckpointButton = MenuButton(pause, "Reload checkpoint", menu.PauseButtonReloadCheckpoint);
+            menu.chapterSelectionButton = MenuButton(pause, "Chapter selection", menu.PauseButtonChapterSelection);
+            MenuButton(pause, "Settings", menu.PauseButtonSettings);
+            menu.exitButton = MenuButton(pause, "Exit", menu.PauseButtonExit);
+            menu.exitToDesktopButton = MenuButton(pause, "Exit to desktop", menu.PauseButtonExitToDesktop);
+
+            menu.settingsGroup = MenuGroup(canvas, "Settings");
+            GameObject settings = menu.settingsGroup.gameObject;
+            menu.settingsButtonSettings = MenuButton(settings, "Settings", menu.SettingsButtonSettings);
+            menu.settingsButtonControls = MenuButton(settings, "Controls", menu.SettingsButtonControls);
+            menu.settingsButtonCredits = MenuButton(settings, "Credits", menu.SettingsButtonCredits);
+            menu.settingsButtonBack = MenuButton(settings, "Back", menu.SettingsButtonBack);
+
+            menu.settingsGroupSettings = MenuGroup(canvas, "SettingsSettings");
+            GameObject video = menu.settingsGroupSettings.gameObject;
+            menu.fullscreenToggle = MenuToggle(video, "Fullscreen", menu.SettingsVideoFullscreenToggle);
+            menu.brightnessSlider = MenuSlider(video, "Brightness", menu.SettingsVideoBrightnessSliderValueChange);
+            menu.contrastSlider = MenuSlider(video, "Contrast", menu.SettingsVideoContrastSliderValueChange);
+            menu.resolutionDropdownButton = MenuButton(video, "Resolution", menu.SettingsVideoResolutionButton);
+            menu.currentResolutionText = menu.resolutionDropdownButton.GetComponentInChildren<Text>(true);
+            menu.resolutionDropdownGroup = MenuGroup(video, "ResolutionDropdown");
+            GameObject resolutions = menu.resolutionDropdownGroup.gameObject;
+            menu.resolutionDropdownArrowUp = MenuButton(resolutions, "Up", menu.SettingsVideoResolutionArrowUp);
+            menu.resolutionDropdownArrowUpInvisible = MenuButton(resolutions, "UpInvisible", menu.SettingsVideoResolutionArrowUpInvisible);
+            menu.resolutionButtonText = new Text[3];
+            for (int i = 0; i < menu.resolutionButtonText.Length; i++)
+            {
+                int index = i;
+                menu.resolutionButtonText[i] = MenuButton(resolutions, "Resolution" + i, () => menu.SettingsVideoResolutionDropdownButton(index)).GetComponentInChildren<Text>(true);
+            }
+            menu.resolutionDropdownArrowDown = MenuButton(resolutions, "Down", menu.SettingsVideoResolutionArrowDown);
+            menu.resolutionDropdownArrowDownInvisible = MenuButton(resolutions, "DownInvisible", menu.SettingsVideoResolutionArrowDownInvisible);
+            menu.subtitlesToggle = MenuToggle(video, "Subtitles", menu.SettingsAudioSubtitlesButton);
+            menu.musicVolumeSlider = MenuSlider(video, "Music", menu.SettingsAudioMusicVolumeSliderValueChange);
+            menu.sfxVolumeSlider = MenuSlider(video, "Sfx", menu.SettingsAudioSFXVolumeSliderValueChange);
+            GameObject language = UIChild(video, "Language");
+            UIChild(language, "text").AddComponent<Text>().text = "Language";
+            UIChild(language, "separatorVertical").AddComponent<Image>();
+            menu.languageDropdownButton = MenuButton(language, "LanguageButton", menu.SettingsGameLanguageButton);
+            menu.currentLanguageText = menu.languageDropdownButton.GetComponentInChildren<Text>(true);
+            menu.languageDropdownGroup = MenuGroup(language, "LanguageDropdown");
+            UIChild(menu.languageDropdownGroup.gameObject, "Background").AddComponent<Image>();
+            string[] languages = { "English", "Español", "Français", "Deutsch", "Italiano", "Português", "日本語", "中文", "Polski", "Русский" };
+            for (int i = 0; i < languages.Length; i++)
+            {
+                int index = i;
+                MenuButton(menu.languageDropdownGroup.gameObject, languages[i], () => menu.SettingsGameLanguageDropdownButton(index));
+            }
+            menu.vibrationToggle = MenuToggle(video, "Vibration", menu.SettingsGameVibrationButton);
+
+            menu.settingsGroupControls = MenuGroup(canvas, "SettingsControls");
+            GameObject controls = menu.settingsGroupControls.gameObject;
+            menu.currentLayoutText = MenuButton(controls, "Layout", menu.ControlsLayoutButton).GetComponentInChildren<Text>(true);
+            menu.controlsDropdownGroup = MenuGroup(controls, "LayoutDropdown");
+            GameObject layouts = menu.controlsDropdownGroup.gameObject;
+            menu.controlsKeyboardButton = MenuButton(layouts, "Keyboard", menu.ControlsDropdownKeyboardButton);
+            menu.controlsKeyboardAlternateButton = MenuButton(layouts, "Keyboard alternate", menu.ControlsDropdownKeyboardAltenateButton);
+            menu.controlsJoystickClassicButton = MenuButton(layouts, "Joystick classic", menu.ControlsDropdownJoystickClassicButton);
+            menu.controlsJoystickAlternateButton = MenuButton(layouts, "Joystick alternate", menu.ControlsDropdownJoystickAlternateButton);
+            menu.controlsGroupKeyboard = MenuGroup(controls, "KeyboardLayout");
+            menu.controlsGroupKeyboardAlternate = MenuGroup(controls, "KeyboardAlternateLayout");
+            menu.controlsGroupJoystickClassic = MenuGroup(controls, "JoystickClassicLayout");
+            menu.controlsGroupJoystickAlternate = MenuGroup(controls, "JoystickAlternateLayout");
+
+            menu.settingsGroupCredits = MenuGroup(canvas, "SettingsCredits");
+            menu.creditsParent = (RectTransform)UIChild(menu.settingsGroupCredits.gameObject, "Credits").transform;
+            MenuButton(menu.settingsGroupCredits.gameObject, "Back", menu.CreditsButtonBack);
+
+            // one chapter a level, each starting at the cherry tree of the same number
+            menu.chapterSelectionGroup = MenuGroup(canvas, "ChapterSelection");
+            GameObject chapters = menu.chapterSelectionGroup.gameObject;
+            UIChild(chapters, "BirdsText").AddComponent<Text>();
+            MenuButton(chapters, "Back", menu.ChapterSelectionButtonBack);
+            menu.chaptersEnabledParent = UIChild(chapters, "Enabled").transform;
+            menu.chaptersDisabledParent = UIChild(chapters, "Disabled").transform;
+            menu.chaptersButtonsParent = UIChild(chapters, "Buttons").transform;
+            menu.chapterSelectCherry = new InkedUIMenu.CherryData[(int)LoadLevelInBackground.InkedScene.End];
+            for (int i = 0; i < menu.chapterSelectCherry.Length; i++)
+            {
+                int index = i;
+                menu.chapterSelectCherry[i] = new InkedUIMenu.CherryData { cherryId = i, cherryScene = (LoadLevelInBackground.InkedScene)i };
+                UIChild(menu.chaptersEnabledParent.gameObject, "Chapter" + i).AddComponent<Image>();
+                UIChild(menu.chaptersDisabledParent.gameObject, "Chapter" + i).AddComponent<Image>();
+                MenuButton(menu.chaptersButtonsParent.gameObject, "Chapter" + i, () => menu.ChapterSelectionButtonCherry(index));
+            }
+            menu.birdsParent = UIChild(chapters, "Birds").transform;
+            for (int i = 0; i < 20; i++)
+            {
+                GameObject bird = UIChild(menu.birdsParent.gameObject, "Bird" + i);
+                UIChild(bird, "Collected").AddComponent<Image>();
+                UIChild(bird, "Missing").AddComponent<Image>();
+            }
+            menu.chapterSelectionScreenshot = UIChild(chapters, "Screenshot").AddComponent<Image>();
+            menu.chapterSelectionScreenshots = new Sprite[menu.chapterSelectCherry.Length];
+
+            CanvasGroup modalGroup = MenuGroup(canvas, "Modals");
+            GameObject modal = modalGroup.gameObject;
+            InkedUIModals modals = modal.AddComponent<InkedUIModals>();
+            modals.newGameText = UIChild(modal, "NewGameText");
+            modals.exitText = UIChild(modal, "ExitText");
+            modals.exitToDesktopText = UIChild(modal, "ExitToDesktopText");
+            modals.resolutionText = UIChild(modal, "ResolutionText");
+            modals.resolutionCounter = UIChild(modal, "ResolutionCounter");
+            modals.counterTextPrefix = UIChild(modals.resolutionCounter, "Prefix").AddComponent<Text>();
+            modals.counterTextPrefix.text = "Reverting in";
+            modals.counterText = UIChild(modals.resolutionCounter, "Counter").AddComponent<Text>();
+            MenuButton(modal, "No", modals.ModalButtonNo);
+            MenuButton(modal, "Yes", modals.ModalButtonYes);
+            modals.newGameButton = menu.newGameButton;
+            modals.exitButton = menu.exitButton;
+            modals.exitToDesktopButton = menu.exitToDesktopButton;
+            modals.resolutionButton = menu.resolutionDropdownButton;
+            modals.currentResolutionText = menu.currentResolutionText;
+
+            canvas.SetActive(true);
+            return menu;
+        }
+
+        private static CanvasGroup MenuGroup(GameObject parent, string name)
+        {
+            CanvasGroup group = UIChild(parent, name).AddComponent<CanvasGroup>();
+            group.alpha = 0f;
+            group.interactable = false;
+            group.blocksRaycasts = false;
+            return group;
+        }
+
+        private static Button MenuButton(GameObject parent, string name, UnityEngine.Events.UnityAction onClick)
+        {
+            GameObject go = UIChild(parent, name);
+            go.AddComponent<Image>();
+            Button button = go.AddComponent<Button>();
+            UIChild(go, "Text").AddComponent<Text>().text = name;
+            go.AddComponent<UIButtonHover>();
+            button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        private static Toggle MenuToggle(GameObject parent, string name, UnityEngine.Events.UnityAction<bool> onValueChanged)
+        {
+            Toggle toggle = UIChild(parent, name).AddComponent<Toggle>();
+            toggle.onValueChanged.AddListener(onValueChanged);
+            return toggle;
+        }
+
+        private static Slider MenuSlider(GameObject parent, string name, UnityEngine.Events.UnityAction<float> onValueChanged)
+        {
+            Slider slider = UIChild(parent, name).AddComponent<Slider>();
+            slider.onValueChanged.AddListener(onValueChanged);
+            return slider;
         }
 
         // The main camera under its CameraFollow rig.
@@ -191,6 +390,153 @@ namespace Inked.Tests
             }
             sam.SetActive(true);
             return samuel;
+        }
+
+        // The drawing of objects (call after Level(), before the first frame): the DrawnObjects
+        // parent, the charges the level starts with (ObjectsScript's fields, as the inspector
+        // sets them) and, in ObjectsScript.instObjects, the sketch prefab of each wheel slot in
+        // the Sketch.SketchType order (0 cube, 1 sphere, 2 plank, 3 ramp, 4 blower, 5 fire,
+        // 6 turbine, 7 real fire, 8 real wind), each with the drawn object it makes.
+        public static ObjectsScript Drawing(int blueCharges, int greenCharges = 0, int redCharges = 0)
+        {
+            new GameObject("DrawnObjects").AddComponent<DrawnObjects>();
+            ObjectsScript objects = ObjectsScript.objectsScript;
+            objects.haveBlueObjects = blueCharges > 0;
+            objects.haveBlueCharges = blueCharges;
+            objects.haveBlower = greenCharges > 0;
+            objects.haveGreenCharges = greenCharges;
+            objects.haveFire = redCharges > 0;
+            objects.haveRedCharges = redCharges;
+
+            GameObject forbiddenIcon = Engine.Prefab("ForbiddenIcon");
+            Material forbiddenMaterial = forbiddenIcon.AddComponent<MeshRenderer>().material;
+            forbiddenIcon.AddComponent<forbidden>().materials = new[] { forbiddenMaterial };
+            GameObject joystickCursor = Engine.Prefab("JoystickCursor");
+            string[] tags = { "BlueCube", "BlueSphere", "BluePlank", "BlueRamp", "GreenBlower", "RedFire", "GreenBlower", "Untagged", "Untagged" };
+            for (int i = 0; i < tags.Length; i++)
+            {
+                Sketch.SketchType type = (Sketch.SketchType)i;
+                GameObject drawn = Engine.Prefab(type.ToString());
+                drawn.tag = tags[i];
+                drawn.AddComponent<MeshRenderer>();
+                drawn.AddComponent<BoxCollider>();
+                drawn.AddComponent<DrawnObject>().drawnObjectType = type;
+                if (i < 4)
+                {
+                    drawn.AddComponent<Rigidbody>();
+                    drawn.AddComponent<BlueObject>();
+                }
+                else if (type == Sketch.SketchType.Blower || type == Sketch.SketchType.Turbine)
+                {
+                    drawn.AddComponent<AudioSource>();
+                    drawn.AddComponent<Blower>();
+                }
+                else if (type == Sketch.SketchType.Fire)
+                {
+                    drawn.GetComponent<BoxCollider>().isTrigger = true;
+                    drawn.AddComponent<Fire>();
+                }
+                else if (type == Sketch.SketchType.RealFire)
+                {
+                    DrawnRealFire realFire = drawn.AddComponent<DrawnRealFire>();
+                    realFire.realFireParent = Child(drawn, "RealFire");
+                    realFire.realFireParent.SetActive(false);
+                    realFire.table = Child(drawn, "Table").AddComponent<MeshRenderer>();
+                    realFire.table.enabled = false;
+                }
+                else
+                {
+                    drawn.GetComponent<BoxCollider>().isTrigger = true;
+                    drawn.AddComponent<DrawnRealWind>();
+                }
+
+                GameObject sketchObject = Engine.Prefab(type + "Sketch");
+                GameObject overlapBox = Child(sketchObject, "OverlapBox");
+                Child(sketchObject, "extender").AddComponent<MeshRenderer>();
+                Child(sketchObject, "Particles").AddComponent<ParticleSystem>();
+                Sketch sketch = sketchObject.AddComponent<Sketch>();
+                sketch.sketchType = type;
+                sketch.toInstantiate = drawn;
+                sketch.allowRotation = true;
+                sketch.overlapBoxTransforms = new[] { overlapBox.transform };
+                sketch.forbiddenIcon = forbiddenIcon;
+                sketch.joystickCursor = joystickCursor;
+                objects.instObjects[i] = sketchObject;
+            }
+            return objects;
+        }
+
+        // The Creator's arms over the paper world and in the real world (found by name).
+        public static CreatorArms CreatorArms()
+        {
+            GameObject arms = new GameObject("Creator Arms");
+            arms.AddComponent<Animator>();
+            CreatorArms creatorArms = arms.AddComponent<CreatorArms>();
+            creatorArms.penTransform = Child(arms, "Pen").transform;
+            creatorArms.rightHandTransform = Child(arms, "RightHand").transform;
+            GameObject realArms = new GameObject("Creator Arms RealWorld");
+            realArms.AddComponent<Animator>();
+            CreatorArms realCreatorArms = realArms.AddComponent<CreatorArms>();
+            realCreatorArms.isRealWorld = true;
+            realCreatorArms.rightHandTransform = Child(realArms, "RightHand").transform;
+            return creatorArms;
+        }
+
+        // The apartment of the real world: InkedRealworld with its cameras (the apartment's own,
+        // off while in the paper world, and the paper world, table and corkboard views) and the
+        // paper showing the paper world; both main cameras get the image effects the game sets.
+        public static InkedRealworld Apartment()
+        {
+            GameObject apartment = new GameObject("Apartment");
+            apartment.SetActive(false);
+            InkedRealworld realworld = apartment.AddComponent<InkedRealworld>();
+            realworld.apartmentMainCamera = Child(apartment, "ApartmentMainCamera").AddComponent<UnityEngine.Camera>();
+            realworld.apartmentMainCamera.enabled = false;
+            realworld.apartmentMainCamera.gameObject.AddComponent<Animator>();
+            foreach (GameObject camera in new[] { realworld.apartmentMainCamera.gameObject, CameraFollow.mainCamera.gameObject })
+            {
+                if (camera.GetComponent<UnityStandardAssets.ImageEffects.DepthOfField>() == null)
+                {
+                    camera.AddComponent<UnityStandardAssets.ImageEffects.CameraMotionBlur>();
+                    camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+                    camera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
+                    camera.AddComponent<UnityStandardAssets.ImageEffects.Fisheye>();
+                }
+            }
+            realworld.paperworldCamera = Child(apartment, "PaperworldCamera").AddComponent<UnityEngine.Camera>();
+            realworld.paperworldCamera.transform.position = new Vector3(0f, 2f, -1f);
+            realworld.tableCamera = Child(apartment, "TableCamera").AddComponent<UnityEngine.Camera>();
+            realworld.tableCamera.transform.position = new Vector3(1f, 2f, -2f);
+            realworld.corkboardCamera = Child(apartment, "CorkboardCamera").AddComponent<UnityEngine.Camera>();
+            realworld.corkboardCamera.transform.position = new Vector3(-2f, 2f, 1f);
+            realworld.corkboardCamera.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
+            for (int i = 0; i < 3; i++)
+            {
+                apartment.transform.GetChild(i + 1).GetComponent<UnityEngine.Camera>().enabled = false;
+            }
+            realworld.paperworldPaper = Child(apartment, "PaperworldPaper");
+            realworld.paperworldPaper.AddComponent<MeshRenderer>();
+            apartment.SetActive(true);
+            return realworld;
+        }
+
+        // A lever that Sam pulls with Interact, switching the switchables given: a post with a
+        // collider and a stick that turns to its final rotation.
+        public static SwitchLever Lever(Vector3 position, params Switchable[] switchables)
+        {
+            GameObject lever = new GameObject("Lever");
+            lever.SetActive(false);
+            lever.transform.position = position;
+            lever.AddComponent<BoxCollider>();
+            GameObject stick = Child(lever, "Stick");
+            stick.AddComponent<BoxCollider>();
+            SwitchLever switchLever = lever.AddComponent<SwitchLever>();
+            switchLever.stick = stick.transform;
+            switchLever.finalStickTran = Child(lever, "FinalStick").transform;
+            switchLever.finalStickTran.localRotation = Quaternion.Euler(0f, 0f, 60f);
+            switchLever.switchables = switchables;
+            lever.SetActive(true);
+            return switchLever;
         }
     }
 }

@@ -104,7 +104,9 @@ public class GauntletBusPuzzle : MonoBehaviour {
 
         }
 
-        StartCoroutine(CheckTrigger());
+        isDone = newIsDone;
+        if (!isDone)
+            StartCoroutine(CheckTrigger());
     }
 
 

@@ -237,7 +237,7 @@ public class InkedUI : MonoBehaviour
 
     static public void SetSubtitleText(string newSubtitle)
     {
-        inkedUI.subtitleBackground.GetComponentInChildren<Text>().text = newSubtitle;
+        inkedUI.subtitleBackground.GetComponentInChildren<Text>(true).text = newSubtitle;
     }
 
     static public void ToggleSecret(bool isOn)
@@ -260,36 +260,36 @@ public class InkedUI : MonoBehaviour
 
         if (LocalizationManager.GetManager().currentLanguageIndex == 6)
         {
-            inkedUI.subtitleBackground.GetComponentInChildren<Text>().font = InkedFonts.inkedFonts.japUi;
+            inkedUI.subtitleBackground.GetComponentInChildren<Text>(true).font = InkedFonts.inkedFonts.japUi;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(0).GetComponent<Text>().font = InkedFonts.inkedFonts.japUi;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(1).GetComponent<Text>().font = InkedFonts.inkedFonts.japUi;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(3).GetComponent<Text>().font = InkedFonts.inkedFonts.japUi;
 
-            inkedUI.subtitleBackground.GetComponentInChildren<Text>().lineSpacing = 1.3f;
+            inkedUI.subtitleBackground.GetComponentInChildren<Text>(true).lineSpacing = 1.3f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(0).GetComponent<Text>().lineSpacing = 1.3f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(1).GetComponent<Text>().lineSpacing = 1.3f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(3).GetComponent<Text>().lineSpacing = 1.3f;
         }
         else if(LocalizationManager.GetManager().currentLanguageIndex == 7)
         {
-            inkedUI.subtitleBackground.GetComponentInChildren<Text>().font = InkedFonts.inkedFonts.chiUi;
+            inkedUI.subtitleBackground.GetComponentInChildren<Text>(true).font = InkedFonts.inkedFonts.chiUi;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(0).GetComponent<Text>().font = InkedFonts.inkedFonts.chiUi;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(1).GetComponent<Text>().font = InkedFonts.inkedFonts.chiUi;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(3).GetComponent<Text>().font = InkedFonts.inkedFonts.chiUi;
 
-            inkedUI.subtitleBackground.GetComponentInChildren<Text>().lineSpacing = 0.7f;
+            inkedUI.subtitleBackground.GetComponentInChildren<Text>(true).lineSpacing = 0.7f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(0).GetComponent<Text>().lineSpacing = 0.7f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(1).GetComponent<Text>().lineSpacing = 0.7f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(3).GetComponent<Text>().lineSpacing = 0.7f;
         }
         else
         {
-            inkedUI.subtitleBackground.GetComponentInChildren<Text>().font = inkedUI.defaultSubtitleFont;
+            inkedUI.subtitleBackground.GetComponentInChildren<Text>(true).font = inkedUI.defaultSubtitleFont;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(0).GetComponent<Text>().font = inkedUI.defaultSecretFont1;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(1).GetComponent<Text>().font = inkedUI.defaultSecretFont2;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(3).GetComponent<Text>().font = inkedUI.defaultSecretFont3;
 
-            inkedUI.subtitleBackground.GetComponentInChildren<Text>().lineSpacing = 0.7f;
+            inkedUI.subtitleBackground.GetComponentInChildren<Text>(true).lineSpacing = 0.7f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(0).GetComponent<Text>().lineSpacing = 0.7f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(1).GetComponent<Text>().lineSpacing = 0.7f;
             inkedUI.secretBackground.transform.GetChild(0).GetChild(3).GetComponent<Text>().lineSpacing = 0.7f;

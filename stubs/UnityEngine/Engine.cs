@@ -35,6 +35,7 @@ namespace UnityEngine
         // The host's settings, which a test or the start program may change.
         public static string persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Inked");
         public static bool debugBuild;
+        public static int sceneLoadFrames = 2; // frames an asynchronous scene load takes
         public static SystemLanguage systemLanguage = SystemLanguageOfMachine();
 
         // Builds the contents of a scene being loaded, as the scene file would (a test's own).
@@ -330,6 +331,7 @@ namespace UnityEngine
             fixedStep = 0;
             quitRequested = false;
             debugBuild = false;
+            sceneLoadFrames = 2;
             sceneBuilder = null;
             systemLanguage = SystemLanguageOfMachine();
             Time.ResetClock();

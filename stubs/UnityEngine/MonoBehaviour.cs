@@ -119,7 +119,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal Action complete;
-        internal int framesLeft = 2;
+        internal int framesLeft = Engine.sceneLoadFrames;
+        private readonly int frames = Engine.sceneLoadFrames;
 
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
@@ -135,7 +136,7 @@ namespace UnityEngine
             if (framesLeft > 0)
             {
                 framesLeft--;
-                progress = 0.9f * (2 - framesLeft) / 2f;
+                progress = 0.9f * (frames - framesLeft) / frames;
                 return;
             }
             if (allowSceneActivation)

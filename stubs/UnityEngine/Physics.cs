@@ -18,6 +18,8 @@ namespace UnityEngine
         // What a query without a layer mask tests: every layer but "Ignore Raycast".
         private const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
+        private const float DefaultContactOffset = 0.01f;
+
         private static readonly Vector3 defaultGravity = new Vector3(0f, -9.81f, 0f);
 
         // Kept only: the stand-in applies no gravity.
@@ -408,7 +410,10 @@ namespace UnityEngine
                     }
                     bool trigger = live[i].isTrigger || live[j].isTrigger;
                     bool dynamic = (bodyA != null && !bodyA.isKinematic) || (bodyB != null && !bodyB.isKinematic);
-                    if ((trigger || dynamic) && extents[i].Intersects(extents[j]))
+                    // Solids touch within Unity's default contact offset (0.01), so a body pushed
+                    // out against a solid stays in contact with it.
+                    Bounds near = trigger ? extents[i] : new Bounds(extents[i].center, extents[i].size + 2f * DefaultContactOffset * Vector3.one);
+                    if ((trigger || dynamic) && near.Intersects(extents[j]))
                     {
                         current.Add(new Contact { a = live[i], b = live[j], bodyA = bodyA, bodyB = bodyB, trigger = trigger });
                     }

@@ -57,6 +57,8 @@ public class AquaductBusAttack : MonoBehaviour {
 				buses [i] = null;
 			}
 		}
-		StartCoroutine (CheckTrigger ());
+		isDone = newIsDone;
+		if (!isDone)
+			StartCoroutine (CheckTrigger ());
 	}
 }

@@ -75,6 +75,7 @@ public class LoadLevelInBackground : MonoBehaviour
     {
         startLoadingTriggerBounds = new Bounds(transform.position + startLoadingTriggerPosition, startLoadingTriggerDimensions);
         switchSceneTriggerBounds = new Bounds(transform.position + switchSceneTriggerPosition, switchSceneTriggerDimensions);
+        nextScene = (InkedScene)(System.Array.IndexOf(inkedSceneNames, SceneManager.GetActiveScene().name) + 1);
 
         StartCoroutine(CheckTrigger());
 
@@ -90,7 +91,7 @@ public class LoadLevelInBackground : MonoBehaviour
             yield return null;
         }
 
-        while (!(switchSceneTriggerBounds.Contains(Samuel.samuelTran.position)))
+        while (!isTriggerActive || !(switchSceneTriggerBounds.Contains(Samuel.samuelTran.position)))
         {
             yield return null;
         }

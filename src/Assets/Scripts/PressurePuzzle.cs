@@ -178,7 +178,7 @@ public class PressurePuzzle : Switchable
 
                     if (c.gameObject.tag.Equals("BluePlank"))
                     {
-                        c.GetComponent<Rigidbody>().AddTorque(fountainPS3.startSpeed * 5 * Vector3.forward);
+                        c.GetComponent<Rigidbody>().AddTorque(fountainPS1.startSpeed * 5 * Vector3.forward);
                     }
                 }
             }
@@ -198,7 +198,7 @@ public class PressurePuzzle : Switchable
 
                     if (c.gameObject.tag.Equals("BluePlank"))
                     {
-                        c.GetComponent<Rigidbody>().AddTorque(fountainPS3.startSpeed * 5 * Vector3.forward);
+                        c.GetComponent<Rigidbody>().AddTorque(fountainPS2.startSpeed * 5 * Vector3.forward);
                     }
                 }
             }

@@ -27,6 +27,7 @@ public class FallingBridge : MonoBehaviour {
         while (!triggerBounds.Contains(Samuel.samuelTran.position)) {
             yield return new WaitForSeconds(0.3f);
         }
+        isDone = true;
         foreach (Rigidbody r in fallingParts) {
             r.isKinematic = false;
             r.GetComponent<Collider>().enabled = false;

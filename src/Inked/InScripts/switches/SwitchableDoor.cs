@@ -36,7 +36,7 @@ public class SwitchableDoor : Switchable {
     private FMOD.Studio.EventInstance doorEvent;
     private FMOD.Studio.EventInstance doorHitEvent;
 
-    void Start()
+    protected void Start()
     {
         myRigidbody = GetComponent<Rigidbody>();
 

@@ -9,6 +9,7 @@ public class SwitchableDoorCloseontrigger : SwitchableDoor {
 
     void Start()
     {
+        base.Start();
         startPosition = transform.position;
 
         StartCoroutine(CheckPlayer());

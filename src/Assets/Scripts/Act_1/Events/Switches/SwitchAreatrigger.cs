@@ -18,7 +18,7 @@ public class SwitchAreatrigger : Switch
 
 	public override void ResetSwitch()
 	{
-		isSwitched = false;
+		ResetSwitch(false);
 	}
 
 	IEnumerator CheckPlayer()

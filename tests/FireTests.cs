@@ -1,0 +1,385 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Inked.Tests
+{
+    public class FireTests : GameTest
+    {
+        // The drawn red fire as its prefab is instantiated: tagged RedFire, with a collider.
+        private static Fire DrawnFire(Vector3 position)
+        {
+            GameObject fire = new GameObject("Fire");
+            fire.tag = "RedFire";
+            fire.transform.position = position;
+            fire.AddComponent<BoxCollider>().isTrigger = true;
+            return fire.AddComponent<Fire>();
+        }
+
+        // The desert fire that a burnable object spreads over its fire positions.
+        private static void DesertFirePrefab()
+        {
+            GameObject prefab = Engine.Prefab("DesertFire");
+            prefab.AddComponent<FireBurning>();
+            InkedPrefabs.inkedPrefabs.desertFirePrefab = prefab;
+        }
+
+        // A box that burns, with fire positions along its length.
+        private static BurnableObject Burnable(Vector3 position, int firePositions)
+        {
+            GameObject box = new GameObject("Burnable");
+            box.SetActive(false);
+            box.transform.position = position;
+            box.AddComponent<BoxCollider>();
+            GameObject positions = World.Child(box, "FirePositions");
+            for (int i = 0; i < firePositions; i++)
+            {
+                World.Child(positions, "FirePosition" + i).transform.localPosition = new Vector3(i - (firePositions - 1) * 0.5f, 0f, 0f);
+            }
+            BurnableObject burnable = box.AddComponent<BurnableObject>();
+            burnable.burnAreaDimensions = new Vector3(firePositions + 1f, 2f, 2f);
+            burnable.objectHeightOffset = 0f;
+            box.SetActive(true);
+            return burnable;
+        }
+
+        [Fact]
+        public void DrawnFireSetsABurnableBurningAndItBurnsDown()
+        {
+            World.Level();
+            DesertFirePrefab();
+            BurnableObject burnable = Burnable(new Vector3(0f, 0.5f, 5f), 3);
+            Engine.Run(1f);
+            Assert.False(burnable.startedBurning);
+
+            DrawnFire(new Vector3(-1f, 0.5f, 5f));
+            Assert.True(Engine.RunUntil(() => burnable.BurnDownStarted(), 10f));
+
+            Assert.True(burnable.IsAllBurning());
+            Assert.All(burnable.fireGameObject, fire => Assert.True(fire.GetComponent<FireBurning>().canBurn));
+            Assert.True(Engine.RunUntil(() => burnable.transform.localScale == burnable.burnFinalScale, 5f));
+            Assert.True(burnable.doneBurning);
+            Assert.False(burnable.GetComponent<Collider>().enabled);
+            Engine.Run(3f);
+            Assert.All(burnable.fireGameObject, fire => Assert.True(fire == null));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A burnable that needs two fires is not lit by one; the fires it grows are the ones that spread.
+        [Fact]
+        public void BurnableNeedsAsManyFiresAsAsked()
+        {
+            World.Level();
+            DesertFirePrefab();
+            BurnableObject burnable = Burnable(new Vector3(0f, 0.5f, 5f), 2);
+            burnable.firesNeededToBurn = 2;
+            FireBurning(new Vector3(-0.5f, 0.5f, 5f));
+            Engine.Run(2f);
+            Assert.False(burnable.StartedBurning());
+
+            FireBurning(new Vector3(0.5f, 0.5f, 5f));
+            Assert.True(Engine.RunUntil(() => burnable.IsAllBurning(), 5f));
+            Assert.True(Engine.RunUntil(() => burnable.doneBurning, 10f));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static FireBurning FireBurning(Vector3 position)
+        {
+            GameObject fire = new GameObject("FireBurning");
+            fire.transform.position = position;
+            fire.AddComponent<BoxCollider>().isTrigger = true;
+            FireBurning burning = fire.AddComponent<FireBurning>();
+            burning.canBurn = true;
+            return burning;
+        }
+
+        [Fact]
+        public void CoalChunkLightsFromADrawnFire()
+        {
+            World.Level();
+            GameObject coal = new GameObject("CoalChunk");
+            coal.SetActive(false);
+            coal.transform.position = new Vector3(0f, 0.5f, 5f);
+            coal.AddComponent<BoxCollider>();
+            CoalChunk chunk = coal.AddComponent<CoalChunk>();
+            chunk.fireToInstantate = Engine.Prefab("CoalFire");
+            chunk.fireToInstantate.AddComponent<FireBurning>();
+            chunk.burningFirePosition = new Vector3(0f, 0.3f, 0f);
+            coal.SetActive(true);
+            Engine.Run(1f);
+            Assert.False(chunk.IsBurning());
+
+            DrawnFire(new Vector3(0.3f, 0.5f, 5f));
+            Assert.True(Engine.RunUntil(() => chunk.IsBurning(), 2f));
+            Engine.Step();
+            FireBurning fire = coal.GetComponentInChildren<FireBurning>();
+            Assert.True(fire.canBurn);
+            Assert.False(fire.fallDown);
+            Assert.Equal(new Vector3(0f, 0.8f, 5f), fire.transform.position);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A bridge held by two ropes: burning one rope sags it, burning both drops it.
+        [Fact]
+        public void BurningRopesDropTheBridge()
+        {
+            World.Level();
+            GameObject curves = new GameObject("InkedCurves");
+            curves.AddComponent<InkedCurves>().fadeInSmoothSharp = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            GameObject bridge = new GameObject("Bridge");
+            bridge.SetActive(false);
+            bridge.transform.position = new Vector3(0f, 2f, 10f);
+            bridge.AddComponent<Rigidbody>().isKinematic = true;
+            RopeHeld held = bridge.AddComponent<RopeHeld>();
+            held.ropes = new[] { Rope(new Vector3(-2f, 0.5f, 10f)), Rope(new Vector3(2f, 0.5f, 10f)) };
+            held.middlePosition = new Vector3(0f, -0.5f, 0f);
+            held.finalPosition = new Vector3(0f, -2f, 0f);
+            held.finalRotation = new Vector3(90f, 0f, 0f);
+            bridge.SetActive(true);
+
+            DrawnFire(new Vector3(-2f, 0.5f, 10f));
+            Assert.True(Engine.RunUntil(() => held.ropes[0].childCount == 0, 5f));
+            Engine.Run(1.5f);
+            Assert.False(held.IsBurnedDown());
+            Assert.Equal(new Vector3(0f, 1.5f, 10f), bridge.transform.position);
+            Assert.Equal(1, held.ropes[1].childCount);
+
+            DrawnFire(new Vector3(2f, 0.5f, 10f));
+            Assert.True(Engine.RunUntil(() => held.IsBurnedDown(), 5f));
+            Engine.Run(2.5f);
+            Assert.Equal(new Vector3(0f, -0.5f, 10f), bridge.transform.position);
+            Assert.Equal(Quaternion.Euler(90f, 0f, 0f), bridge.transform.rotation);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static Transform Rope(Vector3 position)
+        {
+            GameObject rope = new GameObject("Rope");
+            rope.transform.position = position;
+            GameObject segment = World.Child(rope, "RopeSegment");
+            segment.AddComponent<BoxCollider>();
+            segment.AddComponent<RopeSegment>();
+            return rope.transform;
+        }
+
+        // The TNT blows up when a fire reaches it: nearby bodies are pushed away and the crate is gone.
+        [Fact]
+        public void TntExplodesAndPushesBodiesAway()
+        {
+            World.Level();
+            Tnt.lastBlowTime = -10f;
+            GameObject crate = new GameObject("Tnt");
+            crate.transform.position = new Vector3(0f, 0.5f, 5f);
+            crate.AddComponent<BoxCollider>();
+            Tnt tnt = crate.AddComponent<Tnt>();
+            GameObject box = new GameObject("Box");
+            box.transform.position = new Vector3(2f, 0.5f, 5f);
+            box.AddComponent<BoxCollider>();
+            Rigidbody body = box.AddComponent<Rigidbody>();
+            body.mass = 1000f;
+            Engine.Run(1f);
+            Assert.False(tnt.IsExploded());
+
+            DrawnFire(new Vector3(0f, 0.5f, 5.3f));
+            Assert.True(Engine.RunUntil(() => tnt.IsExploded(), 2f));
+            Engine.Run(1.5f);
+            Assert.False(crate.activeSelf);
+            Assert.True(body.velocity.x > 0f);
+            Assert.True(box.transform.position.x > 2f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Bushes burn down when the drawn fire touches them, and take the drawn fire back.
+        [Fact]
+        public void BushesBurnDownUnderADrawnFire()
+        {
+            World.Level();
+            GameObject flames = Engine.Prefab("BushFire");
+            GameObject bush = Bush("Bush", new Vector3(0f, 0.5f, 5f), flames);
+            GameObject seed = new GameObject("Seed");
+            seed.transform.position = new Vector3(0f, 1.5f, 5f);
+            BushBurn burn = bush.AddComponent<BushBurn>();
+            burn.fireBurning = flames;
+            burn.seed = seed;
+            GameObject redBush = Bush("RedBush", new Vector3(10f, 0.5f, 5f), flames);
+            RedBushBurn redBurn = redBush.AddComponent<RedBushBurn>();
+            redBurn.fireBurning = flames;
+            Engine.Run(1f);
+            Assert.Equal(Vector3.one, bush.transform.localScale);
+
+            Fire fire = DrawnFire(new Vector3(0.5f, 0.5f, 5f));
+            DrawnFire(new Vector3(10.5f, 0.5f, 5f));
+            Assert.True(Engine.RunUntil(() => burn.IsDone() && redBurn.IsDone(), 10f));
+            Assert.True(fire == null);
+            Assert.True(Vector3.Distance(new Vector3(0.8f, 0.2f, 0.8f), bush.transform.localScale) < 0.01f);
+            Assert.Equal(0.7f, seed.transform.position.y, 2);
+            Assert.False(redBush.GetComponent<BoxCollider>().enabled);
+            Engine.Run(2f);
+            Assert.DoesNotContain(GameObject.FindObjectsOfType<Transform>(), t => t.name == "BushFire(Clone)");
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static GameObject Bush(string name, Vector3 position, GameObject flames)
+        {
+            GameObject bush = new GameObject(name);
+            bush.transform.position = position;
+            bush.AddComponent<BoxCollider>();
+            for (int i = 0; i < 3; i++)
+            {
+                World.Child(bush, "FirePosition" + i).transform.localPosition = new Vector3(i - 1f, 0.5f, 0f);
+            }
+            return bush;
+        }
+
+        // The plank only burns a ball once it is set on fire (OnFire has no caller in the game's code:
+        // a scene event would make it) and has turned red.
+        [Fact]
+        public void APlankOnFireBurnsTheBallOnIt()
+        {
+            World.Level();
+            GameObject plank = new GameObject("Plank");
+            plank.transform.position = new Vector3(0f, 0.5f, 5f);
+            plank.transform.localScale = new Vector3(4f, 0.2f, 1f);
+            plank.AddComponent<BoxCollider>();
+            World.Child(plank, "Mesh").AddComponent<MeshRenderer>();
+            PlankFire plankFire = plank.AddComponent<PlankFire>();
+            GameObject ball = Ball(new Vector3(-1f, 0.7f, 5f));
+            Engine.Run(1f);
+            Assert.Equal(0.6f * Vector3.one, ball.transform.localScale);
+
+            plankFire.OnFire();
+            Engine.Run(3.5f);
+            Assert.True(ball != null);
+            GameObject second = Ball(new Vector3(1f, 0.7f, 5f));
+            Assert.True(Engine.RunUntil(() => second == null, 3f));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static GameObject Ball(Vector3 position)
+        {
+            GameObject ball = new GameObject("Sphere");
+            ball.tag = "Sphere";
+            ball.transform.position = position;
+            ball.transform.localScale = 0.6f * Vector3.one;
+            ball.AddComponent<SphereCollider>();
+            ball.AddComponent<Rigidbody>();
+            return ball;
+        }
+
+        // The burner's flames kill Sam only where it is meant to.
+        [Fact]
+        public void BurnerFlamesKillSamOnlyWhenSetTo()
+        {
+            Samuel sam = World.Level();
+            Burner harmless = new GameObject("Burner").AddComponent<Burner>();
+            Burner deadly = new GameObject("Burner").AddComponent<Burner>();
+            deadly.killSam = true;
+            Engine.Step();
+            Assert.Equal(2, FMODUnity.RuntimeManager.instances.Count(i => i.path == harmless.soundClip && i.playing));
+
+            // Unity sends OnParticleCollision when the flame particles hit a collider.
+            Engine.SendMessage(harmless, "OnParticleCollision", sam.gameObject);
+            Assert.True(Samuel.isAlive);
+            Engine.SendMessage(deadly, "OnParticleCollision", sam.gameObject);
+            Assert.False(Samuel.isAlive);
+            Engine.Step();
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Black fire takes the collider off untagged things that enter it, and only those.
+        [Fact]
+        public void BlackFireBurnsAwayUntaggedColliders()
+        {
+            World.Level();
+            GameObject blackFire = new GameObject("BlackFire");
+            blackFire.transform.position = new Vector3(0f, 0.5f, 5f);
+            blackFire.AddComponent<BoxCollider>().isTrigger = true;
+            blackFire.AddComponent<BlackFireBurn>();
+            GameObject crate = new GameObject("Crate");
+            crate.transform.position = new Vector3(0f, 0.5f, 5.5f);
+            crate.AddComponent<BoxCollider>();
+            crate.AddComponent<Rigidbody>().isKinematic = true;
+            GameObject cube = new GameObject("Cube");
+            cube.tag = "Cube";
+            cube.transform.position = new Vector3(0f, 0.5f, 4.5f);
+            cube.AddComponent<BoxCollider>();
+            cube.AddComponent<Rigidbody>().isKinematic = true;
+
+            Engine.Run(0.1f);
+            Assert.False(crate.GetComponent<Collider>().enabled);
+            Assert.True(cube.GetComponent<Collider>().enabled);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The desert valley: walking in heats Sam up until he dies of the heat, unless he stays by the water.
+        [Fact]
+        public void DeathValleyHeatKillsSamAwayFromWater()
+        {
+            Samuel sam = World.Level();
+            DeathValley valley = DeathValley();
+            Engine.Run(1f);
+            Assert.True(Samuel.isAlive);
+
+            sam.transform.position = new Vector3(0f, 0.5f, 10f);
+            Engine.Run(0.3f);
+            Assert.True(Samuel.isAlive);
+            Assert.True(CameraFollow.mainCamera.GetComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>().chromaticAberration > 0f);
+            Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 5f));
+            Engine.Step();
+            Assert.Empty(Engine.exceptions);
+        }
+
+        [Fact]
+        public void DeathValleyDoesNotHeatSamByTheWaterOrAfterTheExit()
+        {
+            Samuel sam = World.Level();
+            DeathValley valley = DeathValley();
+            sam.transform.position = new Vector3(0f, 0.5f, 10f);
+            Engine.Step();
+            sam.transform.position = new Vector3(0f, 0.5f, 0.5f);
+            Engine.Run(10f);
+            Assert.True(Samuel.isAlive);
+
+            sam.transform.position = new Vector3(0f, 0.5f, 10f);
+            Engine.Run(0.5f);
+            sam.transform.position = new Vector3(0f, 0.5f, 30f);
+            Engine.Step();
+            sam.transform.position = new Vector3(5f, 0.5f, 30f);
+            Engine.Run(10f);
+            Assert.True(Samuel.isAlive);
+            Assert.Equal(0f, CameraFollow.mainCamera.GetComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>().chromaticAberration);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The valley with its entrance at z 10, its exit at z 30 and water at the origin and at z 20,
+        // six seconds of heat from one to the next (one when walking away from it).
+        internal static DeathValley DeathValley()
+        {
+            GameObject camera = CameraFollow.mainCamera.gameObject;
+            camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+            camera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
+            camera.AddComponent<UnityStandardAssets.ImageEffects.Fisheye>();
+            GameObject go = new GameObject("DeathValley");
+            go.SetActive(false);
+            DeathValley valley = go.AddComponent<DeathValley>();
+            AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            valley.chromaticAbberationCurve = linear;
+            valley.depthOfFieldCurve = linear;
+            valley.fisheyeCurveX = linear;
+            valley.fisheyeCurveY = linear;
+            valley.enterLocations = new[] { new DeathValley.DeathValeyEnter { enterPosition = new Vector3(0f, 0f, 10f), dimensions = new Vector3(4f, 4f, 4f) } };
+            valley.exitLocations = new[]
+            {
+                new DeathValley.DeathValeyExit { exitPosition = new Vector3(0f, 0f, 30f), dimensions = new Vector3(4f, 4f, 4f) },
+                new DeathValley.DeathValeyExit { exitPosition = new Vector3(0f, 0f, -30f), dimensions = new Vector3(4f, 4f, 4f) },
+            };
+            valley.waterLocations = new[]
+            {
+                new DeathValley.WaterLocation { waterPosition = Vector3.zero, secondsToDeath = 6, safeZoneRadius = 2f },
+                new DeathValley.WaterLocation { waterPosition = new Vector3(0f, 0f, 20f), secondsToDeath = 6, safeZoneRadius = 2f },
+            };
+            go.SetActive(true);
+            return valley;
+        }
+    }
+}
