@@ -229,5 +229,469 @@ namespace Inked.Tests
             Assert.False(free.IsSnappedOn());
             Assert.Empty(Engine.exceptions);
         }
+
+        // A winch in front of Sam, a quarter turn from end to end: he stands at its handle.
+        private static SnapOnWinch Winch()
+        {
+            GameObject winchGo = new GameObject("Winch");
+            winchGo.transform.position = new Vector3(0f, 0.5f, 1.5f);
+            winchGo.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnWinch winch = winchGo.AddComponent<SnapOnWinch>();
+            winch.winchMaxAngle = 90f;
+            GameObject handle = World.Child(winchGo, "Handle");
+            handle.transform.localPosition = new Vector3(0f, 0f, -1f);
+            winch.snappedOnTargetTransforms = new Transform[] { handle.transform };
+            return winch;
+        }
+
+        // Turning the winch forward raises its gate up to the winch's end and no further;
+        // turning it back lowers the gate by as much.
+        [Fact]
+        public void WinchRaisesAndLowersItsDoor()
+        {
+            World.Level();
+            SnapOnWinch winch = Winch();
+            GameObject gate = new GameObject("Gate");
+            gate.transform.position = new Vector3(5f, 0f, 5f);
+            gate.AddComponent<Rigidbody>().isKinematic = true;
+            WinchDoor door = gate.AddComponent<WinchDoor>();
+            door.winch = winch;
+            door.finalPosition = new Vector3(0f, 3f, 0f);
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Engine.Step();
+            Assert.True(winch.IsSnappedOn());
+            Player.SetAxis("Move Vertical", 1f);
+            Engine.Run(4f);
+            Assert.InRange(winch.WinchProgress(), 0.99f, 1.01f);
+            Assert.InRange(gate.transform.position.y, 2.95f, 3.05f);
+
+            Player.SetAxis("Move Vertical", -1f);
+            Engine.Run(1.5f);
+            Player.SetAxis("Move Vertical", 0f);
+            Engine.Step();
+            Assert.InRange(winch.WinchProgress(), 0.45f, 0.55f);
+            Assert.InRange(gate.transform.position.y, 1.35f, 1.65f);
+            Tap("Interact");
+            Engine.Step();
+            Assert.False(winch.IsSnappedOn());
+            Assert.True(Samuel.samuelController.CanControl());
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The desert winch lifts the caged bird to its middle position in the first half of the
+        // winch's turn, then pulls it to its final position, winding up the cable.
+        [Fact]
+        public void DesertWinchPullsTheBirdInTwoStages()
+        {
+            World.Level();
+            SnapOnWinch winch = Winch();
+            GameObject birdGo = new GameObject("Bird");
+            birdGo.transform.position = new Vector3(5f, 0f, 5f);
+            DesertWinchBird bird = birdGo.AddComponent<DesertWinchBird>();
+            bird.winch = winch;
+            bird.middlePosition = new Vector3(0f, 2f, 0f);
+            bird.finalPosition = new Vector3(0f, 2f, -4f);
+            bird.cableTransform = World.Child(birdGo, "Cable").transform;
+            bird.cableTransform.localScale = new Vector3(1f, 1f, 4f);
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Player.SetAxis("Move Vertical", 1f);
+            Engine.Run(1.5f);
+            Player.SetAxis("Move Vertical", 0f);
+            Engine.Step();
+            Assert.True(Vector3.Distance(new Vector3(5f, 2f, 5f), birdGo.transform.position) < 0.1f);
+
+            Player.SetAxis("Move Vertical", 1f);
+            Engine.Run(2f);
+            Player.SetAxis("Move Vertical", 0f);
+            Engine.Step();
+            Assert.True(Vector3.Distance(new Vector3(5f, 2f, 1f), birdGo.transform.position) < 0.1f);
+            Assert.InRange(bird.cableTransform.localScale.z, 0.5f, 0.7f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A turnstile in front of Sam (on its post, the parent whose height Sam must be at), with
+        // a handle on each side; it turns back on its own once Sam lets go.
+        private static SnapOnSpinner Spinner()
+        {
+            GameObject post = new GameObject("Turnstile");
+            post.transform.position = new Vector3(0f, 0.25f, 1.5f);
+            GameObject spinnerGo = World.Child(post, "Spinner");
+            spinnerGo.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnSpinner spinner = spinnerGo.AddComponent<SnapOnSpinner>();
+            spinner.maxTurnAngle = 90f;
+            spinner.returnBack = true;
+            spinner.spinnerRotor = World.Child(post, "Rotor").transform;
+            GameObject front = World.Child(post, "Front");
+            front.transform.localPosition = new Vector3(0f, 0f, -1f);
+            GameObject back = World.Child(post, "Back");
+            back.transform.localPosition = new Vector3(0f, 0f, 1f);
+            back.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+            spinner.snappedOnTargetTransforms = new Transform[] { back.transform, front.transform };
+            spinner.gearTransforms = new Transform[0];
+            spinner.gearRotationDirections = new Vector3[0];
+            return spinner;
+        }
+
+        private static GameObject BlueCube(Vector3 position)
+        {
+            GameObject cube = new GameObject("BlueCube");
+            cube.tag = "BlueCube";
+            cube.transform.position = position;
+            cube.AddComponent<BoxCollider>();
+            cube.AddComponent<Rigidbody>();
+            return cube;
+        }
+
+        // Walking the turnstile round raises the door; let go, it turns back and the door drops,
+        // unless a blue object stands under the door, which holds it (and the turnstile) open.
+        [Fact]
+        public void SpinnerRaisesItsDoorWhichABlueObjectHoldsOpen()
+        {
+            World.Level();
+            SnapOnSpinner spinner = Spinner();
+            GameObject doorGo = new GameObject("Door");
+            doorGo.transform.position = new Vector3(6f, 0.5f, 5f);
+            doorGo.AddComponent<BoxCollider>();
+            doorGo.AddComponent<Rigidbody>().isKinematic = true;
+            SpinnerDoor door = doorGo.AddComponent<SpinnerDoor>();
+            door.spinner = spinner;
+            door.finalPosition = new Vector3(0f, 3f, 0f);
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Engine.Step();
+            Assert.True(spinner.IsSnappedOn());
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(5f);
+            Assert.InRange(spinner.GetProgress(), 0.99f, 1.01f);
+            Assert.InRange(doorGo.transform.position.y, 3.45f, 3.55f);
+            Player.SetAxis("Move Horizontal", 0f);
+            Tap("Interact");
+            Engine.Run(3f);
+            Assert.False(spinner.IsSnappedOn());
+            Assert.InRange(spinner.GetProgress(), -0.05f, 0.01f);
+            Assert.InRange(doorGo.transform.position.y, 0.45f, 0.55f);
+
+            Tap("Interact");
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(5f);
+            Player.SetAxis("Move Horizontal", 0f);
+            BlueCube(new Vector3(6f, 0.5f, 5f));
+            Tap("Interact");
+            Engine.Run(3f);
+            float heldAt = doorGo.transform.position.y;
+            Assert.InRange(heldAt, 1.3f, 1.6f);
+            Assert.True(spinner.GetProgress() > 0.25f);
+            Engine.Run(2f);
+            Assert.Equal(heldAt, doorGo.transform.position.y);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The sliding gate's three parts close one after another along the turnstile's turn; a blue
+        // object in its block trigger stops the turnstile turning back, until it is taken away.
+        [Fact]
+        public void SpinnerSlidesTheGateWhichABlueObjectBlocks()
+        {
+            World.Level();
+            SnapOnSpinner spinner = Spinner();
+            GameObject gateGo = new GameObject("SlidingGate");
+            gateGo.transform.position = new Vector3(6f, 0f, 5f);
+            gateGo.AddComponent<Rigidbody>().isKinematic = true;
+            SpinnerSlidingGate gate = gateGo.AddComponent<SpinnerSlidingGate>();
+            gate.spinner = spinner;
+            gate.part1 = World.Child(gateGo, "Part1").transform;
+            gate.part2 = World.Child(gateGo, "Part2").transform;
+            gate.part3 = World.Child(gateGo, "Part3").transform;
+            GameObject trigger = World.Child(gateGo, "BlockTrigger");
+            trigger.AddComponent<BoxCollider>().isTrigger = true;
+            gate.blockTriggers = new BlockTrigger[] { trigger.AddComponent<BlockTrigger>() };
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(2.25f);
+            Assert.InRange(spinner.GetProgress(), 0.45f, 0.55f);
+            Assert.Equal(new Vector3(-1.75f, 0f, 0f), gate.part1.localPosition);
+            Assert.True(gate.part2.localPosition.x > 0.5f && gate.part2.localPosition.x < 2f);
+            Assert.Equal(Vector3.zero, gate.part3.localPosition);
+            Engine.Run(3f);
+            Player.SetAxis("Move Horizontal", 0f);
+            Assert.True(Vector3.Distance(new Vector3(-4.25f, 0f, 0f), gate.part1.localPosition) < 0.05f);
+            Assert.Equal(Vector3.zero, gate.part2.localPosition);
+
+            GameObject cube = BlueCube(new Vector3(6f, 0.5f, 5f));
+            Tap("Interact");
+            Engine.Run(3f);
+            Assert.False(spinner.IsSnappedOn());
+            Assert.InRange(spinner.GetProgress(), 0.99f, 1.01f);
+
+            cube.transform.position = new Vector3(20f, 0.5f, 20f);
+            Engine.Run(5f);
+            Assert.InRange(spinner.GetProgress(), -0.05f, 0.01f);
+            Assert.Equal(new Vector3(2.5f, 0f, 0f), gate.part3.localPosition);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static GameObject DrawnCube(Vector3 position)
+        {
+            GameObject cube = BlueCube(position);
+            cube.AddComponent<DrawnObject>().drawnObjectType = Sketch.SketchType.Cube;
+            return cube;
+        }
+
+        // The crane turns only while the weights on its scale hold the rail piece up, carrying the
+        // weights round; once they are taken off, the rail piece drops onto the new track, which
+        // the crane puzzle then joins to the rails.
+        [Fact]
+        public void CraneTurnsWhileItsScaleIsWeighedDownAndDropsTheRailPiece()
+        {
+            World.Level();
+            GameObject craneGo = new GameObject("Crane");
+            craneGo.transform.position = new Vector3(0f, 0.5f, 1.5f);
+            craneGo.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnCrane crane = craneGo.AddComponent<SnapOnCrane>();
+            crane.targetTransform = World.Child(craneGo, "Bar").transform;
+            crane.targetTransform.localPosition = new Vector3(0f, 0f, -1f);
+            GameObject scale = World.Child(craneGo, "Scale");
+            scale.transform.localPosition = new Vector3(0f, 1.5f, 3f);
+            scale.transform.localRotation = Quaternion.Euler(30f, 0f, 0f);
+            crane.scaleTransform = scale.transform;
+            crane.scaleWeightTransform = World.Child(scale, "WeightEnd").transform;
+            crane.scaleRailTransform = World.Child(scale, "RailEnd").transform;
+            crane.scaleRailTransform.localPosition = new Vector3(0f, 0f, 3f);
+            GameObject plate = new GameObject("WeightPlate");
+            plate.AddComponent<BoxCollider>();
+            crane.weightTransform = plate.transform;
+            crane.railTransform = new GameObject("RailPiece").transform;
+            crane.platformPosition = new Vector3(0f, 0.5f, 0f);
+            crane.platformDimensions = new Vector3(2f, 1f, 2f);
+            crane.checkRailTransforms = new Transform[] { World.Child(craneGo, "RailCheck").transform };
+            crane.checkRailTransforms[0].localPosition = new Vector3(0f, 5f, 8f);
+
+            Rail rail = new GameObject("Rail").AddComponent<Rail>();
+            rail.railSegments = new Rail.RailSegment[]
+            {
+                new Rail.RailSegment { start = new Vector3(20f, 0f, 0f), end = new Vector3(20f, 0f, 5f), previous = -1, next = -1 },
+                new Rail.RailSegment { start = new Vector3(20f, 0f, 5f), end = new Vector3(20f, 0f, 10f), previous = -1, next = -1 },
+            };
+            CranePuzzle puzzle = new GameObject("CranePuzzle").AddComponent<CranePuzzle>();
+            puzzle.rail = rail;
+            puzzle.railSegmentIndex = 0;
+            puzzle.newNext = 1;
+            puzzle.crane = crane;
+            puzzle.carts = new SnapOnCart[0];
+
+            GameObject first = DrawnCube(new Vector3(0f, 3f, 4f));
+            Engine.Run(1f);
+            Tap("Interact");
+            Engine.Step();
+            Assert.True(crane.IsSnappedOn());
+            Player.SetAxis("Move Vertical", 1f);
+            Engine.Run(1f);
+            Assert.False(crane.IsUp());
+            Assert.Equal(0f, crane.GetAngle());
+
+            GameObject second = DrawnCube(new Vector3(0f, 3f, 5f));
+            Engine.Run(5f);
+            Player.SetAxis("Move Vertical", 0f);
+            Assert.True(crane.IsUp());
+            Assert.InRange(crane.GetAngle(), 89f, 91f);
+            Assert.True(Vector3.Distance(new Vector3(2.5f, 3f, 1.5f), first.transform.position) < 0.1f);
+            Assert.Equal(-1, rail.railSegments[0].next);
+            Tap("Interact");
+            Engine.Step();
+            Assert.False(crane.IsSnappedOn());
+
+            first.transform.position = new Vector3(30f, 0.5f, 30f);
+            second.transform.position = new Vector3(32f, 0.5f, 30f);
+            Engine.Run(0.5f);
+            Assert.False(crane.IsUp());
+            Assert.Equal(1, rail.railSegments[0].next);
+            Assert.Equal(0, rail.railSegments[1].previous);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Sam rolls a ball ahead of him in the direction of the move input, staying behind it.
+        [Fact]
+        public void SphereIsRolledAlongTheMoveInput()
+        {
+            World.Level();
+            GameObject ball = new GameObject("Ball");
+            ball.transform.position = new Vector3(0f, 0.5f, 1.2f);
+            ball.AddComponent<SphereCollider>();
+            Rigidbody body = ball.AddComponent<Rigidbody>();
+            body.mass = 20f;
+            body.drag = 2f;
+            SnapOnSphere sphere = ball.AddComponent<SnapOnSphere>();
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Engine.Step();
+            Assert.True(sphere.IsSnappedOn());
+            Player.SetAxis("Move Vertical", 1f);
+            Engine.Run(2f);
+            Assert.True(ball.transform.position.z > 3f);
+            Player.SetAxis("Move Vertical", 0f);
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(2f);
+            Player.SetAxis("Move Horizontal", 0f);
+            Assert.True(ball.transform.position.x > 1f);
+            Assert.True(Samuel.samuelTran.position.x < ball.transform.position.x - 0.5f);
+
+            Tap("Interact");
+            Engine.Step();
+            Assert.False(sphere.IsSnappedOn());
+            Assert.True(Samuel.samuelController.CanControl());
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Sam climbs a ladder with the move input (Interact can't let go in the first second), and
+        // at the top he steps off onto the ledge by himself.
+        [Fact]
+        public void LadderIsClimbedToTheTopWhereSamStepsOff()
+        {
+            World.Level();
+            World.Floor(new Vector3(0f, 3f, 3f), new Vector3(4f, 1f, 3f));
+            GameObject ladderGo = new GameObject("Ladder");
+            ladderGo.transform.position = new Vector3(0f, 0f, 1f);
+            ladderGo.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnLadder ladder = ladderGo.AddComponent<SnapOnLadder>();
+            ladder.triggerPosition = new Vector3(0f, 0.5f, -1f);
+            ladder.triggerDimensions = new Vector3(1f, 2f, 1f);
+            ladder.bottomPosition = new Vector3(0f, 0f, -0.5f);
+            ladder.topPosition = new Vector3(0f, 3f, -0.5f);
+            ladder.endPosition = new Vector3(0f, 3f, 1f);
+            ladder.useHandTransform = World.Child(ladderGo, "Hand").transform;
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Engine.Step();
+            Assert.True(ladder.IsSnappedOn());
+            Assert.True(Samuel.samuelRigid.isKinematic);
+            Tap("Interact");
+            Engine.Step();
+            Assert.True(ladder.IsSnappedOn());
+
+            Player.SetAxis("Move Vertical", 1f);
+            Engine.Run(3f);
+            Assert.InRange(Samuel.samuelTran.position.y, 0.8f, 2.2f);
+            Engine.Run(5f);
+            Player.SetAxis("Move Vertical", 0f);
+            Engine.Run(1f);
+
+            Assert.False(ladder.IsSnappedOn());
+            Assert.False(Samuel.samuelRigid.isKinematic);
+            Assert.True(Samuel.samuelController.CanControl());
+            Assert.True(Vector3.Distance(new Vector3(0f, 3f, 2f), Samuel.samuelTran.position) < 0.2f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static SnapOnGlowstone.MoveBounds[] Bounds(int count, Vector3 dimensions)
+        {
+            SnapOnGlowstone.MoveBounds[] bounds = new SnapOnGlowstone.MoveBounds[count];
+            for (int i = 0; i < count; i++)
+            {
+                bounds[i].boundsDimensions = dimensions;
+            }
+            return bounds;
+        }
+
+        // The underground turntable carries the glowstones on it; when Sam lets go, the bridge
+        // puzzle opens the glowstone tracks that the turn lines up (none between two stops), and
+        // sets the turntable exactly onto the stop.
+        [Fact]
+        public void UndergroundSpinnerTurnsTheGlowstoneTableAndOpensItsTracksOnLettingGo()
+        {
+            World.Level();
+            GameObject post = new GameObject("UndergroundSpinner");
+            post.transform.position = new Vector3(0f, 0.25f, 1.5f);
+            GameObject spinnerGo = World.Child(post, "Spinner");
+            spinnerGo.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnUndergroundSpinner spinner = spinnerGo.AddComponent<SnapOnUndergroundSpinner>();
+            spinner.spinnerRotor = World.Child(post, "Rotor").transform;
+            GameObject handle = World.Child(post, "Handle");
+            handle.transform.localPosition = new Vector3(0f, 0f, -1f);
+            spinner.snappedOnTargetTransforms = new Transform[] { handle.transform };
+            GameObject table = new GameObject("Turntable");
+            table.transform.position = new Vector3(20f, 0f, 20f);
+            spinner.spinnerTransform = table.transform;
+
+            GameObject stone = new GameObject("Glowstone");
+            stone.transform.position = new Vector3(21f, 0.5f, 20f);
+            stone.AddComponent<BoxCollider>();
+            stone.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnGlowstone glowstone = stone.AddComponent<SnapOnGlowstone>();
+            glowstone.moveBounds = Bounds(4, new Vector3(2f, 2f, 2f));
+            glowstone.moveBounds[2].isActive = true;
+            spinner.glowstoneTransforms = new Transform[] { stone.transform };
+
+            GameObject bridge = new GameObject("Bridge");
+            bridge.AddComponent<Rigidbody>().isKinematic = true;
+            SwitchableBridgePuzzle puzzle = new GameObject("BridgePuzzle").AddComponent<SwitchableBridgePuzzle>();
+            puzzle.switchableBridgeTransform = bridge.transform;
+            puzzle.spinner = spinner;
+            puzzle.glowstoneBounds = new SnapOnGlowstone[] { glowstone };
+            puzzle.glowstoneBoundsIndex = new int[] { 0, 1, 2, 3 };
+            spinner.pz = puzzle;
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(2.25f);
+            Player.SetAxis("Move Horizontal", 0f);
+            Tap("Interact");
+            Engine.Step();
+            Assert.False(spinner.IsSnappedOn());
+            Assert.InRange(spinner.GetAngle(), 40f, 50f);
+            Assert.DoesNotContain(glowstone.moveBounds, b => b.isActive);
+
+            Tap("Interact");
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(2.25f);
+            Player.SetAxis("Move Horizontal", 0f);
+            Tap("Interact");
+            Engine.Step();
+            Assert.Equal(90f, spinner.GetAngle());
+            Assert.Equal(new[] { true, true, false, false }, System.Array.ConvertAll(glowstone.moveBounds, b => b.isActive));
+            Assert.Same(table.transform, stone.transform.parent);
+            Assert.True(Vector3.Distance(new Vector3(20f, 0.5f, 21f), stone.transform.position) < 0.01f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A mushroom platform in midair is pushed like a glowstone; once Sam lets go it settles
+        // onto the middle of the grid cell it is in.
+        [Fact]
+        public void MidairMushroomSettlesOntoTheGridWhenLetGo()
+        {
+            World.Level();
+            GameObject platform = new GameObject("MushroomPlatform");
+            platform.transform.position = new Vector3(0.5f, 0.5f, 1.5f);
+            platform.AddComponent<BoxCollider>();
+            platform.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnGlowstone glowstone = platform.AddComponent<SnapOnGlowstone>();
+            glowstone.moveBounds = Bounds(1, new Vector3(10f, 2f, 10f));
+            glowstone.moveBounds[0].isActive = true;
+            platform.AddComponent<StaticMidairMushroom>().snapOnPlatform = glowstone;
+            Engine.Run(1f);
+
+            Tap("Interact");
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(0.3f);
+            Player.SetAxis("Move Horizontal", 0f);
+            Engine.Run(1f);
+            Assert.True(glowstone.IsSnappedOn());
+            float pushedTo = platform.transform.position.x;
+            Assert.InRange(pushedTo, 1f, 1.4f);
+
+            Tap("Interact");
+            Engine.Run(2f);
+            Assert.False(glowstone.IsSnappedOn());
+            Assert.Equal(new Vector3(1.5f, 0.5f, 1.5f), platform.transform.position);
+            Assert.Empty(Engine.exceptions);
+        }
     }
 }

@@ -470,7 +470,7 @@ namespace UnityEngine
             {
                 return Vector3.zero;
             }
-            return body.isKinematic ? body.kinematicVelocity : body.velocity;
+            return body.stepVelocity;
         }
 
         // To the MonoBehaviours of the collider's object and of its Rigidbody's object if another.

@@ -38,8 +38,9 @@ namespace UnityEngine
         private Vector3? pendingPosition;
         private Quaternion? pendingRotation;
 
-        // How fast a kinematic body was moved in the last step (for a Collision's relativeVelocity).
-        internal Vector3 kinematicVelocity;
+        // How fast the body moved in the last step, before any push-out of a solid (for a
+        // Collision's relativeVelocity).
+        internal Vector3 stepVelocity;
 
         public Vector3 velocity { get; set; }
 
@@ -241,10 +242,9 @@ namespace UnityEngine
                 pendingAcceleration = pendingVelocityChange = Vector3.zero;
                 pendingAngularAcceleration = pendingAngularVelocityChange = Vector3.zero;
                 ApplyMoves();
-                kinematicVelocity = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
+                stepVelocity = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
                 return;
             }
-            kinematicVelocity = Vector3.zero;
             Vector3 v = velocity + pendingAcceleration * dt + pendingVelocityChange;
             Vector3 w = angularVelocity + pendingAngularAcceleration * dt + pendingAngularVelocityChange;
             pendingAcceleration = pendingVelocityChange = Vector3.zero;
@@ -277,6 +277,7 @@ namespace UnityEngine
                 w = w.normalized * maxAngularVelocity;
             }
             velocity = v;
+            stepVelocity = v;
             angularVelocity = w;
 
             ApplyMoves();

@@ -114,6 +114,7 @@ public class CreatorFightIce : MonoBehaviour
             yield break;
         }
 
+        isDone = true;
         creatorFightCorkboardTransition.StartTransition();
     }
 
