@@ -8,18 +8,12 @@ namespace Inked.Tests
 {
     public class CheckpointTests : GameTest
     {
-        // A level whose Sam can die and be redrawn: his RememberSamuel (the respawn point, saved
-        // at each checkpoint), his wall effect, the Creator's arms that redraw him and the camera blur.
+        // A level whose Sam can die and be redrawn at his last checkpoint.
         private static Samuel Level()
         {
             Samuel sam = World.Level();
             World.Drawing(0);
-            World.CreatorArms();
-            BehindTheWallEffect wallEffect = sam.gameObject.AddComponent<BehindTheWallEffect>();
-            wallEffect.positionOffsets = new[] { new Vector3(0f, 0.5f, 0f) };
-            wallEffect.renderers = new Renderer[] { sam.GetComponentInChildren<SkinnedMeshRenderer>() };
-            sam.gameObject.AddComponent<RememberSamuel>().id = 100;
-            CameraFollow.mainCamera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
+            World.Respawn(sam);
             return sam;
         }
 

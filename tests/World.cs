@@ -466,6 +466,19 @@ namespace Inked.Tests
             return objects;
         }
 
+        // What Sam's death and redraw at the last checkpoint reach for: his RememberSamuel (the
+        // respawn point, saved at each checkpoint), his wall effect, the Creator's arms that redraw
+        // him and the camera blur.
+        public static void Respawn(Samuel sam)
+        {
+            CreatorArms();
+            BehindTheWallEffect wallEffect = sam.gameObject.AddComponent<BehindTheWallEffect>();
+            wallEffect.positionOffsets = new[] { new Vector3(0f, 0.5f, 0f) };
+            wallEffect.renderers = new Renderer[] { sam.GetComponentInChildren<SkinnedMeshRenderer>() };
+            sam.gameObject.AddComponent<RememberSamuel>().id = 100;
+            CameraFollow.mainCamera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
+        }
+
         // The Creator's arms over the paper world and in the real world (found by name).
         public static CreatorArms CreatorArms()
         {

@@ -1,0 +1,303 @@
+using System.Linq;
+using Rewired;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Inked.Tests
+{
+    public class HudTests : GameTest
+    {
+        public HudTests()
+        {
+            SaveLoad.savedGame = null;
+            Tutorial.isActive = false;
+        }
+
+        private static float Alpha(string image)
+        {
+            return GameObject.Find(image).GetComponent<Image>().color.a;
+        }
+
+        private static bool Exists(string name)
+        {
+            return GameObject.Find(name) != null;
+        }
+
+        // Where the mouse moves on the wheel to hover a slot (InkedInput.hoverIndex).
+        private static readonly Vector2[] wheelDirections =
+        {
+            new Vector2(0f, 1f), new Vector2(1f, 0.3f), new Vector2(1f, -0.3f),
+            new Vector2(0f, -1f), new Vector2(-1f, -0.3f), new Vector2(-1f, 0.3f)
+        };
+
+        private static void Tap(string action, Joystick joystick = null)
+        {
+            Player.Press(action, joystick);
+            Engine.Step();
+            Player.Release(action, joystick);
+            Engine.Step();
+        }
+
+        private static void PointAt(Vector3 world)
+        {
+            Input.mousePosition = CameraFollow.mainCamera.WorldToScreenPoint(world);
+        }
+
+        // Holds the wheel open, moves the mouse to the slot and lets go: the slot's sketch follows the mouse.
+        private static void ChooseOnWheel(int slot)
+        {
+            Input.mousePosition = new Vector3(960f, 540f, 0f);
+            Player.Press("WheelOn");
+            Engine.Step();
+            Input.mousePosition += (Vector3)(100f * wheelDirections[slot]);
+            Engine.Step();
+            Player.Release("WheelOn");
+            Engine.Run(0.1f);
+        }
+
+        // Chooses the slot, moves the sketch to the point and clicks Draw.
+        private static void DrawAt(int slot, Vector3 world)
+        {
+            ChooseOnWheel(slot);
+            PointAt(world);
+            Engine.Run(0.3f);
+            Tap("Draw");
+            Engine.Run(0.5f);
+        }
+
+        // The shown copies of a hint's icon prefab.
+        private static GameObject[] Icons(string prefab)
+        {
+            return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == prefab + "(Clone)").ToArray();
+        }
+
+        // Where a hint icon stands over an object: up and 10 towards the camera.
+        private static void AssertOver(GameObject icon, Vector3 position, float up)
+        {
+            Vector3 expected = position + up * Vector3.up + 10f * CameraFollow.TowardsCamera(position);
+            Assert.True(Vector3.Distance(expected, icon.transform.position) < 0.05f, "icon at " + icon.transform.position + ", expected " + expected);
+        }
+
+        // A tutorial panel: its hint as child 0, and its background, both hidden.
+        private static Tutorial Panel(string name)
+        {
+            GameObject panel = new GameObject(name, typeof(RectTransform));
+            panel.SetActive(false);
+            World.Child(panel, name + "Hint").SetActive(false);
+            Tutorial tutorial = panel.AddComponent<Tutorial>();
+            tutorial.background = new GameObject(name + "Background", typeof(RectTransform));
+            tutorial.background.transform.position = new Vector3(790f, 0f, 0f);
+            tutorial.background.SetActive(false);
+            panel.SetActive(true);
+            return tutorial;
+        }
+
+        // The HUD's saving icon, hurt overlay, fades, secret text and the count of what forbids
+        // restarting from the checkpoint.
+        [Fact]
+        public void HudShowsIconsOverlaysFadesAndCounts()
+        {
+            World.Level();
+            InkedUI ui = Object.FindObjectOfType<InkedUI>();
+            Engine.Step();
+            Assert.False(Exists("savingIcon"));
+            InkedUI.ToggleSavingIcon(true);
+            Assert.True(Exists("savingIcon"));
+
+            InkedUI.ToggleSamHurt(true);
+            Engine.Run(0.2f);
+            Assert.Equal(1f, Alpha("SamHurt"));
+            InkedUI.ToggleSamHurt(false);
+            Engine.Run(1f);
+            Assert.InRange(Alpha("SamHurt"), 0.3f, 0.7f);
+            Engine.Run(1.1f);
+            Assert.Equal(0f, Alpha("SamHurt"));
+
+            InkedUI.ToggleCutsceneFade(true);
+            InkedUI.ToggleWhiteFade(true);
+            Engine.Run(0.6f);
+            Assert.Equal(1f, Alpha("CutsceneFade"));
+            Assert.Equal(1f, GameObject.Find("white fade").GetComponent<Renderer>().material.color.a);
+            InkedUI.ToggleCutsceneFade(false);
+            Engine.Run(0.6f);
+            Assert.Equal(0f, Alpha("CutsceneFade"));
+
+            InkedUI.SetSecretText("Title", "Subtitle", "Secret");
+            InkedUI.ToggleSecret(true);
+            Assert.True(ui.secretBackground.activeSelf);
+            Assert.Equal("Secret", ui.secretBackground.transform.GetChild(0).GetChild(3).GetComponent<Text>().text);
+
+            Assert.True(InkedUI.CanRestartCheckpoint());
+            InkedUI.SetCanRestartCheckpoint(false);
+            InkedUI.SetCanRestartCheckpoint(false);
+            InkedUI.SetCanRestartCheckpoint(true);
+            Assert.False(InkedUI.CanRestartCheckpoint());
+            InkedUI.SetCanRestartCheckpoint(true);
+            InkedUI.SetCanRestartCheckpoint(true);
+            Assert.True(InkedUI.CanRestartCheckpoint());
+            InkedUI.SetCanRestartCheckpoint(false);
+            Assert.False(InkedUI.CanRestartCheckpoint());
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A bird collected: the counter slides in with the count, stays 5 s and hides again.
+        [Fact]
+        public void SecretsCounterShowsTheCountThenHides()
+        {
+            World.Level();
+            InkedUISecretsCounter counter = Object.FindObjectOfType<InkedUISecretsCounter>();
+            GameObject go = counter.gameObject;
+            counter.backgroundImage = World.Child(go, "Background").AddComponent<Image>();
+            counter.countText = World.Child(go, "Count").AddComponent<Text>();
+            counter.birdsText = World.Child(go, "Birds").AddComponent<Text>();
+            counter.secretsText = World.Child(go, "Secrets").AddComponent<Text>();
+            counter.birdImage = World.Child(go, "Bird").AddComponent<Image>();
+            counter.secretsImage = World.Child(go, "SecretIcon").AddComponent<Image>();
+            Engine.Step();
+
+            RememberGameState.gameState.penhenCollected[0] = true;
+            RememberGameState.gameState.penhenCollected[4] = true;
+            InkedUISecretsCounter.CollectPenhen();
+            Engine.Run(1f);
+            Assert.Equal("2", counter.countText.text);
+            Assert.True(counter.backgroundImage.enabled && counter.birdImage.enabled && counter.countText.enabled);
+            Engine.Run(6f);
+            Assert.True(counter.countText.enabled);
+            Engine.Run(2.5f);
+            Assert.False(counter.backgroundImage.enabled || counter.birdImage.enabled || counter.countText.enabled);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialMovement: Sam standing still for 7 s gets the move icon, which goes 3 s after
+        // he moves; a Sam who moved before does not get it.
+        [Fact]
+        public void MovementIconAfterSevenStillSecondsUntilSamMoves()
+        {
+            World.Level();
+            Engine.Run(0.5f);
+            GameObject icon = Engine.Prefab("MoveIcon");
+            new GameObject("TutorialMovement").AddComponent<TutorialMovement>().iconPrefab = icon;
+            Engine.Run(6.9f);
+            Assert.False(Exists("MoveIcon(Clone)"));
+            Engine.Run(0.2f);
+            Assert.True(Exists("MoveIcon(Clone)"));
+
+            Engine.Run(2f);
+            Player.SetAxis("Move Horizontal", 1f);
+            Engine.Run(2.5f);
+            Assert.True(Exists("MoveIcon(Clone)"));
+            Engine.Run(0.6f);
+            Assert.False(Exists("MoveIcon(Clone)"));
+            Assert.False(Exists("TutorialMovement"));
+
+            new GameObject("TutorialMovement").AddComponent<TutorialMovement>().iconPrefab = icon;
+            Engine.Run(8f);
+            Assert.False(Exists("MoveIcon(Clone)"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialStart shows its panel after its delay, and hides it 5 s after Sam moves.
+        [Fact]
+        public void StartTutorialShowsUntilSamMoves()
+        {
+            World.Level();
+            Tutorial panel = Panel("Move");
+            TutorialStart start = new GameObject("TutorialStart").AddComponent<TutorialStart>();
+            start.tut = new[] { panel };
+            Engine.Run(1.9f);
+            Assert.False(Tutorial.isActive);
+            Engine.Run(1.5f);
+            Assert.True(Tutorial.isActive);
+            Assert.True(panel.transform.GetChild(0).gameObject.activeSelf);
+            Assert.True(panel.background.activeSelf);
+            Assert.Equal(new Vector3(790f, 0f, 0f), panel.background.transform.position);
+
+            Engine.Run(10f);
+            Assert.True(Tutorial.isActive);
+            Player.SetAxis("Move Vertical", 1f);
+            Engine.Run(5.5f);
+            Assert.True(panel.background.activeSelf);
+            Engine.Run(1f);
+            Assert.False(Tutorial.isActive);
+            Assert.False(panel.transform.GetChild(0).gameObject.activeSelf);
+            Assert.False(panel.background.activeSelf);
+            Assert.Equal(new Vector3(790f, 0f, 0f), panel.background.transform.position);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Hints by place: TutorialRangeHint shows its panel for its duration once Sam comes near,
+        // waiting for another panel to go first; TutorialJump shows its icon while Sam is in its area.
+        [Fact]
+        public void PlaceHintsShowNearSam()
+        {
+            Samuel sam = World.Level();
+            Tutorial other = Panel("Other");
+            Tutorial panel = Panel("Range");
+            TutorialRangeHint range = new GameObject("RangeHint").AddComponent<TutorialRangeHint>();
+            range.transform.position = new Vector3(10f, 0f, 0f);
+            range.tutorial = panel;
+            range.radius = 3f;
+            range.duration = 4f;
+            GameObject jumpIcon = Engine.Prefab("JumpIcon");
+            TutorialJump jump = new GameObject("TutorialJump").AddComponent<TutorialJump>();
+            jump.transform.position = new Vector3(10f, 0f, 0f);
+            jump.iconPrefab = jumpIcon;
+            jump.triggerDimensions = new Vector3(4f, 4f, 4f);
+            Engine.Run(2f);
+            Assert.False(panel.background.activeSelf);
+            Assert.False(Exists("JumpIcon(Clone)"));
+
+            other.Show();
+            sam.transform.position = new Vector3(10f, 0.5f, 0f);
+            Engine.Run(1.5f);
+            Assert.True(Exists("JumpIcon(Clone)"));
+            Assert.False(panel.background.activeSelf);
+            other.Hide();
+            Engine.Run(1.5f);
+            Assert.True(panel.background.activeSelf);
+            Engine.Run(5.5f);
+            Assert.False(panel.background.activeSelf);
+
+            sam.transform.position = new Vector3(0f, 0.5f, 0f);
+            Engine.Run(0.5f);
+            Assert.False(Exists("JumpIcon(Clone)"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // An extra interact icon shows its hand (the joystick picture of the layout) while Sam is in
+        // its area, bobbing over the object, and hides when he leaves.
+        [Fact]
+        public void ExtraInteractIconShowsWhileSamIsNear()
+        {
+            Samuel sam = World.Level();
+            InteractIcon prefabIcon = InkedPrefabs.inkedPrefabs.interactIconPrefab.GetComponent<InteractIcon>();
+            World.Child(prefabIcon.interactableIcon, "joystickClassic").AddComponent<MeshRenderer>();
+            World.Child(prefabIcon.interactableIcon, "joystickAlt").AddComponent<MeshRenderer>();
+            World.Child(prefabIcon.notInteractableIcon, "keyboard").AddComponent<MeshRenderer>();
+
+            GameObject lever = new GameObject("Lever");
+            lever.transform.position = new Vector3(5f, 0f, 0f);
+            ExtraInteractIcon extra = lever.AddComponent<ExtraInteractIcon>();
+            extra.triggerDimensions = new Vector3(3f, 3f, 3f);
+            Engine.Run(0.5f);
+            InteractIcon icon = Object.FindObjectOfType<InteractIcon>();
+            Assert.Same(lever.transform, icon.parentTran);
+            Assert.All(icon.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
+
+            sam.transform.position = new Vector3(5f, 0.5f, 0f);
+            Engine.Run(1f);
+            Assert.True(icon.interactableIcon.activeSelf);
+            Assert.True(icon.interactableIcon.transform.Find("joystickClassic").GetComponent<Renderer>().enabled);
+            Assert.False(icon.interactableIcon.transform.Find("joystickAlt").GetComponent<Renderer>().enabled);
+            float y = icon.transform.position.y;
+            Engine.Run(0.4f);
+            Assert.InRange(icon.transform.position.y - y, 0.05f, 0.2f);
+
+            sam.transform.position = new Vector3(0f, 0.5f, 0f);
+            Engine.Run(0.5f);
+            Assert.All(icon.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
+            Assert.Empty(Engine.exceptions);
+        }
+    }
+}
