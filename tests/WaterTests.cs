@@ -75,5 +75,242 @@ namespace Inked.Tests
             Assert.Equal(new Vector3(0f, 1f, 1f), full.pipesTransform2.localScale);
             Assert.Empty(Engine.exceptions);
         }
+
+        // The box hidden under the water comes up (shown, a little under its floating height,
+        // with its emerge sound) when Sam walks into the trigger, and only then.
+        [Fact]
+        public void RiseFloatableTriggerBringsTheSunkenBoxUpWhenSamWalksIn()
+        {
+            Samuel sam = World.Level();
+            GameObject water = new GameObject("Water");
+            water.transform.position = new Vector3(0f, 2f, 10f);
+            water.transform.localScale = new Vector3(0.4f, 1f, 0.4f);
+            water.AddComponent<BoxCollider>();
+            water.AddComponent<WaterPhysics>();
+            GameObject box = new GameObject("Box");
+            box.transform.position = new Vector3(0f, 0.6f, 10f);
+            box.AddComponent<BoxCollider>();
+            box.AddComponent<Rigidbody>();
+            FloatingObject floating = box.AddComponent<FloatingObject>();
+            floating.floatingOffsetY = -1f;
+            RiseFloatableTrigger trigger = new GameObject("RiseFloatableTrigger").AddComponent<RiseFloatableTrigger>();
+            trigger.transform.position = new Vector3(0f, 0.5f, 5f);
+            trigger.triggerDimensions = new Vector3(2f, 2f, 2f);
+            trigger.fo = floating;
+            Engine.Run(1f);
+            Assert.False(box.activeSelf);
+            Assert.False(trigger.IsDone());
+
+            sam.transform.position = new Vector3(0f, 0.5f, 5f);
+            Engine.Step();
+            Assert.True(trigger.IsDone());
+            Assert.True(box.activeSelf);
+            Assert.Equal(-0.2f, floating.floatingOffsetY);
+            Assert.Contains(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Box emerge from water"));
+            Engine.Run(0.5f);
+            Assert.True(floating.IsInWater());
+            Assert.True(box.transform.position.y > 0.6f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The pool's wall: each hit by a moving object (one a second at most) moves it and spreads
+        // the water, and lowers the pool's gate a little; the third hit pushes it out and opens the
+        // gate.
+        [Fact]
+        public void ThreeHitsOnThePoolWallOpenItsGate()
+        {
+            World.Level();
+            GameObject pool = new GameObject("Pool");
+            pool.transform.position = new Vector3(0f, 0.5f, 10f);
+            GameObject wallGo = World.Child(pool, "Wall");
+            wallGo.transform.localScale = new Vector3(4f, 1f, 1f);
+            wallGo.AddComponent<BoxCollider>();
+            PoolPuzzle wall = wallGo.AddComponent<PoolPuzzle>();
+            wall.water = World.Child(pool, "Water").transform;
+            wall.hitOffset = new Vector3(0f, 0f, 0.1f);
+            wall.waterSpread = new Vector3(0.1f, 0f, 0.1f);
+            GameObject gateGo = new GameObject("Gate");
+            gateGo.transform.position = new Vector3(0f, 1f, 20f);
+            gateGo.AddComponent<Rigidbody>().isKinematic = true;
+            SwitchableDoor gate = gateGo.AddComponent<SwitchableDoor>();
+            gate.finalPosition = new Vector3(0f, -2f, 0f);
+            gate.openDuration = 2f;
+            wall.switchables = new Switchable[] { gate };
+            Engine.Run(1f);
+
+            Throw(new Vector3(-1f, 0.5f, 9f));
+            Engine.Run(0.3f);
+            Throw(new Vector3(1f, 0.5f, 9f));
+            Engine.Run(1f);
+            Assert.Equal(new Vector3(0f, 0f, 0.1f), wallGo.transform.localPosition);
+            Assert.Equal(1.1f, wall.water.localScale.x, 1);
+            Assert.Equal(0.9f, gateGo.transform.position.y, 2);
+            Assert.True(gate.IsAtStart());
+
+            Throw(new Vector3(-1f, 0.5f, 9.1f));
+            Engine.Run(1.2f);
+            Throw(new Vector3(-1f, 0.5f, 9.1f));
+            Engine.Run(0.5f);
+            Assert.Equal(1.2f, wallGo.transform.localPosition.z, 3);
+            Assert.False(gate.IsAtStart());
+            Engine.Run(2f);
+            Assert.Equal(-1f, gateGo.transform.position.y, 2);
+            Assert.True(wall.water.localScale.x > 1.3f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A cube sliding along the wall's face and into it.
+        private static void Throw(Vector3 position)
+        {
+            GameObject cube = new GameObject("Cube");
+            cube.transform.position = position;
+            cube.transform.localScale = 0.5f * Vector3.one;
+            cube.AddComponent<BoxCollider>();
+            cube.AddComponent<Rigidbody>().velocity = new Vector3(1f, 0f, 3f);
+        }
+            // Switched, the drain first sets the pouring sound going, then after a second floats the
+        // buoys over to their middle points and on to their targets, turning them to the target's
+        // rotation, each at its own height.
+        [Fact]
+        public void PoolDrainMovesTheBuoysToTheirTargets()
+        {
+            World.Level();
+            PoolDrainPuzzle drain = new GameObject("PoolDrain").AddComponent<PoolDrainPuzzle>();
+            drain.buoyTransform = new Transform[2];
+            drain.buoyMiddleTransform = new Transform[2];
+            drain.buoyTargetTransform = new Transform[2];
+            for (int i = 0; i < 2; i++)
+            {
+                drain.buoyTransform[i] = new GameObject("Buoy" + i).transform;
+                drain.buoyTransform[i].position = new Vector3(4f * i, 1f, 10f);
+                drain.buoyMiddleTransform[i] = new GameObject("Middle" + i).transform;
+                drain.buoyMiddleTransform[i].position = new Vector3(4f * i, 0f, 15f);
+                drain.buoyTargetTransform[i] = new GameObject("Target" + i).transform;
+                drain.buoyTargetTransform[i].position = new Vector3(4f * i + 5f, 0f, 15f);
+                drain.buoyTargetTransform[i].rotation = Quaternion.Euler(0f, 90f, 0f);
+            }
+            World.Lever(new Vector3(1f, 0f, 0f), drain);
+            Engine.Run(1f);
+            FMOD.Studio.EventInstance pouring = FMODUnity.RuntimeManager.instances.Find(e => e.path.EndsWith("Water pouring loop"));
+            Assert.Equal(1f, pouring.parameters["End"]);
+
+            Tap("Interact");
+            Assert.True(Engine.RunUntil(() => pouring.parameters["End"] == 0f, 3f));
+            Engine.Run(0.9f);
+            Assert.Equal(new Vector3(0f, 1f, 10f), drain.buoyTransform[0].position);
+            Engine.Run(5.2f);
+            Assert.Equal(15f, drain.buoyTransform[1].position.z, 1);
+            Assert.InRange(drain.buoyTransform[1].position.x, 4f, 4.5f);
+            Assert.Equal(1f, drain.buoyTransform[1].position.y);
+
+            Engine.Run(8f);
+            Assert.True(Vector3.Distance(new Vector3(5f, 1f, 15f), drain.buoyTransform[0].position) < 0.05f);
+            Assert.True(Vector3.Distance(new Vector3(9f, 1f, 15f), drain.buoyTransform[1].position) < 0.05f);
+            Assert.Equal(0f, Quaternion.Angle(drain.buoyTargetTransform[1].rotation, drain.buoyTransform[1].rotation), 1);
+            Assert.Equal(1f, pouring.parameters["End"]);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Every three seconds the water's edge rings each object standing in it (not the floor)
+        // with waves, twice; each wave grows from nothing and fades out over two seconds.
+        [Fact]
+        public void WaterEdgesRingObjectsInTheWaterWithFadingWaves()
+        {
+            World.Level();
+            GameObject wave = Engine.Prefab("Wave");
+            wave.AddComponent<MeshRenderer>().material.color = Color.white;
+            wave.transform.localScale = new Vector3(2f, 2f, 2f);
+            wave.AddComponent<WaveFadeout>();
+            WaterEdges edges = new GameObject("WaterEdges").AddComponent<WaterEdges>();
+            edges.transform.position = new Vector3(0f, 0.2f, 10f);
+            edges.triggerDimensions = new Vector3(6f, 2f, 6f);
+            edges.wave = wave;
+            GameObject post = new GameObject("Post");
+            post.transform.position = new Vector3(0f, 0.5f, 10f);
+            post.AddComponent<BoxCollider>();
+            Engine.Step();
+            // a 1x1 post: 6 waves along its x sides and 10 along its z sides, at the water's height
+            WaveFadeout[] waves = Object.FindObjectsOfType<WaveFadeout>();
+            Assert.Equal(16, waves.Length);
+            Assert.All(waves, w => Assert.Equal(0.2f, w.transform.position.y));
+            Assert.Contains(waves, w => w.transform.position == new Vector3(0.5f, 0.2f, 10f));
+            Engine.Run(0.4f);
+            Assert.Equal(32, Object.FindObjectsOfType<WaveFadeout>().Length);
+            Engine.Run(0.6f);
+            Assert.InRange(waves[0].GetComponent<MeshRenderer>().material.color.a, 0.45f, 0.55f);
+            Assert.InRange(waves[0].transform.localScale.x, 0.9f, 1.1f);
+
+            Engine.Run(1.5f);
+            Assert.Empty(Object.FindObjectsOfType<WaveFadeout>());
+            Engine.Run(0.6f);
+            Assert.Equal(16, Object.FindObjectsOfType<WaveFadeout>().Length);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The caustics projector slides along its direction and starts over past its offset.
+        [Fact]
+        public void WaterProjectorSlidesAndWrapsBack()
+        {
+            World.Level();
+            GameObject pool = new GameObject("Pool");
+            pool.transform.position = new Vector3(5f, 0f, 0f);
+            WaterProjector projector = World.Child(pool, "Projector").AddComponent<WaterProjector>();
+            projector.transform.localPosition = new Vector3(0f, 3f, 0f);
+            projector.speed = 2f;
+            Engine.Run(0.4f);
+            Assert.InRange(projector.transform.localPosition.x, 0.75f, 0.85f);
+            Assert.InRange(projector.transform.position.x, 5.75f, 5.85f);
+            Engine.Run(0.2f);
+            Assert.True(projector.transform.localPosition.x < 0.2f);
+            Assert.Equal(3f, projector.transform.localPosition.y);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The valley's middle water is a barrel: drinking there cools Sam, who then stays safe by
+        // it; a one-time barrel gives one drink, until a checkpoint loads it as it was.
+        [Fact]
+        public void DrinkingAtAWaterBarrelCoolsSamOnce()
+        {
+            Samuel sam = World.Level();
+            DeathValley valley = FireTests.DeathValley();
+            valley.waterLocations = new[]
+            {
+                valley.waterLocations[0],
+                new DeathValley.WaterLocation { waterPosition = new Vector3(5f, 0f, 8f), secondsToDeath = 6, safeZoneRadius = 2f },
+                valley.waterLocations[1],
+            };
+            GameObject barrelGo = new GameObject("WaterBarrel");
+            barrelGo.transform.position = new Vector3(5f, 0.5f, 8f);
+            MeshRenderer barrelRenderer = barrelGo.AddComponent<MeshRenderer>();
+            WaterBarrel barrel = barrelGo.AddComponent<WaterBarrel>();
+            barrel.oneTimeUse = true;
+            barrel.offMaterial = new Material(barrelRenderer.material);
+            barrel.offMaterial.name = "Off";
+            Engine.Run(1f);
+            sam.transform.position = new Vector3(0f, 0.5f, 10f);
+            Engine.Step();
+            sam.transform.position = new Vector3(5f, 0.5f, 8.5f);
+            Engine.Run(0.5f);
+
+            Tap("Interact");
+            Assert.False(barrel.canDrink);
+            Assert.StartsWith("Off", barrelRenderer.material.name);
+            Engine.Run(10f);
+            Assert.True(Samuel.isAlive);
+            Tap("Interact");
+            Assert.Single(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Water drinking"));
+
+            barrel.OnCheckpointLoad(true);
+            Assert.True(barrel.canDrink);
+            Assert.DoesNotContain("Off", barrelRenderer.material.name);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static void Tap(string action)
+        {
+            Rewired.Player.Press(action);
+            Engine.Step();
+            Rewired.Player.Release(action);
+        }
     }
 }

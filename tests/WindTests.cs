@@ -288,5 +288,78 @@ namespace Inked.Tests
             area.oneTimeWindDuration = 2f;
             return area;
         }
+            // A frost cloud drifting to the right turns, a second after a blower blows it, the way the
+        // blower faces (it keeps its height).
+        [Fact]
+        public void BlowerTurnsAFrostlandCloud()
+        {
+            World.Level();
+            CloudGenerator generator = new GameObject("CloudGenerator").AddComponent<CloudGenerator>();
+            GameObject cloudGo = new GameObject("Cloud");
+            cloudGo.transform.position = new Vector3(0f, 0.5f, 7f);
+            cloudGo.AddComponent<BoxCollider>();
+            cloudGo.AddComponent<Rigidbody>().isKinematic = true;
+            FrostlandCloud cloud = cloudGo.AddComponent<FrostlandCloud>();
+            cloud.fireCheckDimensions = Vector3.one;
+            cloud.SetGenerator(generator);
+            cloud.SetDirection(new Vector3(0.2f, 0f, 0f));
+            Blower(new Vector3(0f, 0.5f, 5f), 2);
+            Engine.Run(1.5f);
+            Assert.Equal(7f, cloudGo.transform.position.z);
+            Assert.True(cloudGo.transform.position.x > 0.25f);
+
+            Engine.Run(1f);
+            float x = cloudGo.transform.position.x;
+            Vector3 at = cloudGo.transform.position;
+            Engine.Run(1f);
+            Assert.Equal(x, cloudGo.transform.position.x);
+            Assert.Equal(at.z + 1f, cloudGo.transform.position.z, 2);
+            Assert.Equal(0.5f, cloudGo.transform.position.y);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The generator sends a tumbleweed rolling when fewer than its minimum are in its area,
+        // checking every five seconds; a tumbleweed hitting something makes its impact sound.
+        [Fact]
+        public void TumbleweedGeneratorKeepsATumbleweedInItsArea()
+        {
+            World.Level();
+            GameObject prefab = Engine.Prefab("Tumbleweed");
+            prefab.AddComponent<SphereCollider>();
+            prefab.AddComponent<Rigidbody>();
+            prefab.AddComponent<BlowableObject>();
+            prefab.AddComponent<BurnableObject>().objectHeightOffset = 0f;
+            World.Child(World.Child(prefab, "FirePositions"), "FirePosition");
+            Tumbleweed tumbleweed = prefab.AddComponent<Tumbleweed>();
+            tumbleweed.pickedCollider = World.Child(prefab, "PickedCollider").AddComponent<BoxCollider>();
+            tumbleweed.pickedCollider.gameObject.SetActive(false);
+            GameObject generatorGo = new GameObject("TumbleweedGenerator");
+            generatorGo.transform.position = new Vector3(0f, 1f, 20f);
+            TumbleweedGenerator generator = generatorGo.AddComponent<TumbleweedGenerator>();
+            generator.triggerDimensions = new Vector3(10f, 2f, 10f);
+            generator.tumbleweedSpawnPosition = new Vector3(-2f, 0f, 0f);
+            generator.tumbleweedSpawnPosition2 = new Vector3(2f, 0f, 0f);
+            generator.tumbleweedPrefab = prefab;
+            generator.spawnVelocity = new Vector3(0f, 0f, 2f);
+            Engine.Step();
+            Tumbleweed[] first = Object.FindObjectsOfType<Tumbleweed>();
+            Assert.Single(first);
+            Assert.Equal(new Vector3(0f, 0f, 2f), first[0].GetComponent<Rigidbody>().velocity);
+            Assert.Contains(first[0].transform.position.x, new[] { -2f, 2f });
+            Engine.Run(5f);
+            Assert.Single(Object.FindObjectsOfType<Tumbleweed>());
+
+            Engine.Run(5f);
+            Assert.Equal(2, Object.FindObjectsOfType<Tumbleweed>().Length);
+            Assert.True(first[0].transform.position.z > 25f);
+
+            Assert.DoesNotContain(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Tumbleweed impact"));
+            GameObject rock = new GameObject("Rock");
+            rock.transform.position = first[0].transform.position + new Vector3(0f, 0f, 1f);
+            rock.AddComponent<BoxCollider>();
+            Engine.Run(0.5f);
+            Assert.Contains(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Tumbleweed impact"));
+            Assert.Empty(Engine.exceptions);
+        }
     }
 }
