@@ -100,54 +100,49 @@ public class Blower : MonoBehaviour
     }
     #endregion
 
-    private IEnumerator Appear()
+    //The material of the drawing's line (the renderer that receives shadows), whose _Level dissolves it
+    private Material DissolveMaterial()
     {
-        isDissolving = true;
-        MeshRenderer[] myMRs = GetComponentsInChildren<MeshRenderer>();
-        MeshRenderer myMR = null;
-        foreach (MeshRenderer mr in myMRs)
+        foreach (MeshRenderer mr in GetComponentsInChildren<MeshRenderer>())
         {
             if (mr.receiveShadows)
             {
-                myMR = mr;
-                break;
+                return mr.material;
             }
         }
-        if (myMR == null)
+        return null;
+    }
+
+    private IEnumerator Appear()
+    {
+        isDissolving = true;
+        Material myMat = DissolveMaterial();
+        if (myMat == null)
         {
             isDissolving = false;
             yield break;
         }
 
-        myMR.material.SetFloat("_Level", 1f);
+        myMat.SetFloat("_Level", 1f);
 
         yield return new WaitForSeconds(0.2f);
 
         float i = 0;
         while (i < 1f)
         {
-            myMR.material.SetFloat("_Level", 1f - i);
+            myMat.SetFloat("_Level", 1f - i);
             yield return null;
             i += 2 * Time.deltaTime;
         }
-        myMR.material.SetFloat("_Level", 0f);
+        myMat.SetFloat("_Level", 0f);
         isDissolving = false;
     }
 
     private IEnumerator DisappearIE()
     {
         isDissolving = true;
-        MeshRenderer[] myMRs = GetComponentsInChildren<MeshRenderer>();
-        MeshRenderer myMR = null;
-        foreach (MeshRenderer mr in myMRs)
-        {
-            if (mr.receiveShadows)
-            {
-                myMR = mr;
-                break;
-            }
-        }
-        if (myMR == null)
+        Material myMat = DissolveMaterial();
+        if (myMat == null)
         {
             yield break;
         }
@@ -155,7 +150,7 @@ public class Blower : MonoBehaviour
         float i = 0;
         while (i < 1f)
         {
-            myMR.material.SetFloat("_Level", i);
+            myMat.SetFloat("_Level", i);
             yield return null;
             i += 2 * Time.deltaTime;
         }
@@ -188,23 +183,12 @@ public class Blower : MonoBehaviour
     private IEnumerator HoverEffectIE()
     {
         isDissolving = true;
-        MeshRenderer[] myMRs = GetComponentsInChildren<MeshRenderer>();
-        MeshRenderer myMR = null;
-        foreach (MeshRenderer mr in myMRs)
-        {
-            if (mr.receiveShadows)
-            {
-                myMR = mr;
-                break;
-            }
-        }
-        if (myMR == null)
+        Material myMat = DissolveMaterial();
+        if (myMat == null)
         {
             isDissolving = false;
             yield break;
         }
-
-        Material myMat = myMR.material;
 
         float startLevel = 0f;
         float middleLevel = 0.3f;
