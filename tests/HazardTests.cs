@@ -1,3 +1,4 @@
+using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -432,6 +433,633 @@ namespace Inked.Tests
             Assert.True(Flat(shadow.transform.position, a.transform.position) <= 1.1f);
             Assert.True(Engine.RunUntil(() => shadowmen.PatrolIndex() == 0, 10f));
             Assert.True(Flat(shadow.transform.position, new Vector3(5f, 0f, 5f)) <= 1.1f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The press waits up, its kill area off, then comes down: it kills Sam beneath it and
+        // crushes a cube (of its crush tag) into the crushed prefab; the belt stops while it works.
+        [Fact]
+        public void CrusherKillsAndCrushesOnlyWhileComingDown()
+        {
+            World.Level();
+            GameObject belt = new GameObject("Belt");
+            GameObject press = Solid("Crusher", new Vector3(0f, 1f, 0f), new Vector3(3f, 0.5f, 3f));
+            press.SetActive(false);
+            Rigidbody plate = press.AddComponent<Rigidbody>();
+            plate.isKinematic = true;
+            KillArea area = World.Child(press, "KillArea").AddComponent<KillArea>();
+            area.transform.localPosition = new Vector3(0f, -1.25f, 0f);
+            area.killAreaShape = KillAreaShape.Box;
+            area.killDimensions = new Vector3(3f, 2f, 3f);
+            area.killAreaType = SamuelDeathType.HardFall;
+            area.enabled = false;
+            Crusher crusher = press.AddComponent<Crusher>();
+            crusher.belt = belt.AddComponent<ConveyorBelt>();
+            crusher.belt.isWorking = true;
+            crusher.waitingDelay = 2f;
+            crusher.floorOffsetY = 4f;
+            crusher.part1 = World.Child(press, "Part1").transform;
+            crusher.part2 = World.Child(press, "Part2").transform;
+            crusher.part3 = World.Child(press, "Part3").transform;
+            crusher.floorRigidbody = plate;
+            crusher.crushedPrefab = Engine.Prefab("CrushedCube");
+            crusher.crushedLifetime = 5f;
+            press.SetActive(true);
+            Rigidbody cube = Body("Cube", "Cube", new Vector3(1f, 0.5f, 0f));
+
+            Engine.Run(1.5f);
+            Assert.Equal(5f, press.transform.position.y, 3);
+            Assert.False(area.enabled);
+            Assert.True(Samuel.isAlive);
+            Assert.True(crusher.belt.isWorking);
+
+            Engine.Run(1f);
+            Assert.False(Samuel.isAlive);
+            Assert.True(cube == null);
+            Assert.NotNull(GameObject.Find("CrushedCube(Clone)"));
+            Assert.False(crusher.belt.isWorking);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Sam may cross the drone hand's area, but once he stays in it for a second the hand comes
+        // down, takes him (he cannot move) and sets him down at the last checkpoint he passed.
+        [Fact]
+        public void SecurityDroneHandCarriesSamBackWhenHeStaysInItsArea()
+        {
+            Samuel sam = World.Level();
+            sam.transform.position = new Vector3(0f, 0f, -5f);
+            GameObject handObject = new GameObject("SecurityDroneHand");
+            handObject.transform.position = new Vector3(5000f, 0f, 0f);
+            SecurityDroneHand hand = handObject.AddComponent<SecurityDroneHand>();
+            hand.propellers = new[] { World.Child(handObject, "Propeller").transform };
+            hand.checkpointsParent = new GameObject("Checkpoints").transform;
+            World.Child(hand.checkpointsParent.gameObject, "Far").transform.position = new Vector3(0f, 0f, -20f);
+            World.Child(hand.checkpointsParent.gameObject, "Near").transform.position = new Vector3(0f, 0f, -5f);
+            hand.handSpeed = 20f;
+            SecurityDroneHandArea area = new GameObject("DroneArea").AddComponent<SecurityDroneHandArea>();
+            area.transform.position = new Vector3(0f, 0f, 5f);
+            area.triggerDimensions = new Vector3(4f, 4f, 4f);
+            Engine.Run(0.5f);
+
+            sam.transform.position = new Vector3(0f, 0f, 5f);
+            Engine.Run(0.8f);
+            sam.transform.position = new Vector3(0f, 0f, 0f);
+            Engine.Run(0.5f);
+            Assert.False(SecurityDroneHand.IsMoving());
+
+            sam.transform.position = new Vector3(0f, 0f, 5f);
+            Engine.Run(1.1f);
+            Assert.True(SecurityDroneHand.IsMoving());
+            Assert.False(Samuel.samuelController.CanControl());
+            Assert.True(Engine.RunUntil(() => sam.transform.position.y > 9f, 5f));
+            Assert.True(Engine.RunUntil(() => Samuel.samuelController.CanControl(), 10f));
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, -5f), sam.transform.position) < 0.3f);
+            Assert.True(Samuel.isAlive);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A fire drawn by Sam: it settles half a unit above the ground and burns out after a while.
+        private static GameObject DrawnFire(Vector3 position)
+        {
+            GameObject fire = new GameObject("DrawnFire");
+            fire.tag = "RedFire";
+            fire.transform.position = position;
+            fire.AddComponent<BoxCollider>().isTrigger = true;
+            fire.AddComponent<Fire>();
+            return fire;
+        }
+
+        private static GameObject Spider<T>(Vector3 position) where T : MonoBehaviour
+        {
+            GameObject spider = new GameObject(typeof(T).Name);
+            spider.SetActive(false);
+            spider.transform.position = position;
+            spider.AddComponent<Animator>();
+            spider.AddComponent<T>();
+            return spider;
+        }
+
+        // The small spider ignores fire outside its bounds and walks up to a fire inside them,
+        // stopping two units short.
+        [Fact]
+        public void SmallSpiderWalksToAFireInItsBounds()
+        {
+            World.Level();
+            GameObject spider = Spider<SpiderSmall>(Vector3.zero);
+            SpiderSmall small = spider.GetComponent<SpiderSmall>();
+            small.boundsPositionWorld = new Vector3(0f, 0f, 5f);
+            small.boundsDimensionsWorld = new Vector3(10f, 4f, 10f);
+            spider.SetActive(true);
+            DrawnFire(new Vector3(8f, 0.5f, 5f));
+            Engine.Run(1f);
+            Assert.Equal(Vector3.zero, spider.transform.position);
+
+            GameObject fire = DrawnFire(new Vector3(3f, 0.5f, 6f));
+            Engine.Run(0.6f);
+            Assert.True(spider.GetComponent<Animator>().GetBool("isWalking"));
+            Engine.Run(2.4f);
+            float distance = Flat(spider.transform.position, fire.transform.position);
+            Assert.InRange(distance, 1.8f, 2f);
+            Assert.False(spider.GetComponent<Animator>().GetBool("isWalking"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The path spider walks to a fire in its bounds; a fire on the platform leads it onto the
+        // platform, through its entrance to its end, where it stays and Sam's fires are taken back.
+        [Fact]
+        public void SpiderFollowsFireOntoThePlatform()
+        {
+            World.Level();
+            GameObject spider = Spider<Spider>(Vector3.zero);
+            Spider pathSpider = spider.GetComponent<Spider>();
+            pathSpider.target = new GameObject("SpiderTarget").transform;
+            pathSpider.bounds = new GameObject("SpiderBounds").transform;
+            pathSpider.bounds.position = new Vector3(0f, 0f, 5f);
+            pathSpider.bounds.localScale = new Vector3(10f, 4f, 10f);
+            pathSpider.platform = new GameObject("Platform").transform;
+            pathSpider.platform.position = new Vector3(10f, 0f, 5f);
+            pathSpider.platform.localScale = new Vector3(2f, 4f, 2f);
+            pathSpider.platformEntrance = World.Child(pathSpider.platform.gameObject, "Entrance").transform;
+            pathSpider.platformEntrance.position = new Vector3(8f, 0f, 5f);
+            pathSpider.platformEnd = World.Child(pathSpider.platform.gameObject, "End").transform;
+            pathSpider.platformEnd.position = new Vector3(11f, 0f, 5f);
+            spider.SetActive(true);
+
+            Engine.Run(0.5f);
+            Assert.Equal(Vector3.zero, spider.transform.position);
+            DrawnFire(new Vector3(0f, 0.5f, 6f));
+            Engine.Run(3f);
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, 6f), spider.transform.position) < 1f);
+            Assert.False(pathSpider.IsOnPlatform());
+
+            DrawnFire(new Vector3(10f, 0.5f, 5f));
+            Assert.True(Engine.RunUntil(() => pathSpider.IsOnPlatform(), 10f));
+            Assert.Same(pathSpider.platformEnd, spider.transform.parent);
+            Assert.True(Vector3.Distance(pathSpider.platformEnd.position, spider.transform.position) <= 1.5f);
+            Engine.Step();
+            Assert.Empty(GameObject.FindGameObjectsWithTag("RedFire"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The big spider takes a step at each new fire near it, but walks only to a burning coal
+        // chunk, stopping five units short of it.
+        [Fact]
+        public void BigSpiderStepsAtFireAndWalksToBurningCoal()
+        {
+            World.Level();
+            GameObject spider = Spider<SpiderBig>(Vector3.zero);
+            SpiderBig big = spider.GetComponent<SpiderBig>();
+            GameObject coal = new GameObject("CoalChunk");
+            coal.transform.position = new Vector3(0f, 0.5f, 9f);
+            big.coalChunk = coal.AddComponent<CoalChunk>();
+            big.coalChunk.burnAreaDimensions = new Vector3(2f, 2f, 2f);
+            big.coalChunk.fireToInstantate = Engine.Prefab("CoalFire");
+            big.coalChunk.fireToInstantate.AddComponent<FireBurning>();
+            spider.SetActive(true);
+            Engine.Run(1.5f);
+            Assert.False(spider.GetComponent<Animator>().GetBool("isOneStep"));
+
+            DrawnFire(new Vector3(5f, 0.5f, 0f));
+            Engine.Run(2f);
+            Assert.True(spider.GetComponent<Animator>().GetBool("isOneStep"));
+            Assert.Equal(Vector3.zero, spider.transform.position);
+
+            DrawnFire(new Vector3(0f, 0.5f, 9f));
+            Engine.Run(1.5f);
+            Assert.True(big.coalChunk.IsBurning());
+            Assert.True(Engine.RunUntil(() => !spider.GetComponent<Animator>().GetBool("isWalking") && spider.transform.position.z > 3f, 8f));
+            Assert.InRange(Vector3.Distance(coal.transform.position, spider.transform.position), 4.9f, 5f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A rocketbus hanging just above the ground (its body above its pivot), its trigger box
+        // (10 x 2 x 10) five units in front.
+        private static Rocketbus Rocketbus(Vector3 position)
+        {
+            GameObject go = new GameObject("Rocketbus");
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            BoxCollider hit = go.AddComponent<BoxCollider>();
+            hit.isTrigger = true;
+            hit.center = new Vector3(0f, 0.6f, 0f);
+            hit.size = new Vector3(0.6f, 0.6f, 1.5f);
+            World.Child(go, "dummy");
+            GameObject body = World.Child(go, "Body");
+            body.AddComponent<MeshRenderer>();
+            Rocketbus bus = go.AddComponent<Rocketbus>();
+            bus.triggerPosition = new Vector3(0f, 0f, -5f);
+            bus.crashedBusPrefab = Engine.Prefab("CrashedBus");
+            bus.invisibleOnCrash = new[] { body };
+            go.SetActive(true);
+            return bus;
+        }
+
+        // The rocketbus hangs still until Sam enters its trigger box, then turns to him and flies
+        // at him, running him over.
+        [Fact]
+        public void RocketbusWaitsForSamThenRunsHimOver()
+        {
+            Samuel sam = World.Level();
+            Rocketbus bus = Rocketbus(new Vector3(0f, 0.1f, 15f));
+            Engine.Run(2f);
+            Assert.Equal(new Vector3(0f, 0.1f, 15f), bus.transform.position);
+            Assert.True(Samuel.isAlive);
+
+            sam.transform.position = new Vector3(0f, 0f, 6f);
+            Engine.Run(1.1f);
+            Assert.False(bus.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 5f));
+            Assert.True(sam.GetComponent<CapsuleCollider>().isTrigger);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // On its way to Sam the rocketbus flies through drawn objects but crashes into a wall: its
+        // parts give way to the crashed bus, and it dissolves away.
+        [Fact]
+        public void RocketbusCrashesIntoWallsButNotDrawnObjects()
+        {
+            World.Level();
+            Rocketbus bus = Rocketbus(new Vector3(0f, 0.1f, 12f));
+            bus.triggerPosition = new Vector3(0f, 0f, -12f);
+            Rigidbody cube = Drawn(Sketch.SketchType.Cube, "BlueCube", new Vector3(0f, 0.75f, 8f));
+            Solid("Wall", new Vector3(0f, 1f, 3f), new Vector3(4f, 2f, 0.5f));
+
+            Assert.True(Engine.RunUntil(() => bus.transform.Find("CrashedBus(Clone)") != null, 8f));
+            Assert.InRange(bus.transform.position.z, 3f, 5f);
+            Assert.False(bus.transform.Find("Body").gameObject.activeSelf);
+            Assert.True(cube != null);
+            Assert.True(Samuel.isAlive);
+            Assert.True(Engine.RunUntil(() => bus == null, 6f));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A heavy buffalo bus with its arrow (shown toward a fire being drawn) and its safe spots.
+        private static BuffaloBus Buffalo(Vector3 position, params Vector3[] safeSpots)
+        {
+            GameObject go = new GameObject("BuffaloBus");
+            go.SetActive(false);
+            go.transform.position = position;
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.mass = 100f;
+            body.drag = 2f;
+            BuffaloBus bus = go.AddComponent<BuffaloBus>();
+            bus.arrowParent = World.Child(go, "Arrow");
+            bus.safeSpotsParent = new GameObject("SafeSpots").transform;
+            foreach (Vector3 spot in safeSpots)
+            {
+                World.Child(bus.safeSpotsParent.gameObject, "SafeSpot").transform.position = spot;
+            }
+            go.SetActive(true);
+            return bus;
+        }
+
+        // The buffalo bus leaves Sam alone outside its drive radius; within it, it charges and runs
+        // him over, then drives to its nearest safe spot.
+        [Fact]
+        public void BuffaloBusChargesSamWithinItsRadius()
+        {
+            Samuel sam = World.Level();
+            World.Respawn(sam);
+            sam.transform.position = new Vector3(0f, 0f, -10f);
+            BuffaloBus bus = Buffalo(new Vector3(0f, 0.5f, 20f), new Vector3(10f, 0.5f, 0f), new Vector3(-30f, 0.5f, 0f));
+            Engine.Run(2.5f);
+            Assert.Equal(new Vector3(0f, 0.5f, 20f), bus.transform.position);
+
+            sam.transform.position = new Vector3(0f, 0f, 8f);
+            Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 8f));
+            Assert.InRange(Vector3.Distance(sam.transform.position, bus.transform.position), 2f, 3f);
+            Assert.True(Engine.RunUntil(() => Vector3.Distance(new Vector3(10f, 0.5f, 0f), bus.transform.position) < 2f, 15f));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A fire near the buffalo bus sends it off twenty units away from the fire.
+        [Fact]
+        public void BuffaloBusRunsAwayFromFire()
+        {
+            Samuel sam = World.Level();
+            sam.transform.position = new Vector3(0f, 0f, -40f);
+            BuffaloBus bus = Buffalo(new Vector3(0f, 0.5f, 0f), new Vector3(-30f, 0.5f, 10f));
+            Engine.Run(1.5f);
+            DrawnFire(new Vector3(5f, 0.5f, 0f));
+            Engine.Run(1.1f);
+            GameObject target = GameObject.Find("buffaloBusTarget");
+            Assert.Equal(new Vector3(-20f, 0.5f, 0f), target.transform.position);
+            Engine.Run(2f);
+            Assert.True(bus.transform.position.x < -1f);
+            Assert.Equal(0f, bus.transform.position.z, 2);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // Once the coal chunk burns inside the herd puzzle's box, the herd runs to its target and,
+        // six seconds on, crashes (is inkedified and gone).
+        [Fact]
+        public void BuffaloHerdRunsFromBurningCoalAndCrashes()
+        {
+            Samuel sam = World.Level();
+            sam.transform.position = new Vector3(0f, 0f, -40f);
+            BuffaloBus bus = Buffalo(new Vector3(0f, 0.5f, 0f));
+            GameObject coal = new GameObject("CoalChunk");
+            coal.transform.position = new Vector3(20f, 0.5f, 0f);
+            CoalChunk chunk = coal.AddComponent<CoalChunk>();
+            chunk.fireToInstantate = Engine.Prefab("CoalFire");
+            chunk.fireToInstantate.AddComponent<FireBurning>();
+            BuffaloHerdPuzzle herd = new GameObject("BuffaloHerdPuzzle").AddComponent<BuffaloHerdPuzzle>();
+            herd.transform.position = new Vector3(20f, 0f, 0f);
+            herd.triggerDimensions = new Vector3(4f, 4f, 4f);
+            herd.coalChunk = chunk;
+            herd.buffaloHerdParent = bus.transform.parent = new GameObject("Herd").transform;
+            herd.buffaloHerdTarget = new GameObject("HerdTarget").transform;
+            herd.buffaloHerdTarget.position = new Vector3(0f, 0.5f, 30f);
+            Engine.Run(2f);
+            Assert.Equal(new Vector3(0f, 0.5f, 0f), bus.transform.position);
+
+            DrawnFire(coal.transform.position);
+            Engine.Run(3f);
+            Assert.True(bus.transform.position.z > 1f);
+            Assert.True(bus != null);
+            Assert.True(Engine.RunUntil(() => bus == null, 6f));
+            Assert.True(herd.IsDone());
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The underground monster crawls ahead at its speed, its animation at that speed. The
+        // intro cutscene (Sam near its start) holds Sam and speeds the monster up while the buddy
+        // fetches the glowstone, then gives the monster its old speed and Sam his control back.
+        [Fact]
+        public void UndergroundMonsterCrawlsFasterDuringTheIntroCutscene()
+        {
+            World.Level();
+            GameObject buddy = new GameObject("Buddy");
+            buddy.SetActive(false);
+            buddy.transform.position = new Vector3(-30f, 0f, 0f);
+            buddy.AddComponent<Rigidbody>();
+            CapsuleCollider capsule = buddy.AddComponent<CapsuleCollider>();
+            capsule.center = new Vector3(0f, 0.5f, 0f);
+            capsule.height = 1f;
+            capsule.radius = 0.25f;
+            buddy.AddComponent<Animator>();
+            buddy.AddComponent<BuddyController>();
+            buddy.AddComponent<Buddy>();
+            buddy.SetActive(true);
+            GameObject monsterObject = new GameObject("UndergroundMonster");
+            monsterObject.transform.position = new Vector3(0f, 0f, -50f);
+            Animator monsterAnimator = monsterObject.AddComponent<Animator>();
+            UndergroundMonster monster = monsterObject.AddComponent<UndergroundMonster>();
+            monster.speed = 0.5f;
+            IntroCutscene intro = new GameObject("IntroCutscene").AddComponent<IntroCutscene>();
+            intro.transform.position = new Vector3(0f, 0f, 2f);
+            intro.monster = monster;
+            intro.buddyPositions = new[] { new Vector3(5f, 0f, 0f), new Vector3(3f, 0f, 3f), new Vector3(1f, 0f, 3f), new Vector3(3f, 0f, 6f), new Vector3(20f, 0f, 20f) };
+            intro.glowstoneTransform = new GameObject("Glowstone").transform;
+            intro.glowstoneTransform.position = new Vector3(3f, 0.5f, 5f);
+
+            Engine.Run(1f);
+            Assert.False(Samuel.samuelController.CanControl());
+            float z = monsterObject.transform.position.z;
+            Engine.Run(1f);
+            Assert.Equal(1.5f, monsterObject.transform.position.z - z, 2);
+            Assert.Equal(1.5f, monsterAnimator.speed);
+
+            Assert.True(Engine.RunUntil(() => Samuel.samuelController.CanControl(), 30f));
+            Assert.Equal(0.5f, monster.speed);
+            Assert.Equal(0.5f, monsterAnimator.speed);
+            Assert.True(Vector3.Distance(new Vector3(1f, 0.5f, 5f), intro.glowstoneTransform.position) < 0.3f);
+            Assert.Null(intro.glowstoneTransform.parent);
+            Assert.Equal(new Vector3(20f, 0f, 22f), buddy.transform.position);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static Rigidbody Boulder(Vector3 position, Vector3 velocity)
+        {
+            GameObject go = new GameObject("Boulder");
+            go.transform.position = position;
+            go.AddComponent<SphereCollider>();
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.velocity = velocity;
+            go.AddComponent<Boulder>();
+            return body;
+        }
+
+        // A boulder that hits Sam rolling kills him; one that only nudges him does not; one that
+        // hits a wall thuds. When the checkpoint reloads, the uphill puzzle moves every boulder away.
+        [Fact]
+        public void BouldersKillSamOnlyRollingAndAreClearedOnReload()
+        {
+            Samuel sam = World.Level();
+            World.Drawing(0);
+            World.Respawn(sam);
+            UphillPuzzle uphill = new GameObject("UphillPuzzle").AddComponent<UphillPuzzle>();
+            uphill.transform.position = new Vector3(0f, 0f, 100f);
+            uphill.id = 300;
+            CheckPoint checkpoint = new GameObject("CheckPoint").AddComponent<CheckPoint>();
+            checkpoint.distance = 2f;
+            Engine.Run(1f);
+
+            Rigidbody slow = Boulder(new Vector3(0f, 0.5f, 2f), new Vector3(0f, 0f, -0.5f));
+            Engine.Run(3f);
+            Assert.True(Samuel.isAlive);
+            Solid("Wall", new Vector3(10f, 0.5f, 0f), new Vector3(1f, 2f, 4f));
+            Boulder(new Vector3(7f, 0.5f, 0f), new Vector3(4f, 0f, 0f));
+            Engine.Run(1f);
+            Assert.Contains(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Boulder hit"));
+            Assert.True(Samuel.isAlive);
+
+            Rigidbody fast = Boulder(new Vector3(-4f, 0.5f, 0f), new Vector3(4f, 0f, 0f));
+            Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 2f));
+            Assert.True(Engine.RunUntil(() => Samuel.isAlive, 5f));
+            Assert.Equal(9999f, slow.position.x);
+            Assert.Equal(9999f, fast.position.x);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The boulder spawner drops spheres at its spawn points in turn, one, three, two and four,
+        // then all four, once a second; only some of them keep their rolling sound, and each is
+        // gone after ten seconds.
+        [Fact]
+        public void BouldersSpawnSpheresInPhases()
+        {
+            World.Level();
+            GameObject sphere = Engine.Prefab("RollingSphere");
+            sphere.AddComponent<AudioSource>().clip = AudioClip.Create("Rolling", 44100, 1, 44100, false);
+            Boulders boulders = new GameObject("Boulders").AddComponent<Boulders>();
+            boulders.sphere = sphere;
+            boulders.spawnPoint = new Transform[4];
+            for (int i = 0; i < 4; i++)
+            {
+                boulders.spawnPoint[i] = World.Child(boulders.gameObject, "SpawnPoint" + i).transform;
+                boulders.spawnPoint[i].position = new Vector3(3f * i, 5f, 20f);
+            }
+
+            System.Func<AudioSource[]> spheres = () => System.Array.FindAll(Object.FindObjectsOfType<AudioSource>(), s => s.gameObject.name == "RollingSphere(Clone)");
+            Engine.Run(0.5f);
+            Assert.Equal(new Vector3(0f, 5f, 20f), Assert.Single(spheres()).transform.position);
+            Engine.Run(1f);
+            Assert.Contains(spheres(), s => s.transform.position == new Vector3(6f, 5f, 20f));
+            Engine.Run(1f);
+            Assert.Equal(4, spheres().Length);
+            Engine.Run(1f);
+            Assert.Equal(8, spheres().Length);
+            Assert.Equal(2, System.Array.FindAll(spheres(), s => s.clip != null).Length);
+            // twenty spawned by ten seconds; the first is gone
+            Engine.Run(7f);
+            Assert.Equal(19, spheres().Length);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The AI character walks its third-person character along the agent's path to its target
+        // and stops within the stopping distance; a new target sends it on.
+        [Fact]
+        public void AICharacterControlWalksToItsTarget()
+        {
+            World.Level();
+            GameObject go = new GameObject("AICharacter");
+            go.SetActive(false);
+            go.AddComponent<Rigidbody>();
+            UnityStandardAssets.Characters.ThirdPerson.AICharacterControl ai = go.AddComponent<UnityStandardAssets.Characters.ThirdPerson.AICharacterControl>();
+            go.GetComponent<NavMeshAgent>().stoppingDistance = 1f;
+            go.GetComponent<CapsuleCollider>().center = new Vector3(0f, 1f, 0f);
+            ai.target = new GameObject("Target").transform;
+            ai.target.position = new Vector3(0f, 0f, 5f);
+            go.SetActive(true);
+
+            Engine.Run(6f);
+            Assert.InRange(go.transform.position.z, 3.9f, 4.05f);
+            Assert.Equal(Vector3.zero, go.GetComponent<Rigidbody>().velocity);
+
+            Transform other = new GameObject("OtherTarget").transform;
+            other.position = new Vector3(-5f, 0f, 4f);
+            ai.SetTarget(other);
+            Engine.Run(6f);
+            Assert.InRange(go.transform.position.x, -4.05f, -3.9f);
+            Assert.Equal(4f, go.transform.position.z, 1);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A gas cloud hanging over its vent.
+        private static GameObject GasCloud(Vector3 position)
+        {
+            GameObject vent = new GameObject("GasVent");
+            vent.transform.position = position;
+            GameObject cloud = World.Child(vent, "Gas");
+            cloud.AddComponent<MeshRenderer>();
+            cloud.AddComponent<SphereCollider>().isTrigger = true;
+            cloud.AddComponent<Gas>();
+            return cloud;
+        }
+
+        // A drawn blower blows a gas cloud away: the blown cloud drifts over Sam without hurting
+        // him and is gone. (A cloud not blown then hurts him only once at first: a second hurt
+        // within five seconds of the first would kill him.)
+        [Fact]
+        public void BlownGasDriftsOverSamHarmlessly()
+        {
+            Samuel sam = World.Level();
+            sam.transform.position = new Vector3(0f, 0f, 10f);
+            GameObject cloud = GasCloud(new Vector3(0f, 0.5f, 8f));
+            GameObject blower = new GameObject("Blower");
+            blower.tag = "GreenBlower";
+            blower.transform.position = new Vector3(0f, 0.5f, 5f);
+            blower.AddComponent<BoxCollider>();
+            blower.AddComponent<AudioSource>();
+            blower.AddComponent<Blower>().setBlowerRotation(2);
+
+            Assert.True(Engine.RunUntil(() => cloud.transform.position.z > 9.6f, 2f));
+            Engine.Run(1f);
+            Assert.True(cloud.transform.position.y < -900f);
+
+            GasCloud(new Vector3(0f, 0.5f, 10f));
+            Engine.Run(0.5f);
+            Assert.True(Samuel.isAlive);
+            Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 1f));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // A rowboat on the water (as in SwampBoatTests): its body, its trigger hull, Sam's spot and
+        // the paddles; the wave a moving boat leaves.
+        private static SwampBoatRowboat Rowboat(Vector3 position)
+        {
+            InkedPrefabs.inkedPrefabs.swampBoatWavePrefab = Engine.Prefab("SwampBoatWave");
+            InkedPrefabs.inkedPrefabs.swampBoatWavePrefab.AddComponent<MeshRenderer>();
+            GameObject go = new GameObject("Rowboat");
+            go.SetActive(false);
+            go.transform.position = position;
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            body.drag = 2f;
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            SwampBoatRowboat boat = go.AddComponent<SwampBoatRowboat>();
+            boat.playerSpotTran = World.Child(go, "PlayerSpot").transform;
+            boat.playerSpotTran.localPosition = new Vector3(0f, 0.3f, 0f);
+            boat.boatSpeed = 4f;
+            boat.swampBoatType = SwampBoatBase.SwampBoatType.Rowboat;
+            boat.paddleL = World.Child(go, "PaddleL").transform;
+            boat.paddleR = World.Child(go, "PaddleR").transform;
+            go.SetActive(true);
+            return boat;
+        }
+
+        // While Sam stands on the shore the watching crocodile keeps off; once he is in a boat it
+        // comes for him and eats him.
+        [Fact]
+        public void CrocodileChasesSamOnlyWhileHeIsInABoat()
+        {
+            Samuel sam = World.Level();
+            SwampBoatRowboat boat = Rowboat(new Vector3(0f, 0.5f, 2f));
+            Crocodile croc = new GameObject("Crocodile").AddComponent<Crocodile>();
+            croc.transform.position = new Vector3(0f, 0.5f, 9f);
+            croc.dummy = World.Child(croc.gameObject, "dummy").transform;
+            croc.isWatching = true;
+            croc.watchingDistance = 12f;
+            croc.eatingDistance = 2f;
+            croc.walkSpeed = 2f;
+            croc.crocoFloat = false;
+            Engine.Run(1f);
+            Assert.True(croc.transform.position.z > 9f);
+
+            Player.Press("Interact");
+            Engine.Step();
+            Player.Release("Interact");
+            Assert.True(boat.IsIn());
+            float z = croc.transform.position.z;
+            Engine.Run(2f);
+            Assert.True(croc.transform.position.z < z);
+            Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 8f));
+            Assert.True(Vector3.Distance(croc.transform.position, sam.transform.position) < 2f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The wall gives way only to a body still moving faster than three units a second as it
+        // meets it (here one glancing along it; one driving straight in is stopped by it first):
+        // its collider goes off and its bricks are blown loose. A slower body leaves it standing.
+        [Fact]
+        public void BusDestroyWallBreaksOnlyUnderAFastBody()
+        {
+            World.Level();
+            GameObject wall = Solid("BusDestroyWall", new Vector3(0f, 1f, 3f), new Vector3(8f, 2f, 0.5f));
+            Rigidbody[] bricks = new Rigidbody[2];
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject brick = Solid("Brick" + i, new Vector3(2f * i - 1f, 1f, 3f), new Vector3(2f, 2f, 0.5f));
+                brick.transform.SetParent(wall.transform, true);
+                bricks[i] = brick.AddComponent<Rigidbody>();
+                bricks[i].isKinematic = true;
+            }
+            wall.AddComponent<BusDestroyWall>();
+
+            Rigidbody slow = Body("Slow", "Untagged", new Vector3(-3f, 1f, 2.45f));
+            slow.velocity = new Vector3(2f, 0f, 2f);
+            Engine.Run(0.5f);
+            Assert.True(wall.GetComponent<BoxCollider>().enabled);
+            Assert.True(bricks[0].isKinematic);
+
+            Rigidbody fast = Body("Fast", "Untagged", new Vector3(-3f, 1f, 2.45f));
+            fast.velocity = new Vector3(5f, 0f, 2f);
+            Engine.Run(0.1f);
+            Assert.False(wall.GetComponent<BoxCollider>().enabled);
+            Assert.False(bricks[0].isKinematic);
+            Engine.Step();
+            Assert.True(bricks[1].velocity.z > 0f);
             Assert.Empty(Engine.exceptions);
         }
     }

@@ -299,5 +299,344 @@ namespace Inked.Tests
             Assert.All(icon.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
             Assert.Empty(Engine.exceptions);
         }
+
+        // The heat of the desert and the cold of the frostland show one of 12 overlays, more of
+        // them the stronger it is (13 steps from none), and none when it is gone.
+        [Fact]
+        public void DesertAndFrostlandOverlaysFollowTheHeatAndCold()
+        {
+            World.Level();
+            Engine.Step();
+            Transform desert = GameObject.Find("SamHurtDesert").transform;
+            Transform frost = GameObject.Find("SamHurtFrostland").transform;
+            int[] Shown(Transform overlays) => Enumerable.Range(0, 12).Where(i => overlays.GetChild(i).gameObject.activeSelf).ToArray();
+
+            InkedUI.SetSamHurtDesert(0.5f);
+            Assert.Equal(new[] { 5 }, Shown(desert));
+            InkedUI.SetSamHurtDesert(1.2f);
+            Assert.Equal(new[] { 11 }, Shown(desert));
+            InkedUI.SetSamHurtDesert(0.05f);
+            Assert.Empty(Shown(desert));
+
+            InkedUI.SetSamHurtFrostland(0.25f);
+            Assert.Equal(new[] { 2 }, Shown(frost));
+            InkedUI.SetSamHurtFrostland(0.95f);
+            Assert.Equal(new[] { 11 }, Shown(frost));
+            InkedUI.SetSamHurtFrostland(0f);
+            Assert.Empty(Shown(frost));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialWheel: 12 s after the cube is unlocked on the wheel an icon stands over Sam,
+        // until the player chooses an object on the wheel.
+        [Fact]
+        public void WheelIconTwelveSecondsAfterTheCubeIsUnlockedUntilAnObjectIsChosen()
+        {
+            Samuel sam = World.Level();
+            ObjectsScript objects = World.Drawing(0);
+            new GameObject("TutorialWheel").AddComponent<TutorialWheel>().iconPrefab = Engine.Prefab("WheelIcon");
+            Engine.Run(14f);
+            Assert.Empty(Icons("WheelIcon"));
+
+            objects.ActivateObject(0);
+            objects.AddCharge(0);
+            objects.ChargePlusInstant(0);
+            Engine.Run(11.8f);
+            Assert.Empty(Icons("WheelIcon"));
+            Engine.Run(0.4f);
+            AssertOver(Assert.Single(Icons("WheelIcon")), sam.transform.position, 1.6f);
+
+            ChooseOnWheel(0);
+            Assert.True(objects.IsAdding());
+            Assert.Empty(Icons("WheelIcon"));
+            Assert.False(Exists("TutorialWheel"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialObjectCreate: while Sam is in its area an icon follows the sketch being placed,
+        // and goes when it is drawn or cancelled or Sam leaves; once the player has drawn and
+        // cancelled twice under the icon, the hint is over.
+        [Fact]
+        public void CreateIconFollowsTheSketchUntilDrawnOrCancelledTwice()
+        {
+            Samuel sam = World.Level();
+            World.Drawing(6);
+            TutorialObjectCreate create = new GameObject("TutorialObjectCreate").AddComponent<TutorialObjectCreate>();
+            create.iconPrefab = Engine.Prefab("CreateIcon");
+            create.triggerDimensions = new Vector3(10f, 4f, 10f);
+            Engine.Run(1f);
+
+            ChooseOnWheel(0);
+            PointAt(new Vector3(3f, 0f, 2f));
+            Engine.Run(0.3f);
+            AssertOver(Assert.Single(Icons("CreateIcon")), Object.FindObjectOfType<Sketch>().transform.position, 1.4f);
+            Tap("Draw");
+            Engine.Step();
+            Assert.Empty(Icons("CreateIcon"));
+            Engine.Run(0.5f);
+
+            ChooseOnWheel(1);
+            Assert.Single(Icons("CreateIcon"));
+            sam.transform.position = new Vector3(8f, 0.5f, 0f);
+            Engine.Run(0.2f);
+            Assert.Empty(Icons("CreateIcon"));
+            Tap("Cancel");
+            sam.transform.position = new Vector3(0f, 0.5f, 0f);
+
+            ChooseOnWheel(1);
+            Assert.Single(Icons("CreateIcon"));
+            Tap("Cancel");
+            Assert.Empty(Icons("CreateIcon"));
+            DrawAt(0, new Vector3(-3f, 0f, 2f));
+            Assert.True(Exists("TutorialObjectCreate"));
+            ChooseOnWheel(0);
+            Assert.Single(Icons("CreateIcon"));
+            Tap("Cancel");
+            Assert.False(Exists("TutorialObjectCreate"));
+            ChooseOnWheel(0);
+            Assert.Empty(Icons("CreateIcon"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialObjectRotate (conditional): once Sam has been 10 s in its area, an icon stands
+        // over a plank or ramp sketch (not a cube); rotating the sketch ends the hint.
+        [Fact]
+        public void RotateIconOverPlankOrRampUntilTheSketchIsRotated()
+        {
+            World.Level();
+            World.Drawing(6);
+            TutorialObjectRotate rotate = new GameObject("TutorialObjectRotate").AddComponent<TutorialObjectRotate>();
+            rotate.iconPrefab = Engine.Prefab("RotateIcon");
+            rotate.triggerDimensions = new Vector3(10f, 4f, 10f);
+            rotate.isConditional = true;
+            Engine.Run(1f);
+
+            ChooseOnWheel(2);
+            Engine.Run(8f);
+            Assert.Empty(Icons("RotateIcon"));
+            Engine.Run(1.5f);
+            AssertOver(Assert.Single(Icons("RotateIcon")), Object.FindObjectOfType<Sketch>().transform.position, 1.2f);
+            Tap("Cancel");
+            Assert.Empty(Icons("RotateIcon"));
+
+            ChooseOnWheel(0);
+            Engine.Run(0.5f);
+            Assert.Empty(Icons("RotateIcon"));
+            Tap("Cancel");
+            ChooseOnWheel(3);
+            Assert.Single(Icons("RotateIcon"));
+
+            Tap("RotateLeft");
+            Engine.Step();
+            Assert.Empty(Icons("RotateIcon"));
+            Tap("Cancel");
+            ChooseOnWheel(2);
+            Engine.Run(0.5f);
+            Assert.Empty(Icons("RotateIcon"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialObjectDelete: an icon over a drawn blue object while Sam is in its area; each
+        // Cancel pressed under the icon counts, and at the needed count the hint is over.
+        [Fact]
+        public void DeleteIconOverABlueObjectUntilCancelledEnoughTimes()
+        {
+            Samuel sam = World.Level();
+            World.Drawing(2);
+            TutorialObjectDelete delete = new GameObject("TutorialObjectDelete").AddComponent<TutorialObjectDelete>();
+            delete.iconPrefab = Engine.Prefab("DeleteIcon");
+            delete.triggerDimensions = new Vector3(10f, 4f, 10f);
+            delete.neededDeleteCount = 2;
+            Engine.Run(1f);
+            Assert.Empty(Icons("DeleteIcon"));
+
+            DrawAt(0, new Vector3(3f, 0f, 2f));
+            GameObject cube = DrawnObjects.drawnObjects.transform.GetChild(0).gameObject;
+            AssertOver(Assert.Single(Icons("DeleteIcon")), cube.transform.position, 1.4f);
+            sam.transform.position = new Vector3(8f, 0.5f, 0f);
+            Engine.Run(0.2f);
+            Assert.Empty(Icons("DeleteIcon"));
+            Tap("Cancel");
+            Engine.Run(1f);
+            sam.transform.position = new Vector3(0f, 0.5f, 0f);
+
+            DrawAt(0, new Vector3(3f, 0f, 2f));
+            Assert.Single(Icons("DeleteIcon"));
+            Tap("Cancel");
+            Engine.Run(1f);
+            Assert.Empty(Icons("DeleteIcon"));
+            DrawAt(0, new Vector3(3f, 0f, 2f));
+            Assert.Single(Icons("DeleteIcon"));
+            Tap("Cancel");
+            Assert.False(Exists("TutorialObjectDelete"));
+            Assert.Empty(Icons("DeleteIcon"));
+            Engine.Run(1f);
+            DrawAt(0, new Vector3(3f, 0f, 2f));
+            Assert.Empty(Icons("DeleteIcon"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialJoystickCycle: an icon over each of the first two drawn objects while Sam is in
+        // its area; an absorbed object takes its icon with it, and leaving the area takes them all.
+        [Fact]
+        public void CycleIconsOverTheFirstTwoDrawnObjects()
+        {
+            Samuel sam = World.Level();
+            World.Drawing(3);
+            TutorialJoystickCycle cycle = new GameObject("TutorialJoystickCycle").AddComponent<TutorialJoystickCycle>();
+            cycle.iconPrefab = Engine.Prefab("CycleIcon");
+            cycle.triggerDimensions = new Vector3(10f, 4f, 10f);
+            Engine.Run(1f);
+
+            DrawAt(0, new Vector3(3f, 0f, 2f));
+            Assert.Single(Icons("CycleIcon"));
+            DrawAt(0, new Vector3(-3f, 0f, 2f));
+            Transform[] drawn = { DrawnObjects.drawnObjects.transform.GetChild(0), DrawnObjects.drawnObjects.transform.GetChild(1) };
+            GameObject[] icons = Icons("CycleIcon");
+            Assert.Equal(2, icons.Length);
+            foreach (Transform cube in drawn)
+            {
+                Assert.Single(icons, icon => Vector3.Distance(icon.transform.position, cube.position + 1.2f * Vector3.up + 10f * CameraFollow.TowardsCamera(cube.position)) < 0.05f);
+            }
+
+            sam.transform.position = new Vector3(8f, 0.5f, 0f);
+            Engine.Run(0.2f);
+            Assert.Empty(Icons("CycleIcon"));
+            sam.transform.position = new Vector3(0f, 0.5f, 0f);
+            Engine.Run(0.2f);
+            Assert.Equal(2, Icons("CycleIcon").Length);
+
+            PointAt(drawn[0].position);
+            Tap("Draw");
+            Engine.Run(1f);
+            AssertOver(Assert.Single(Icons("CycleIcon")), drawn[1].position, 1.2f);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialCancelSketch: near it, a sketch being placed shows its panel (once), which goes on
+        // Cancel, or when Sam goes twice its radius away.
+        [Fact]
+        public void CancelSketchPanelWhileSketchingNearUntilCancelOrFarAway()
+        {
+            Samuel sam = World.Level();
+            World.Drawing(3);
+            TutorialCancelSketch here = new GameObject("CancelSketchHere").AddComponent<TutorialCancelSketch>();
+            here.tutorial = Panel("CancelHere");
+            here.radius = 3f;
+            TutorialCancelSketch there = new GameObject("CancelSketchThere").AddComponent<TutorialCancelSketch>();
+            there.transform.position = new Vector3(20f, 0f, 0f);
+            there.tutorial = Panel("CancelThere");
+            there.radius = 3f;
+            Engine.Run(2f);
+            Assert.False(Tutorial.isActive);
+
+            ChooseOnWheel(0);
+            Engine.Run(0.5f);
+            Assert.True(here.tutorial.background.activeSelf);
+            Tap("Cancel");
+            Engine.Run(1.2f);
+            Assert.False(here.tutorial.background.activeSelf);
+            Assert.False(Tutorial.isActive);
+            ChooseOnWheel(0);
+            Engine.Run(1f);
+            Assert.False(here.tutorial.background.activeSelf);
+            Tap("Cancel");
+
+            sam.transform.position = new Vector3(20f, 0.5f, 0f);
+            Engine.Run(1.5f);
+            ChooseOnWheel(0);
+            Engine.Run(0.5f);
+            Assert.True(there.tutorial.background.activeSelf);
+            sam.transform.position = new Vector3(15f, 0.5f, 0f);
+            Engine.Run(1.5f);
+            Assert.True(there.tutorial.background.activeSelf);
+            sam.transform.position = new Vector3(13f, 0.5f, 0f);
+            Engine.Run(1.2f);
+            Assert.False(there.tutorial.background.activeSelf);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialDelete: 1 s after Sam comes near, its first panel shows until one object is drawn
+        // or a joystick cycles through the drawn objects, and goes 1 s later; with a joystick the
+        // second panel follows 3 s after for 10 s, on the keyboard it does not.
+        [Fact]
+        public void DeletePanelsUntilAnObjectIsDrawnOrCycledThenTheJoystickOne()
+        {
+            Samuel sam = World.Level();
+            World.Drawing(3);
+            TutorialDelete keyboard = new GameObject("DeleteKeyboard").AddComponent<TutorialDelete>();
+            keyboard.tut = new[] { Panel("KeyboardFirst"), Panel("KeyboardSecond") };
+            keyboard.radius = 3f;
+            TutorialDelete joystick = new GameObject("DeleteJoystick").AddComponent<TutorialDelete>();
+            joystick.transform.position = new Vector3(20f, 0f, 0f);
+            joystick.tut = new[] { Panel("JoystickFirst"), Panel("JoystickSecond") };
+            joystick.radius = 3f;
+            Engine.Run(0.8f);
+            Assert.False(keyboard.tut[0].background.activeSelf);
+            Engine.Run(0.5f);
+            Assert.True(keyboard.tut[0].background.activeSelf);
+            Engine.Run(5f);
+            Assert.True(keyboard.tut[0].background.activeSelf);
+
+            DrawAt(0, new Vector3(3f, 0f, 2f));
+            Engine.Run(2f);
+            Assert.False(keyboard.tut[0].background.activeSelf);
+            Engine.Run(5f);
+            Assert.False(keyboard.tut[1].background.activeSelf);
+            Assert.False(Tutorial.isActive);
+
+            Joystick pad = ReInput.AddJoystick();
+            DrawAt(0, new Vector3(-3f, 0f, 2f));
+            sam.transform.position = new Vector3(20f, 0.5f, 0f);
+            Engine.Run(2f);
+            Assert.True(joystick.tut[0].background.activeSelf);
+            Tap("JoystickObjectCycleLeft", pad);
+            Engine.Run(2.2f);
+            Assert.False(joystick.tut[0].background.activeSelf);
+            Assert.False(joystick.tut[1].background.activeSelf);
+            Engine.Run(3f);
+            Assert.True(joystick.tut[1].background.activeSelf);
+            Engine.Run(9f);
+            Assert.True(joystick.tut[1].background.activeSelf);
+            Engine.Run(2f);
+            Assert.False(joystick.tut[1].background.activeSelf);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // TutorialDeleteAll: near it, its first panel shows while objects are drawn, until Cancel
+        // deletes them; then its second panel shows for 7 s.
+        [Fact]
+        public void DeleteAllPanelUntilCancelThenTheSecondPanel()
+        {
+            Samuel sam = World.Level();
+            World.Drawing(3);
+            TutorialDeleteAll deleteAll = new GameObject("TutorialDeleteAll").AddComponent<TutorialDeleteAll>();
+            deleteAll.transform.position = new Vector3(20f, 0f, 0f);
+            deleteAll.tutorial1 = Panel("DeleteAllFirst");
+            deleteAll.tutorial2 = Panel("DeleteAllSecond");
+            deleteAll.radius = 3f;
+            Engine.Run(1f);
+            DrawAt(0, new Vector3(3f, 0f, 2f));
+            DrawAt(1, new Vector3(-3f, 0f, 2f));
+            Assert.False(Tutorial.isActive);
+
+            sam.transform.position = new Vector3(20f, 0.5f, 0f);
+            Engine.Run(1.5f);
+            Assert.True(deleteAll.tutorial1.background.activeSelf);
+            Engine.Run(5f);
+            Assert.True(deleteAll.tutorial1.background.activeSelf);
+            Assert.False(deleteAll.tutorial2.background.activeSelf);
+
+            Tap("Cancel");
+            Engine.Run(1.5f);
+            Assert.False(deleteAll.tutorial1.background.activeSelf);
+            Assert.True(deleteAll.tutorial2.background.activeSelf);
+            Engine.Run(6f);
+            Assert.True(deleteAll.tutorial2.background.activeSelf);
+            Engine.Run(2.5f);
+            Assert.False(deleteAll.tutorial2.background.activeSelf);
+            Assert.False(Tutorial.isActive);
+            Assert.Empty(Engine.exceptions);
+        }
     }
 }

@@ -225,5 +225,88 @@ namespace Inked.Tests
             Assert.True(sound.released);
             Assert.Empty(Engine.exceptions);
         }
+
+        // A croc cage on the swamp, with its door up and its floor off as the level holds it.
+        private static CrocCage Cage(Vector3 position)
+        {
+            GameObject go = new GameObject("CrocCage");
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            go.AddComponent<BoxCollider>();
+            CrocCage cage = go.AddComponent<CrocCage>();
+            cage.handleLeft = World.Child(go, "HandleLeft").transform;
+            cage.handleRight = World.Child(go, "HandleRight").transform;
+            cage.cageDoor = World.Child(go, "Door").transform;
+            cage.cageDoor.localPosition = new Vector3(0f, 2f, 0f);
+            cage.cageDoor.gameObject.AddComponent<BoxCollider>();
+            cage.floor = World.Child(go, "Floor").AddComponent<BoxCollider>();
+            cage.floor.enabled = false;
+            go.SetActive(true);
+            return cage;
+        }
+
+        // The final swamp puzzle's music turns to its second part when either of its two cages
+        // traps a crocodile, to its third when both have, and ends when the three caged crocodiles
+        // on the elevator unplug the swamp (the slider at its start).
+        [Fact]
+        public void SwampFinalMusicFollowsTheCagedCrocodilesAndEndsWithThePuzzle()
+        {
+            World.Level();
+            GameObject puzzleGo = new GameObject("SwampFinalPuzzle");
+            puzzleGo.SetActive(false);
+            SwampFinalPuzzle puzzle = puzzleGo.AddComponent<SwampFinalPuzzle>();
+            System.Func<string, Transform> part = name => World.Child(puzzleGo, name).transform;
+            puzzle.slider = part("Slider");
+            puzzle.sliderEndOffset = new Vector3(10f, 0f, 0f);
+            puzzle.rain1 = part("Rain1").gameObject;
+            puzzle.rain2 = part("Rain2").gameObject;
+            puzzle.rain3 = part("Rain3").gameObject;
+            puzzle.water = part("Water");
+            puzzle.elevatorPlatform = part("Elevator");
+            puzzle.elevatorPlatform.position = new Vector3(30f, 0f, 0f);
+            puzzle.elevatorTriggerDimensions = new Vector3(12f, 4f, 4f);
+            puzzle.sliderPlatform = part("SliderPlatform");
+            puzzle.logs = part("Logs");
+            puzzle.plug = part("Plug");
+            puzzle.plugElevator = part("PlugElevator");
+            puzzle.extraChainOn = part("ExtraChainOn").gameObject;
+            puzzle.extraChainOff = part("ExtraChainOff").gameObject;
+            puzzle.walls = part("Walls").gameObject;
+            puzzle.rainEvent = part("Rain").gameObject.AddComponent<FMODUnity.StudioEventEmitter>();
+            puzzle.swampBoat = part("SwampBoat");
+            puzzle.swampBoat.gameObject.AddComponent<SwampBoatRowboat>().playerSpotTran = puzzle.swampBoat;
+            puzzleGo.SetActive(true);
+
+            SwampFinalPuzzleMusic music = new GameObject("SwampFinalPuzzleMusic").AddComponent<SwampFinalPuzzleMusic>();
+            music.cage1 = Cage(new Vector3(26f, 0.5f, 0f));
+            music.cage2 = Cage(new Vector3(30f, 0.5f, 0f));
+            CrocCage cage3 = Cage(new Vector3(34f, 0.5f, 0f));
+            music.eventEmitter = Emitter("SwampFinal");
+            music.swampFinalPuzzle = puzzle;
+            music.eventEmitter.Play();
+            EventInstance sound = music.eventEmitter.instance;
+            Engine.Run(0.5f);
+            Assert.Empty(sound.parameters);
+
+            string[] parameters = { "Part 2", "Part 3", "End" };
+            CrocCage[] cages = { music.cage2, music.cage1, cage3 };
+            for (int i = 0; i < cages.Length; i++)
+            {
+                CrocCage cage = cages[i];
+                GameObject croc = new GameObject("Crocodile");
+                croc.transform.position = cage.transform.position;
+                croc.AddComponent<Rigidbody>();
+                croc.AddComponent<BoxCollider>();
+                croc.AddComponent<FloatingObject>();
+                croc.AddComponent<Crocodile>().dummy = World.Child(croc, "Dummy").transform;
+                Engine.Run(0.5f);
+                Assert.True(cage.IsCrocCaught());
+                Assert.Equal(parameters.Take(i + 1), sound.parameters.Keys);
+            }
+            Assert.True(puzzle.IsDone());
+            Assert.Equal(5f, sound.parameters["End"]);
+            Assert.Empty(Engine.exceptions);
+        }
     }
 }

@@ -2,7 +2,7 @@
 // velocity-over-lifetime modules (structs that write through to their system, as in Unity) and
 // whether it is playing (it plays on awake); Emit counts particles alive for startLifetime in
 // scaled time. Nothing is simulated or drawn. ParticleCollisionEvent and GetCollisionEvents
-// return the collision events recorded for a system: none unless a stand-in records them.
+// return the collision events recorded for a system (see Collide).
 using System;
 using System.Collections.Generic;
 
@@ -45,9 +45,31 @@ namespace UnityEngine
             }
         }
 
-        public void Play() { playing = true; }
+        public void Play() { playing = true; collided = false; }
 
         public void Stop() { playing = false; }
+
+        private bool collided;
+
+        // Collisions, plainly (Physics.Simulate calls it each fixed step): a playing system whose
+        // object has an OnParticleCollision receiver throws its particles along its forward; once a
+        // play, the first solid collider within startSpeed * startLifetime is hit: the collision is
+        // recorded for GetCollisionEvents and OnParticleCollision(the collider's object) is sent to
+        // the system's object.
+        internal void Collide()
+        {
+            if (!playing || collided || !gameObject.components.Exists(c => c is MonoBehaviour && Engine.HasMethod(c.GetType(), "OnParticleCollision")))
+            {
+                return;
+            }
+            collided = true;
+            if (Physics.Raycast(transform.position, transform.forward, out RaycastHit hit, startSpeed * startLifetime, Physics.AllLayers, QueryTriggerInteraction.Ignore))
+            {
+                collisionEvents.Clear();
+                collisionEvents.Add(new ParticleCollisionEvent(hit.point, hit.normal, hit.collider));
+                gameObject.SendMessage("OnParticleCollision", hit.collider.gameObject);
+            }
+        }
 
         public void Emit(int count)
         {

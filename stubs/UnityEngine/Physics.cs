@@ -1,7 +1,8 @@
 // Stand-in for Unity's physics queries and contacts (Physics, RaycastHit, LayerMask,
 // QueryTriggerInteraction). No gravity and no collision response. Queries test the enabled
 // colliders of active objects by their world bounds (Collider.bounds) and layer masks. Each fixed
-// step (Simulate, after FixedUpdate) moves the rigidbodies, then gives every overlapping pair of
+// step (Simulate, after FixedUpdate) moves the rigidbodies (and has particle systems collide, see
+// ParticleSystem.Collide), then gives every overlapping pair of
 // colliders where one has a Rigidbody OnTriggerEnter/Stay/Exit (either is a trigger) or, when one
 // of the bodies is not kinematic, OnCollisionEnter/Stay/Exit, as Unity sends them: to the
 // MonoBehaviours, disabled ones too, on the collider's object and on its Rigidbody's object.
@@ -385,6 +386,10 @@ namespace UnityEngine
                     if (c is Rigidbody body && !body.isDestroyed && go.activeInHierarchy)
                     {
                         body.Step(dt);
+                    }
+                    else if (c is ParticleSystem particles && !particles.isDestroyed && go.activeInHierarchy)
+                    {
+                        particles.Collide();
                     }
                 }
             }

@@ -17,7 +17,13 @@ namespace UnityEngine
         private List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        // Kept a unit rotation, as in Unity (else rounding errors grow through parents and LookAt).
+        private Quaternion localRotationValue = Quaternion.identity;
+        public Quaternion localRotation
+        {
+            get { return localRotationValue; }
+            set { localRotationValue = System.Math.Abs(Quaternion.Dot(value, value) - 1f) > 1E-05f ? Quaternion.Normalize(value) : value; }
+        }
         public Vector3 localScale { get; set; } = Vector3.one;
 
         internal List<Transform> Children() { return new List<Transform>(children); }
