@@ -403,5 +403,411 @@ namespace Inked.Tests
             Assert.True(whistle.IsWhistled());
             Assert.Empty(Engine.exceptions);
         }
+
+        // The first tower wave, at the origin, with its tower 30 ahead and Sam's safe start beside it.
+        private static FinalFightFirstTower FirstTower()
+        {
+            FinalFightFirstTower wave = new GameObject("FinalFightFirstTower").AddComponent<FinalFightFirstTower>();
+            wave.towerPrefab = FirstTowerPrefab();
+            wave.safeStartPosition = new[] { new Vector3(20f, 0.5f, 10f) };
+            wave.safeLaserStartPosition = new[] { new Vector3(0f, 0.5f, 28.5f) };
+            wave.blackChargePosition = new Vector3(18f, 0f, 8f);
+            InkedPrefabs.inkedPrefabs.blackInkChargePrefab = BlackCharge();
+            return wave;
+        }
+
+        // The black ink blob that the Creator throws at Sam's reach.
+        private static GameObject BlackCharge()
+        {
+            GameObject blob = Engine.Prefab("BlackInkCharge");
+            blob.AddComponent<MeshRenderer>();
+            blob.AddComponent<SphereCollider>();
+            blob.AddComponent<NewBlackCharge>();
+            return blob;
+        }
+
+        // The first tower: a bus portal on each side (each sends its bus out 20 to a wall), the
+        // lever on top that switches it off, the platform Sam stands on; it lowers as a door.
+        private static GameObject FirstTowerPrefab()
+        {
+            GameObject tower = Engine.Prefab("FirstTower");
+            tower.transform.position = new Vector3(0f, 0f, 30f);
+            tower.AddComponent<Rigidbody>().isKinematic = true;
+            tower.AddComponent<SwitchableDoor>().finalPosition = new Vector3(0f, -1f, 0f);
+            FinalFightFirstTowerLogic logic = tower.AddComponent<FinalFightFirstTowerLogic>();
+            Vector3[] sides = { Vector3.back, Vector3.left, Vector3.right, Vector3.forward };
+            BusPortal[] portals = new BusPortal[4];
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject portal = World.Child(tower, "BusPortal" + i);
+                portal.transform.localPosition = 2f * sides[i];
+                portals[i] = portal.AddComponent<BusPortal>();
+                portals[i].distance = 0f;
+                portals[i].startTran = World.Child(portal, "Start").transform;
+                portals[i].startTran.localRotation = Quaternion.LookRotation(sides[i]);
+                portals[i].finalTran = World.Child(tower, "Final" + i).transform;
+                portals[i].finalTran.localPosition = 22f * sides[i];
+                portals[i].gate = World.Child(portal, "Gate").transform;
+                GameObject wall = World.Child(tower, "Wall" + i);
+                wall.transform.localPosition = 22f * sides[i] + Vector3.up;
+                wall.transform.localRotation = Quaternion.LookRotation(sides[i]);
+                wall.transform.localScale = new Vector3(8f, 2f, 1f);
+                wall.AddComponent<BoxCollider>();
+            }
+            logic.busPortal1 = portals[0];
+            logic.busPortal2 = portals[1];
+            logic.busPortal3 = portals[2];
+            logic.busPortal4 = portals[3];
+            logic.lasers1 = logic.lasers2 = logic.lasers3 = logic.lasers4 = new Laser[0];
+            World.Child(tower, "Platform").AddComponent<PlatformCarryObject>();
+            GameObject lever = World.Child(tower, "Lever");
+            lever.transform.localPosition = Vector3.up;
+            lever.AddComponent<BoxCollider>();
+            GameObject stick = World.Child(lever, "Stick");
+            stick.AddComponent<BoxCollider>();
+            logic.switchLever = lever.AddComponent<SwitchLever>();
+            logic.switchLever.stick = stick.transform;
+            logic.switchLever.finalStickTran = World.Child(lever, "FinalStick").transform;
+            logic.switchLever.switchables = new Switchable[] { logic };
+            InkedPrefabs.inkedPrefabs.busPrefab = BusPrefab();
+            return tower;
+        }
+
+        private static GameObject BusPrefab()
+        {
+            GameObject bus = Engine.Prefab("Bus");
+            bus.AddComponent<Rigidbody>().useGravity = false;
+            BoxCollider hit = bus.AddComponent<BoxCollider>();
+            hit.isTrigger = true;
+            hit.size = new Vector3(1f, 1f, 2f);
+            hit.center = new Vector3(0f, 0.6f, 0f);
+            bus.AddComponent<MeshRenderer>();
+            bus.AddComponent<Bus>();
+            return bus;
+        }
+
+        // Sam walks into the arena: the Creator takes the walls away and swaps the background
+        // for the arena, then gives Sam back and begins the first tower wave.
+        [Fact]
+        public void StartTakesTheWallsAwayAndBeginsTheFirstTower()
+        {
+            World.Level();
+            World.Drawing(1);
+            World.CreatorArms();
+            GameObject go = new GameObject("FinalFightStart");
+            FinalFightStart start = go.AddComponent<FinalFightStart>();
+            start.triggerPosition = new Vector3(0f, 0f, 3f);
+            start.triggerDimensions = new Vector3(4f, 2f, 2f);
+            start.navigationArea = go.AddComponent<NavigationArea>();
+            start.navigationArea.navigationPositions = new NavigationArea.NavigationPosition[0];
+            start.cameraZoomArea1 = World.Child(go, "Zoom1").AddComponent<CameraZoomArea>();
+            start.cameraZoomArea2 = World.Child(go, "Zoom2").AddComponent<CameraZoomArea>();
+            start.cameraZoomArea2.gameObject.SetActive(false);
+            SwitchableDoor[] walls = new SwitchableDoor[3];
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject wall = World.Child(World.Child(go, "Walls" + i), "Wall");
+                wall.transform.position = new Vector3(-3f + 3f * i, 1f, 8f);
+                wall.AddComponent<BoxCollider>();
+                wall.AddComponent<Rigidbody>().isKinematic = true;
+                walls[i] = wall.AddComponent<SwitchableDoor>();
+                walls[i].finalPosition = new Vector3(0f, -3f, 0f);
+            }
+            start.walls1 = walls[0].transform.parent.gameObject;
+            start.walls2 = walls[1].transform.parent.gameObject;
+            start.walls3 = walls[2].transform.parent.gameObject;
+            start.ssgDisappear = new[] { World.Child(go, "SSG") };
+            start.ssgDisappear[0].AddComponent<MeshRenderer>();
+            start.arenaAppear = new[] { World.Child(go, "Arena") };
+            start.arenaAppear[0].AddComponent<MeshRenderer>();
+            start.arenaAppear[0].SetActive(false);
+            start.finalFightFirstTower = FirstTower();
+            Engine.Run(2f);
+            Assert.True(walls[0].GetComponent<Collider>().enabled);
+            Assert.False(start.finalFightFirstTower.IsInProgress());
+
+            Player.SetAxis("Move Vertical", 1f);
+            Assert.True(Engine.RunUntil(() => !Samuel.samuelController.CanControl(), 2f));
+            Player.SetAxis("Move Vertical", 0f);
+            Assert.True(Engine.RunUntil(() => start.finalFightFirstTower.IsInProgress(), 15f));
+            Assert.True(Samuel.samuelController.CanControl());
+            Assert.True(start.cameraZoomArea2.gameObject.activeSelf);
+            Assert.False(start.cameraZoomArea1.gameObject.activeSelf);
+            Assert.False(start.ssgDisappear[0].activeSelf);
+            Assert.True(start.arenaAppear[0].activeSelf);
+            Assert.Equal(0f, start.arenaAppear[0].GetComponent<Renderer>().material.GetFloat("_Level"), 1);
+            foreach (SwitchableDoor wall in walls)
+            {
+                Assert.False(wall.GetComponent<Collider>().enabled);
+                Assert.True(wall.transform.position.y < 0.5f);
+            }
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The first tower sends its buses wave by wave (one, two, then four) and waits for each to
+        // be gone (crashed and taken away) before its lasers; then Sam, taken onto the tower,
+        // pulls its lever: the tower is done and the Creator puts down a black charge.
+        [Fact]
+        public void FirstTowerWaitsForEveryBusToBeGoneThenItsLeverEndsIt()
+        {
+            World.Level();
+            World.Drawing(1);
+            World.CreatorArms();
+            FinalFightFirstTower wave = FirstTower();
+            Engine.Run(1f);
+            wave.BeginWave();
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<FinalFightFirstTowerLogic>() != null, 15f));
+            FinalFightFirstTowerLogic tower = Object.FindObjectOfType<FinalFightFirstTowerLogic>();
+            Assert.True(Engine.RunUntil(() => Samuel.samuelController.CanControl(), 15f));
+
+            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Bus>().Length == 1, 5f));
+            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Bus>().Length == 3, 10f));
+            Assert.True(Engine.RunUntil(() => tower.busPortal3.GetCurrentBus() != null && tower.busPortal4.GetCurrentBus() != null, 20f));
+            Assert.True(Engine.RunUntil(() => System.Array.TrueForAll(Object.FindObjectsOfType<Bus>(), b => b.IsCrashed()), 10f));
+            Assert.Equal(4, Object.FindObjectsOfType<Bus>().Length);
+            Assert.False(tower.IsDoneBuses());
+            Assert.True(Engine.RunUntil(() => tower.IsDoneBuses(), 10f));
+            Assert.Empty(Object.FindObjectsOfType<Bus>());
+
+            Assert.True(Engine.RunUntil(() => !Samuel.samuelController.CanControl(), 1f));
+            Assert.True(Engine.RunUntil(() => Samuel.samuelController.CanControl(), 20f));
+            Assert.InRange(Samuel.samuelTran.position.z, 28f, 29f);
+            Assert.False(tower.IsDone());
+            Player.Press("Interact");
+            Engine.Step();
+            Player.Release("Interact");
+            Assert.True(Engine.RunUntil(() => tower.IsDone(), 5f));
+            Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<NewBlackCharge>() != null, 10f));
+            Assert.Equal(new Vector3(18f, 0f, 8f), Object.FindObjectOfType<NewBlackCharge>().transform.position);
+            Assert.True(Samuel.samuelController.CanControl());
+            Assert.Empty(Engine.exceptions);
+        }
+
+        private static void Tap(string action)
+        {
+            Player.Press(action);
+            Engine.Step();
+            Player.Release(action);
+            Engine.Step();
+        }
+
+        // Picks the wheel slot (1 sphere, 4 blower or real wind, 5 fire or real fire) and draws it at the point.
+        private static void Draw(int slot, Vector3 world)
+        {
+            Vector2[] directions = { Vector2.up, new Vector2(1f, 0.3f), new Vector2(1f, -0.3f), -Vector2.up, new Vector2(-1f, -0.3f), new Vector2(-1f, 0.3f) };
+            Input.mousePosition = new Vector3(960f, 540f, 0f);
+            Player.Press("WheelOn");
+            Engine.Step();
+            Input.mousePosition += (Vector3)(100f * directions[slot]);
+            Engine.Step();
+            Player.Release("WheelOn");
+            Engine.Step();
+            Input.mousePosition = CameraFollow.mainCamera.WorldToScreenPoint(world);
+            Engine.Run(0.3f);
+            Tap("Draw");
+            Engine.Run(0.5f);
+        }
+
+        // A gasbus cannon of the second tower takes a drawn sphere only while the tower lets it
+        // (after its spin): the sphere is used up, the lid is blown off and the cannon shows broken.
+        [Fact]
+        public void GasbusCannonIsDestroyedByASphereOnlyWhenItCanBe()
+        {
+            World.Level();
+            World.Drawing(2);
+            GameObject go = new GameObject("GasbusCannon");
+            go.transform.position = new Vector3(2f, 1f, 2f);
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            GameObject lid = World.Child(go, "Lid");
+            lid.AddComponent<MeshFilter>();
+            lid.AddComponent<MeshRenderer>();
+            FinalFightGasbusCannon cannon = go.AddComponent<FinalFightGasbusCannon>();
+            cannon.lidRigidbody = lid.AddComponent<Rigidbody>();
+            cannon.lidRigidbody.isKinematic = true;
+            cannon.destroyedMaterial = new Material(lid.GetComponent<Renderer>().material) { name = "Destroyed" };
+            cannon.cannonDestroyedMesh = new Mesh();
+            cannon.lidDestroyedMesh = new Mesh();
+            Engine.Run(1f);
+
+            Draw(1, new Vector3(2f, 0f, 2f));
+            Assert.NotNull(Object.FindObjectOfType<DrawnObject>());
+            Assert.False(cannon.IsDone());
+            Assert.Equal(go.transform, lid.transform.parent);
+
+            cannon.SetCanBeDestroyed(true);
+            Draw(1, new Vector3(2.5f, 0f, 2f));
+            Assert.True(cannon.IsDone());
+            Assert.Null(lid.transform.parent);
+            Assert.False(cannon.lidRigidbody.isKinematic);
+            Assert.NotEqual(Vector3.zero, cannon.lidRigidbody.velocity);
+            Assert.Same(cannon.cannonDestroyedMesh, go.GetComponent<MeshFilter>().mesh);
+            Assert.Same(cannon.lidDestroyedMesh, lid.GetComponent<MeshFilter>().mesh);
+            Assert.StartsWith("Destroyed", go.GetComponent<Renderer>().material.name);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The memory lane: five areas in a row, then its end. Each area Sam enters brings its
+        // objects in and takes others away; only coming to the end from the last area fades him
+        // out in a white circle and takes him to the checkpoint beyond.
+        [Fact]
+        public void MemoryLaneEndsOnlyWhenReachedFromItsLastArea()
+        {
+            World.Level();
+            GameObject go = new GameObject("MemoryLane");
+            go.SetActive(false);
+            FinalFightMemoryLane lane = go.AddComponent<FinalFightMemoryLane>();
+            GameObject[] scenery = new GameObject[6];
+            for (int i = 0; i < scenery.Length; i++)
+            {
+                scenery[i] = World.Child(go, "Memory" + i);
+                scenery[i].AddComponent<MeshRenderer>();
+                scenery[i].AddComponent<BoxCollider>().enabled = i == 0;
+            }
+            lane.enableGO0 = lane.disableGO1 = new[] { scenery[0] };
+            lane.enableGO1 = lane.disableGO2 = new[] { scenery[1] };
+            lane.enableGO2 = lane.disableGO3 = new[] { scenery[2] };
+            lane.enableGO3 = lane.disableGO4 = new[] { scenery[3] };
+            lane.enableGO4 = new[] { scenery[4] };
+            lane.disableGO0 = new[] { scenery[5] };
+            lane.triggerPosition1 = new Vector3(6f, 0f, 0f);
+            lane.triggerPosition2 = new Vector3(12f, 0f, 0f);
+            lane.triggerPosition3 = new Vector3(18f, 0f, 0f);
+            lane.triggerPosition4 = new Vector3(24f, 0f, 0f);
+            lane.triggerPositionEnd = new Vector3(30f, 0f, 0f);
+            lane.triggerDimensions0 = lane.triggerDimensions1 = lane.triggerDimensions2 = lane.triggerDimensions3 =
+                lane.triggerDimensions4 = lane.triggerDimensionsEnd = new Vector3(4f, 2f, 4f);
+            lane.whiteCircle = World.Child(go, "WhiteCircle").transform;
+            lane.whiteCircle.gameObject.AddComponent<MeshRenderer>();
+            lane.whiteCircle.localScale = Vector3.zero;
+            lane.teleportCheckpoint = new GameObject("Checkpoint").AddComponent<CheckPoint>();
+            lane.teleportCheckpoint.transform.position = new Vector3(40f, 0f, 0f);
+            lane.teleportCheckpoint.respawnPosition = new Vector3(0f, 0.5f, 0f);
+            lane.secretReveal = Secret(new Vector3(-40f, 0.5f, 0f));
+            go.SetActive(true);
+            Engine.Run(0.5f);
+
+            Samuel.samuelTran.position = new Vector3(6f, 0f, 0f);
+            Engine.Run(1.5f);
+            Assert.False(scenery[0].GetComponent<Collider>().enabled);
+            Assert.True(scenery[1].GetComponent<Collider>().enabled);
+
+            Samuel.samuelTran.position = new Vector3(18f, 0f, 0f);
+            Engine.Step();
+            Samuel.samuelTran.position = new Vector3(30f, 0f, 0f);
+            Engine.Run(1f);
+            Assert.True(Samuel.samuelController.CanControl());
+
+            Samuel.samuelTran.position = new Vector3(24f, 0f, 0f);
+            Engine.Step();
+            Samuel.samuelTran.position = new Vector3(30f, 0f, 0f);
+            Engine.Step();
+            Assert.False(Samuel.samuelController.CanControl());
+            Assert.True(Engine.RunUntil(() => lane.IsDone(), 45f));
+            Assert.True(Samuel.samuelController.CanControl());
+            Assert.InRange(Vector3.Distance(Samuel.samuelTran.position, new Vector3(40f, 0.5f, 0f)), 0f, 0.6f);
+            Assert.True(lane.whiteCircle.localScale.x > 19f);
+            Assert.Equal(0f, lane.whiteCircle.GetComponent<Renderer>().material.color.a, 1);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The white circle of the last scene clears away in two seconds after its first and stays clear.
+        [Fact]
+        public void WhiteCircleEndsFullyClear()
+        {
+            FinalFightWhiteCircle fade = new GameObject("FinalFightWhiteCircle").AddComponent<FinalFightWhiteCircle>();
+            fade.whiteCircle = new GameObject("WhiteCircle").transform;
+            Renderer circle = fade.whiteCircle.gameObject.AddComponent<MeshRenderer>();
+            Engine.Run(2.9f);
+            Assert.True(circle.material.color.a > 0f);
+            Engine.Run(0.2f);
+            Assert.Equal(new Color(1f, 1f, 1f, 0f), circle.material.color);
+            Engine.Run(2f);
+            Assert.Equal(new Color(1f, 1f, 1f, 0f), circle.material.color);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The first two waves of the arena 20 ahead of Sam, the first beginning the second; Sam
+        // holds a black charge and fire, behind a wall that stops the buses and lasers.
+        private static FinalFightFirstWave Waves(out FinalFightSecondWave second)
+        {
+            World.CreatorArms();
+            SplatterParticle splatter = InkedPrefabs.inkedPrefabs.splatterParticlePrefab.GetComponent<SplatterParticle>();
+            splatter.splatterPrefab = Engine.Prefab("SplatterDecal");
+            splatter.splatterPrefab.AddComponent<MeshRenderer>();
+            splatter.splatterPrefab.AddComponent<SplatterDecal>();
+            splatter.decalColorOverLifetime = splatter.decalScaleOverLifetime = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
+            World.Drawing(0, 0, 1).haveBlackCharges = 1;
+            GameObject wall = new GameObject("Wall");
+            wall.transform.position = new Vector3(0f, 1f, 8f);
+            wall.transform.localScale = new Vector3(40f, 2f, 1f);
+            wall.AddComponent<BoxCollider>();
+            GameObject gasbus = Engine.Prefab("Gasbus");
+            Gasplant plant = World.Child(gasbus, "Gasplant").AddComponent<Gasplant>();
+            plant.gasPrefab = Engine.Prefab("Gas");
+            plant.gasPrefab.AddComponent<MeshRenderer>();
+            plant.gasPrefab.AddComponent<Gas>();
+            GameObject laser = Engine.Prefab("Laser");
+            laser.AddComponent<MeshRenderer>();
+            World.Child(laser, "Beam").AddComponent<LineRenderer>();
+            laser.AddComponent<Laser>().laserOn = new Material(laser.GetComponent<Renderer>().material);
+            GameObject scalpel = new GameObject("Scalpel");
+            GameObject dummyScalpel = new GameObject("DummyScalpel");
+            dummyScalpel.AddComponent<MeshRenderer>();
+            FMODUnity.EmitterRef music = new FMODUnity.EmitterRef { Target = new GameObject("Music").AddComponent<FMODUnity.StudioEventEmitter>() };
+            music.Params = new[] { new FMODUnity.ParamRef { Name = "Wave", Value = 1f } };
+
+            GameObject arena = new GameObject("Arena");
+            arena.transform.position = new Vector3(0f, 0f, 20f);
+            second = World.Child(arena, "SecondWave").AddComponent<FinalFightSecondWave>();
+            second.gasbusPrefab = gasbus;
+            second.scalpel = scalpel;
+            second.dummyScalpel = dummyScalpel;
+            second.emitterRef = music;
+            second.goodSubtitle = second.wrongSubtitle1 = Subtitle("Subtitle");
+            second.triggerDimensions = new Vector3(6f, 0f, 6f);
+            second.blackInkChargePrefab = BlackCharge();
+            FinalFightFirstWave first = World.Child(arena, "FirstWave").AddComponent<FinalFightFirstWave>();
+            first.triggerDimensions = new Vector3(6f, 0f, 6f);
+            first.chargePrefab = Engine.Prefab("InkCharge");
+            first.chargePrefab.AddComponent<MeshRenderer>();
+            first.busPrefab = BusPrefab();
+            first.laserPrefab = laser;
+            first.finalFightSecondWave = second;
+            first.emitterRef = music;
+            return first;
+        }
+
+        private static bool CreatorArmsHold(string tool)
+        {
+            return GameObject.Find("Creator Arms").GetComponent<Animator>().GetBool(tool);
+        }
+
+        // The first wave: buses, then the Creator's pen draws lasers; it goes on until Sam draws
+        // the real fire, which burns the pen and begins the second wave.
+        [Fact]
+        public void FirstWaveEndsWithTheRealFireAfterItsLasers()
+        {
+            World.Level();
+            FinalFightFirstWave first = Waves(out FinalFightSecondWave second);
+            Engine.Run(1f);
+            first.BeginWave();
+            Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Bus>().Length > 0, 5f));
+            Assert.True(Engine.RunUntil(() => CreatorArmsHold("FinalFightPen"), 40f));
+            Engine.Run(12f);
+            Assert.Equal(6, Object.FindObjectsOfType<Laser>().Length);
+            Assert.True(Samuel.isAlive);
+            Assert.True(first.IsInProgress());
+            Assert.False(second.IsInProgress());
+
+            Draw(5, new Vector3(2f, 0f, 2f));
+            Assert.True(Engine.RunUntil(() => second.IsInProgress(), 2f));
+            Assert.False(first.IsInProgress());
+            Engine.Run(0.1f);
+            Assert.Empty(Object.FindObjectsOfType<Laser>());
+            Assert.False(CreatorArmsHold("FinalFightPen"));
+            Assert.Empty(Engine.exceptions);
+        }
     }
 }
