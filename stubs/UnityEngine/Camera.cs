@@ -81,14 +81,13 @@ namespace UnityEngine
         {
             float tanY = TanHalfFov();
             float tanX = tanY * Aspect();
+            Quaternion toView = Quaternion.Inverse(transform.rotation);
+            Vector3 eye = transform.position, min = bounds.min, max = bounds.max;
             Vector3[] corners = new Vector3[8];
             for (int i = 0; i < 8; i++)
             {
-                Vector3 corner = new Vector3(
-                    (i & 1) == 0 ? bounds.min.x : bounds.max.x,
-                    (i & 2) == 0 ? bounds.min.y : bounds.max.y,
-                    (i & 4) == 0 ? bounds.min.z : bounds.max.z);
-                corners[i] = ToViewSpace(corner);
+                Vector3 corner = new Vector3((i & 1) == 0 ? min.x : max.x, (i & 2) == 0 ? min.y : max.y, (i & 4) == 0 ? min.z : max.z);
+                corners[i] = toView * (corner - eye);
             }
             bool allNear = true, allFar = true, allLeft = true, allRight = true, allBelow = true, allAbove = true;
             foreach (Vector3 v in corners)

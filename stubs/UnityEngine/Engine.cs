@@ -19,7 +19,7 @@ namespace UnityEngine
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly HashSet<GameObject> registered = new HashSet<GameObject>();
         private static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
-        private static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methodCache = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
 
@@ -94,7 +94,7 @@ namespace UnityEngine
 
         private static MethodInfo FindMethod(Type type, string methodName)
         {
-            KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, methodName);
+            (Type, string) key = (type, methodName);
             if (methodCache.TryGetValue(key, out MethodInfo cached))
             {
                 return cached;

@@ -91,6 +91,19 @@ namespace UnityEngine
             return new Bounds(transform.position, new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
         }
 
+        // Only an object with a script that takes the visibility messages needs to be watched.
+        private static bool HearsVisibility(GameObject go)
+        {
+            foreach (Component c in go.components)
+            {
+                if (c is MonoBehaviour && (Engine.HasMethod(c.GetType(), "OnBecameVisible") || Engine.HasMethod(c.GetType(), "OnBecameInvisible")))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         internal static void UpdateVisibility()
         {
             visibleRenderers.RemoveWhere(r => r.isDestroyed);
@@ -104,7 +117,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if (!go.activeInHierarchy)
+                    if (!go.activeInHierarchy || !HearsVisibility(go))
                     {
                         visibleRenderers.Remove(r);
                         continue;
