@@ -12,6 +12,7 @@ namespace Inked.Tests
             bus.SetActive(false);
             bus.transform.position = position;
             bus.AddComponent<Rigidbody>();
+            bus.AddComponent<BoxCollider>();
             BuffaloBus buffaloBus = bus.AddComponent<BuffaloBus>();
             buffaloBus.safeSpotsParent = new GameObject("SafeSpots").transform;
             World.Child(buffaloBus.safeSpotsParent.gameObject, "SafeSpot").transform.position = position;
@@ -262,8 +263,9 @@ namespace Inked.Tests
             World.Level();
             GameObject cube = new GameObject("Jetcube");
             cube.SetActive(false);
-            cube.transform.position = new Vector3(0f, 1f, 10f);
+            cube.transform.position = new Vector3(0f, 0.5f, 10f);
             cube.AddComponent<Rigidbody>();
+            cube.AddComponent<BoxCollider>();
             Jetcube jetcube = cube.AddComponent<Jetcube>();
             jetcube.triggerDimensions = new Vector3(10f, 4f, 10f);
             jetcube.directions = new[] { new Vector3(2f, 0f, 0f), new Vector3(0f, 0f, 2f) };

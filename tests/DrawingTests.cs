@@ -156,7 +156,7 @@ namespace Inked.Tests
             Assert.Null(Object.FindObjectOfType<forbidden>());
             Tap("Draw");
             GameObject cube = Assert.Single(Drawn());
-            Assert.True(cube.transform.position.y > 1.5f, "on top " + cube.transform.position.y);
+            Assert.True(cube.transform.position.y > 1.49f, "on top " + cube.transform.position.y);
             Assert.Empty(Engine.exceptions);
         }
 

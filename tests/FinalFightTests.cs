@@ -279,7 +279,7 @@ namespace Inked.Tests
             GameObject crate = new GameObject("Crate");
             crate.transform.position = door.transform.position + 1.5f * outward;
             crate.AddComponent<BoxCollider>();
-            crate.AddComponent<Rigidbody>().velocity = -5f * outward + Vector3.up;
+            crate.AddComponent<Rigidbody>().velocity = -5f * outward + 3f * Vector3.up;
         }
 
         // The second tower wave: its buzzsaw attack lasts while any of the four doors is open;

@@ -257,7 +257,7 @@ namespace Inked.Tests
             SwitchableCrushingCube cube = cubeObject.AddComponent<SwitchableCrushingCube>();
             cube.finalPosition = new Vector3(0f, -4f, 0f);
             cube.duration = 1f;
-            Rigidbody box = Body("Box", "Untagged", new Vector3(0.7f, 0.5f, 0f));
+            Rigidbody box = Solid("Box", new Vector3(0.7f, 0.5f, 0f), new Vector3(0.5f, 1f, 0.5f)).AddComponent<Rigidbody>();
             Engine.Run(1f);
             Assert.True(Samuel.isAlive);
 
@@ -437,12 +437,13 @@ namespace Inked.Tests
         }
 
         // The press waits up, its kill area off, then comes down: it kills Sam beneath it and
-        // crushes a cube (of its crush tag) into the crushed prefab; the belt stops while it works.
+        // crushes a cube (of its crush tag) that the belt has brought under it into the crushed
+        // prefab; the belt stops while it works.
         [Fact]
         public void CrusherKillsAndCrushesOnlyWhileComingDown()
         {
             World.Level();
-            GameObject belt = new GameObject("Belt");
+            GameObject belt = Solid("Belt", new Vector3(1f, 0.125f, -1f), new Vector3(1f, 0.25f, 4f));
             GameObject press = Solid("Crusher", new Vector3(0f, 1f, 0f), new Vector3(3f, 0.5f, 3f));
             press.SetActive(false);
             Rigidbody plate = press.AddComponent<Rigidbody>();
@@ -465,7 +466,7 @@ namespace Inked.Tests
             crusher.crushedPrefab = Engine.Prefab("CrushedCube");
             crusher.crushedLifetime = 5f;
             press.SetActive(true);
-            Rigidbody cube = Body("Cube", "Cube", new Vector3(1f, 0.5f, 0f));
+            Rigidbody cube = Body("Cube", "Cube", new Vector3(1f, 0.5f, -2f));
 
             Engine.Run(1.5f);
             Assert.Equal(5f, press.transform.position.y, 3);
@@ -632,14 +633,16 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        // A rocketbus hanging just above the ground (its body above its pivot), its trigger box
-        // (10 x 2 x 10) five units in front.
+        // A rocketbus hanging just above the ground (its body above its pivot; it flies, without
+        // gravity), its trigger box (10 x 2 x 10) five units in front.
         private static Rocketbus Rocketbus(Vector3 position)
         {
             GameObject go = new GameObject("Rocketbus");
             go.SetActive(false);
             go.transform.position = position;
-            go.AddComponent<Rigidbody>().isKinematic = true;
+            Rigidbody flier = go.AddComponent<Rigidbody>();
+            flier.isKinematic = true;
+            flier.useGravity = false;
             BoxCollider hit = go.AddComponent<BoxCollider>();
             hit.isTrigger = true;
             hit.center = new Vector3(0f, 0.6f, 0f);
@@ -703,6 +706,7 @@ namespace Inked.Tests
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.mass = 100f;
             body.drag = 2f;
+            go.AddComponent<BoxCollider>();
             BuffaloBus bus = go.AddComponent<BuffaloBus>();
             bus.arrowParent = World.Child(go, "Arrow");
             bus.safeSpotsParent = new GameObject("SafeSpots").transform;
@@ -724,7 +728,7 @@ namespace Inked.Tests
             sam.transform.position = new Vector3(0f, 0f, -10f);
             BuffaloBus bus = Buffalo(new Vector3(0f, 0.5f, 20f), new Vector3(10f, 0.5f, 0f), new Vector3(-30f, 0.5f, 0f));
             Engine.Run(2.5f);
-            Assert.Equal(new Vector3(0f, 0.5f, 20f), bus.transform.position);
+            Assert.True(Vector3.Distance(new Vector3(0f, 0.5f, 20f), bus.transform.position) < 0.001f);
 
             sam.transform.position = new Vector3(0f, 0f, 8f);
             Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 8f));
@@ -744,7 +748,7 @@ namespace Inked.Tests
             DrawnFire(new Vector3(5f, 0.5f, 0f));
             Engine.Run(1.1f);
             GameObject target = GameObject.Find("buffaloBusTarget");
-            Assert.Equal(new Vector3(-20f, 0.5f, 0f), target.transform.position);
+            Assert.True(Vector3.Distance(new Vector3(-20f, 0.5f, 0f), target.transform.position) < 0.001f);
             Engine.Run(2f);
             Assert.True(bus.transform.position.x < -1f);
             Assert.Equal(0f, bus.transform.position.z, 2);
@@ -975,8 +979,8 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        // A rowboat on the water (as in SwampBoatTests): its body, its trigger hull, Sam's spot and
-        // the paddles; the wave a moving boat leaves.
+        // A rowboat on the water (as in SwampBoatTests): its body (without gravity), its trigger
+        // hull, Sam's spot and the paddles; the wave a moving boat leaves.
         private static SwampBoatRowboat Rowboat(Vector3 position)
         {
             InkedPrefabs.inkedPrefabs.swampBoatWavePrefab = Engine.Prefab("SwampBoatWave");
@@ -986,6 +990,7 @@ namespace Inked.Tests
             go.transform.position = position;
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.isKinematic = true;
+            body.useGravity = false;
             body.drag = 2f;
             go.AddComponent<BoxCollider>().isTrigger = true;
             SwampBoatRowboat boat = go.AddComponent<SwampBoatRowboat>();

@@ -32,6 +32,7 @@ namespace Inked.Tests
         public void ABlowerBlowsTheBlowableInFrontOfItAndNotTheOneBehind()
         {
             PlainBlowerLevel();
+            World.Floor(new Vector3(0f, -0.5f, 0f), new Vector3(20f, 1f, 20f));
             GameObject front = Crate("Crate in front", new Vector3(0f, 0f, 2f));
             GameObject behind = Crate("Crate behind", new Vector3(0f, 0f, -2f));
             GameObject blowerObject = new GameObject("GreenBlower");
@@ -43,14 +44,14 @@ namespace Inked.Tests
             blower.setBlowerRotation(2);
 
             Engine.Run(0.7f);
-            Assert.Equal(new Vector3(0f, 0f, 2f), front.transform.position);
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, 2f), front.transform.position) < 0.001f);
             Assert.False(blowSound.isPlaying);
 
             Engine.Run(1.3f);
             Assert.True(front.transform.position.z > 4f);
             Assert.True(front.GetComponent<Rigidbody>().velocity.z > 0f);
             Assert.Equal(0f, front.transform.position.x, 3);
-            Assert.Equal(new Vector3(0f, 0f, -2f), behind.transform.position);
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, -2f), behind.transform.position) < 0.001f);
             Assert.Equal(Vector3.zero, behind.GetComponent<Rigidbody>().velocity);
             Assert.Empty(Engine.exceptions);
         }
@@ -60,6 +61,7 @@ namespace Inked.Tests
         [Fact]
         public void ABusStartedTowardATargetMovesToItAndReportsACrashAfterBusCrash()
         {
+            World.Floor(new Vector3(0f, -1f, 0f), new Vector3(60f, 1f, 60f));
             GameObject busObject = new GameObject("Bus");
             busObject.AddComponent<Rigidbody>();
             busObject.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 5f);
@@ -68,7 +70,7 @@ namespace Inked.Tests
             Rigidbody body = busObject.GetComponent<Rigidbody>();
             Vector3 target = new Vector3(8f, 0f, 20f);
             Engine.Run(0.5f);
-            Assert.Equal(Vector3.zero, busObject.transform.position);
+            Assert.True(busObject.transform.position.magnitude < 0.001f);
 
             bus.StartBus(target, false);
             Engine.Run(6f);
@@ -83,7 +85,7 @@ namespace Inked.Tests
             Vector3 crashPosition = busObject.transform.position;
             bus.StartBus(Vector3.zero, false);
             Engine.Run(2f);
-            Assert.Equal(crashPosition, busObject.transform.position);
+            Assert.True(Vector3.Distance(crashPosition, busObject.transform.position) < 0.001f);
             Assert.True(Engine.RunUntil(() => busObject == null, 4f));
             Assert.Empty(Engine.exceptions);
         }

@@ -185,6 +185,7 @@ namespace Inked.Tests
             GameObject wheel = new GameObject("Wheel");
             wheel.transform.position = position;
             wheel.AddComponent<Rigidbody>().isKinematic = phase != SnapOnWheel.WheelPhase.Free;
+            wheel.AddComponent<SphereCollider>();
             SnapOnWheel snapOnWheel = wheel.AddComponent<SnapOnWheel>();
             snapOnWheel.wheelPhase = phase;
             return snapOnWheel;

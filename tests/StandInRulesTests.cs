@@ -124,6 +124,7 @@ namespace Inked.Tests
             Transform blade = World.Child(grassObject, "Blade").transform;
             Grass grass = grassObject.AddComponent<Grass>();
             grassObject.SetActive(true);
+            World.Floor(new Vector3(0f, -0.5f, 0f), new Vector3(20f, 1f, 20f));
             GameObject ball = new GameObject("Sphere");
             ball.transform.position = new Vector3(-3f, 0f, 0f);
             ball.AddComponent<SphereCollider>();

@@ -23,8 +23,9 @@ namespace Inked.Tests
             return sam;
         }
 
-        // A boat on the water two units in front of Sam: its body, its trigger hull and the spot
-        // where Sam sits (with the paddles of the rowboat, the cage colliders of the motorboat).
+        // A boat on the water two units in front of Sam: its body (kept at the water's height, so
+        // without gravity), its trigger hull and the spot where Sam sits (with the paddles of the
+        // rowboat, the cage colliders of the motorboat).
         private static T Boat<T>(Vector3 position) where T : SwampBoatBase
         {
             GameObject go = new GameObject(typeof(T).Name);
@@ -32,6 +33,7 @@ namespace Inked.Tests
             go.transform.position = position;
             Rigidbody body = go.AddComponent<Rigidbody>();
             body.isKinematic = true;
+            body.useGravity = false;
             body.drag = 2f;
             go.AddComponent<BoxCollider>().isTrigger = true;
             GameObject spot = World.Child(go, "PlayerSpot");

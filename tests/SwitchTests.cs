@@ -112,10 +112,10 @@ namespace Inked.Tests
             Assert.True(door.IsOpen());
             Assert.Equal(new Vector3(10f, 4f, 0f), door.transform.position);
 
-            GameObject blue = Box("BlueCube", new Vector3(10f, 2.5f, 0f));
+            GameObject blue = Box("BlueCube", new Vector3(10f, 0.5f, 0f));
             Object.Destroy(box);
             Engine.Run(3f);
-            Assert.True(door.transform.position.y > 3f);
+            Assert.InRange(door.transform.position.y, 1.45f, 1.55f);
 
             Object.Destroy(blue);
             Engine.Run(3f);

@@ -77,7 +77,9 @@ namespace Inked.Tests
         }
 
         // The box hidden under the water comes up (shown, a little under its floating height,
-        // with its emerge sound) when Sam walks into the trigger, and only then.
+        // with its emerge sound) when Sam walks into the trigger, and only then; its buoyancy
+        // against gravity then holds it still just under its floating height (the water's surface
+        // plus its offset).
         [Fact]
         public void RiseFloatableTriggerBringsTheSunkenBoxUpWhenSamWalksIn()
         {
@@ -110,6 +112,10 @@ namespace Inked.Tests
             Engine.Run(0.5f);
             Assert.True(floating.IsInWater());
             Assert.True(box.transform.position.y > 0.6f);
+            Engine.Run(4f);
+            Assert.True(floating.IsInWater());
+            Assert.InRange(box.transform.position.y, 1.69f, 1.8f);
+            Assert.True(box.GetComponent<Rigidbody>().velocity.magnitude < 0.01f);
             Assert.Empty(Engine.exceptions);
         }
 

@@ -173,6 +173,7 @@ namespace Inked.Tests
             cactus.gameObject.AddComponent<Cactus>();
             Rigidbody totem = Body("Totem", new Vector3(10f, 0.5f, 7f));
             totem.gameObject.AddComponent<BlowableTotem>();
+            World.Floor(new Vector3(20f, 1f, 7f), Vector3.one);
             Rigidbody lowTotem = Body("LowTotem", new Vector3(20f, 1.5f, 7f));
             lowTotem.gameObject.AddComponent<BlowableTotem>();
             Rigidbody pipe = Body("Pipe", new Vector3(30f, 0.5f, 7f));
@@ -334,7 +335,7 @@ namespace Inked.Tests
             tumbleweed.pickedCollider = World.Child(prefab, "PickedCollider").AddComponent<BoxCollider>();
             tumbleweed.pickedCollider.gameObject.SetActive(false);
             GameObject generatorGo = new GameObject("TumbleweedGenerator");
-            generatorGo.transform.position = new Vector3(0f, 1f, 20f);
+            generatorGo.transform.position = new Vector3(0f, 0.5f, 20f);
             TumbleweedGenerator generator = generatorGo.AddComponent<TumbleweedGenerator>();
             generator.triggerDimensions = new Vector3(10f, 2f, 10f);
             generator.tumbleweedSpawnPosition = new Vector3(-2f, 0f, 0f);
@@ -353,12 +354,12 @@ namespace Inked.Tests
             Assert.Equal(2, Object.FindObjectsOfType<Tumbleweed>().Length);
             Assert.True(first[0].transform.position.z > 25f);
 
-            Assert.DoesNotContain(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Tumbleweed impact"));
+            int impacts = FMODUnity.RuntimeManager.oneShots.Count(s => s.path.EndsWith("Tumbleweed impact"));
             GameObject rock = new GameObject("Rock");
             rock.transform.position = first[0].transform.position + new Vector3(0f, 0f, 1f);
             rock.AddComponent<BoxCollider>();
             Engine.Run(0.5f);
-            Assert.Contains(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Tumbleweed impact"));
+            Assert.True(FMODUnity.RuntimeManager.oneShots.Count(s => s.path.EndsWith("Tumbleweed impact")) > impacts);
             Assert.Empty(Engine.exceptions);
         }
     }

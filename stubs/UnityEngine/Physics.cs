@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics queries and contacts (Physics, RaycastHit, LayerMask,
-// QueryTriggerInteraction). No gravity and no collision response. Queries test the enabled
-// colliders of active objects by their world bounds (Collider.bounds) and layer masks. Each fixed
+// QueryTriggerInteraction). Gravity as in Unity (see Rigidbody); the one collision response is
+// PushOut. Queries test the enabled colliders of active objects by their world bounds
+// (Collider.bounds) and layer masks. Each fixed
 // step (Simulate, after FixedUpdate) moves the rigidbodies (and has particle systems collide, see
 // ParticleSystem.Collide), then gives every overlapping pair of
 // colliders where one has a Rigidbody OnTriggerEnter/Stay/Exit (either is a trigger) or, when one
@@ -23,7 +24,7 @@ namespace UnityEngine
 
         private static readonly Vector3 defaultGravity = new Vector3(0f, -9.81f, 0f);
 
-        // Kept only: the stand-in applies no gravity.
+        // The acceleration of every non-kinematic body that uses gravity (Rigidbody.Step).
         public static Vector3 gravity { get; set; } = defaultGravity;
 
         // The pairs of colliders in contact after the last step, in the order they began.

@@ -1,8 +1,8 @@
-// Stand-in for UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints: a body without gravity
-// or collision response. Each fixed step (Physics.Simulate) a non-kinematic body takes the forces
-// added since the last step into its velocity, loses some to drag, and moves and turns by its
-// velocities, with its constraints holding the frozen axes; MovePosition/MoveRotation take effect
-// at the next step. The inertia of a body is taken as its mass on every axis.
+// Stand-in for UnityEngine.Rigidbody, ForceMode and RigidbodyConstraints. Each fixed step
+// (Physics.Simulate) a non-kinematic body takes Physics.gravity (when useGravity, as in Unity) and
+// the forces added since the last step into its velocity, loses some to drag, and moves and turns
+// by its velocities, with its constraints holding the frozen axes; MovePosition/MoveRotation take
+// effect at the next step. The inertia of a body is taken as its mass on every axis.
 using System;
 using System.Collections.Generic;
 
@@ -48,7 +48,7 @@ namespace UnityEngine
 
         public bool isKinematic { get; set; }
 
-        // Kept only: the stand-in applies no gravity.
+        // Whether Physics.gravity accelerates the body (when not kinematic).
         public bool useGravity { get; set; } = true;
 
         private float bodyMass = 1f;
@@ -245,7 +245,8 @@ namespace UnityEngine
                 stepVelocity = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
                 return;
             }
-            Vector3 v = velocity + pendingAcceleration * dt + pendingVelocityChange;
+            Vector3 gravity = useGravity ? Physics.gravity : Vector3.zero;
+            Vector3 v = velocity + (gravity + pendingAcceleration) * dt + pendingVelocityChange;
             Vector3 w = angularVelocity + pendingAngularAcceleration * dt + pendingAngularVelocityChange;
             pendingAcceleration = pendingVelocityChange = Vector3.zero;
             pendingAngularAcceleration = pendingAngularVelocityChange = Vector3.zero;
