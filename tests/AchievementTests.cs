@@ -18,12 +18,6 @@ namespace Inked.Tests
             Engine.Step();
         }
 
-        private static bool Achieved(InkedAchievement achievement)
-        {
-            SteamUserStats.GetAchievement(achievement.ToString(), out bool achieved);
-            return achieved;
-        }
-
         private static T Area<T>(Vector3 position) where T : MonoBehaviour
         {
             GameObject area = new GameObject(typeof(T).Name);
@@ -40,16 +34,16 @@ namespace Inked.Tests
             Area<AchievementArea>(new Vector3(0f, 0f, 20f)).achievement = InkedAchievement.ACH_INKEDU;
             Area<GauntletStart>(Vector3.zero);
             Engine.Run(0.5f);
-            Assert.False(Achieved(InkedAchievement.ACH_INKEDU));
-            Assert.False(Achieved(InkedAchievement.ACH_PROGRESSION_1));
+            Assert.False(World.Achieved(InkedAchievement.ACH_INKEDU));
+            Assert.False(World.Achieved(InkedAchievement.ACH_PROGRESSION_1));
 
             Samuel.samuelTran.position = new Vector3(0f, 0f, 20f);
             Engine.Run(1f);
-            Assert.True(Achieved(InkedAchievement.ACH_INKEDU));
-            Assert.True(Achieved(InkedAchievement.ACH_PROGRESSION_1));
-            Assert.True(Achieved(InkedAchievement.ACH_PROGRESSION_3));
-            Assert.False(Achieved(InkedAchievement.ACH_PROGRESSION_4));
-            Assert.False(Achieved(InkedAchievement.ACH_BIRDS_1));
+            Assert.True(World.Achieved(InkedAchievement.ACH_INKEDU));
+            Assert.True(World.Achieved(InkedAchievement.ACH_PROGRESSION_1));
+            Assert.True(World.Achieved(InkedAchievement.ACH_PROGRESSION_3));
+            Assert.False(World.Achieved(InkedAchievement.ACH_PROGRESSION_4));
+            Assert.False(World.Achieved(InkedAchievement.ACH_BIRDS_1));
             Assert.Empty(Engine.exceptions);
         }
 
@@ -62,8 +56,27 @@ namespace Inked.Tests
             Engine.Run(1f);
             SteamAPI.clientRunning = true;
             SteamAPI.Init();
-            Assert.False(Achieved(InkedAchievement.ACH_INKEDU));
+            Assert.False(World.Achieved(InkedAchievement.ACH_INKEDU));
             Assert.Empty(Engine.exceptions);
+        }
+
+        // A level with the water slide's area at z 20 and the ice ramp's at z -20.
+        private static void SlidesLevel()
+        {
+            Level(true);
+            Area<WaterSlideAchievement>(new Vector3(0f, 0f, 20f));
+            Area<IceRampAchievement>(new Vector3(0f, 0f, -20f));
+            Engine.Step();
+        }
+
+        // Sam runs through the water slide's area and the ice ramp's, once each.
+        private static void RunThroughTheSlides()
+        {
+            foreach (float z in new[] { 20f, 0f, -20f, 0f })
+            {
+                Samuel.samuelTran.position = new Vector3(0f, 0f, z);
+                Engine.Run(0.2f);
+            }
         }
 
         // The water slide and the ice ramp count Sam's runs through their areas; the counts are
@@ -72,36 +85,22 @@ namespace Inked.Tests
         public void SlideCountersSurviveSavingAndTheThirdRunUnlocks()
         {
             string saves = Engine.persistentDataPath;
-            Level(true);
-            Area<WaterSlideAchievement>(new Vector3(0f, 0f, 20f));
-            Area<IceRampAchievement>(new Vector3(0f, 0f, -20f));
-            Engine.Step();
+            SlidesLevel();
             for (int run = 0; run < 2; run++)
             {
-                foreach (float z in new[] { 20f, 0f, -20f, 0f })
-                {
-                    Samuel.samuelTran.position = new Vector3(0f, 0f, z);
-                    Engine.Run(0.2f);
-                }
+                RunThroughTheSlides();
             }
             Assert.Equal(2, RememberAchievements.achievementsData.waterSlideCount);
-            Assert.False(Achieved(InkedAchievement.ACH_SKILL_3));
+            Assert.False(World.Achieved(InkedAchievement.ACH_SKILL_3));
 
             Engine.Reset();
             Engine.persistentDataPath = saves;
-            Level(true);
-            Area<WaterSlideAchievement>(new Vector3(0f, 0f, 20f));
-            Area<IceRampAchievement>(new Vector3(0f, 0f, -20f));
-            Engine.Step();
+            SlidesLevel();
             Assert.Equal(2, RememberAchievements.achievementsData.waterSlideCount);
             Assert.Equal(2, RememberAchievements.achievementsData.iceRampCount);
-            foreach (float z in new[] { 20f, 0f, -20f, 0f })
-            {
-                Samuel.samuelTran.position = new Vector3(0f, 0f, z);
-                Engine.Run(0.2f);
-            }
-            Assert.True(Achieved(InkedAchievement.ACH_SKILL_3));
-            Assert.True(Achieved(InkedAchievement.ACH_SKILL_5));
+            RunThroughTheSlides();
+            Assert.True(World.Achieved(InkedAchievement.ACH_SKILL_3));
+            Assert.True(World.Achieved(InkedAchievement.ACH_SKILL_5));
             Assert.Empty(Engine.exceptions);
         }
 
@@ -133,14 +132,12 @@ namespace Inked.Tests
             surfboard.achievementIndex = 4;
             Engine.Run(0.5f);
 
-            Rewired.Player.Press("Interact");
-            Engine.Step();
-            Rewired.Player.Release("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
 
             Assert.True(surfboard.IsDone());
             Assert.True(RememberAchievements.achievementsData.surfboardUsed[4]);
-            Assert.True(Achieved(InkedAchievement.ACH_SKILL_1));
+            Assert.True(World.Achieved(InkedAchievement.ACH_SKILL_1));
             Assert.True(Samuel.samuelTran.position.z > 7f);
             Assert.Empty(Engine.exceptions);
         }

@@ -21,14 +21,6 @@ namespace Inked.Tests
             return conveyorBelt;
         }
 
-        private static Rigidbody Box(Vector3 position)
-        {
-            GameObject box = new GameObject("Box");
-            box.transform.position = position;
-            box.AddComponent<BoxCollider>();
-            return box.AddComponent<Rigidbody>();
-        }
-
         // The downhill slope from z 10 to z 30: Sam slides down it with the camera tilted and the
         // paper tilted by the Creator; loose bodies on the slope are pushed downhill.
         [Fact]
@@ -45,7 +37,7 @@ namespace Inked.Tests
             puzzle.forceAreaDimensions = new Vector3(20f, 4f, 20f);
             puzzle.busSpawnTransform = World.Child(slope, "BusSpawns").transform;
             slope.SetActive(true);
-            Rigidbody box = Box(new Vector3(8f, 1f, 15f));
+            Rigidbody box = World.Body("Box", new Vector3(8f, 1f, 15f));
             Transform camera = CameraFollow.mainCamera.transform;
             Vector3 startAngles = camera.eulerAngles;
             Engine.Run(2.5f);
@@ -77,21 +69,8 @@ namespace Inked.Tests
         public void BalloonRisesOnceTheBurnerIsAllBurningWithSamAboard()
         {
             World.Level();
-            GameObject firePrefab = Engine.Prefab("DesertFire");
-            firePrefab.AddComponent<FireBurning>();
-            InkedPrefabs.inkedPrefabs.desertFirePrefab = firePrefab;
-
-            GameObject burner = new GameObject("Burner");
-            burner.SetActive(false);
-            burner.transform.position = new Vector3(0f, 2f, 10f);
-            burner.AddComponent<BoxCollider>();
-            GameObject positions = World.Child(burner, "FirePositions");
-            World.Child(positions, "FirePosition0").transform.localPosition = new Vector3(-0.5f, 0f, 0f);
-            World.Child(positions, "FirePosition1").transform.localPosition = new Vector3(0.5f, 0f, 0f);
-            BurnableObject burnable = burner.AddComponent<BurnableObject>();
-            burnable.burnAreaDimensions = new Vector3(3f, 2f, 2f);
-            burnable.objectHeightOffset = 0f;
-            burner.SetActive(true);
+            World.DesertFirePrefab();
+            BurnableObject burnable = World.Burnable(new Vector3(0f, 2f, 10f), 2);
 
             GameObject balloon = new GameObject("Balloon");
             balloon.transform.position = new Vector3(0f, 0f, 10f);
@@ -118,12 +97,7 @@ namespace Inked.Tests
 
             // off the balloon, the burner lit
             Samuel.samuelTran.position = new Vector3(0f, 0f, 5f);
-            GameObject fire = new GameObject("Fire");
-            fire.transform.position = new Vector3(-1f, 2f, 10f);
-            fire.AddComponent<BoxCollider>().isTrigger = true;
-            FireBurning burning = fire.AddComponent<FireBurning>();
-            burning.canBurn = true;
-            burning.fallDown = false;
+            World.Campfire(new Vector3(-1f, 2f, 10f));
             Assert.True(Engine.RunUntil(() => burnable.IsAllBurning(), 5f));
             Engine.Run(1f);
             Assert.True(rise.IsAtStart());
@@ -188,8 +162,8 @@ namespace Inked.Tests
         {
             World.Level();
             ConveyorBelt belt = Belt(new Vector3(0f, 0.25f, 10f));
-            Rigidbody onBelt = Box(new Vector3(-1f, 1f, 10f));
-            Rigidbody beside = Box(new Vector3(-1f, 1f, 14f));
+            Rigidbody onBelt = World.Body("Box", new Vector3(-1f, 1f, 10f));
+            Rigidbody beside = World.Body("Box", new Vector3(-1f, 1f, 14f));
             Engine.Run(1f);
             Assert.Equal(0f, onBelt.position.x, 1);
             Assert.Equal(-1f, beside.position.x);
@@ -205,7 +179,7 @@ namespace Inked.Tests
             // a belt that is not working carries nothing
             ConveyorBelt stopped = Belt(new Vector3(0f, 0.25f, 20f));
             stopped.isWorking = false;
-            Rigidbody onStopped = Box(new Vector3(-1f, 1f, 20f));
+            Rigidbody onStopped = World.Body("Box", new Vector3(-1f, 1f, 20f));
             Engine.Run(1f);
             Assert.Equal(-1f, onStopped.position.x);
             Assert.Empty(Engine.exceptions);

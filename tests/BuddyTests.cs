@@ -5,25 +5,6 @@ namespace Inked.Tests
 {
     public class BuddyTests : GameTest
     {
-        // A walking character (the buddy or Love) as its prefab holds it, standing on the floor.
-        private static GameObject Walker<TController, TCharacter>(string name, Vector3 position)
-            where TController : Component where TCharacter : Component
-        {
-            GameObject go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.position = position;
-            go.AddComponent<Rigidbody>();
-            CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
-            capsule.center = new Vector3(0f, 0.5f, 0f);
-            capsule.height = 1f;
-            capsule.radius = 0.25f;
-            go.AddComponent<Animator>();
-            go.AddComponent<TController>();
-            go.AddComponent<TCharacter>();
-            go.SetActive(true);
-            return go;
-        }
-
         // A parent of hidden waypoint markers.
         private static Transform Checkpoints(GameObject parent, params Vector3[] points)
         {
@@ -52,7 +33,7 @@ namespace Inked.Tests
         public void BuddyCutsceneTemplateWalksTheBuddyWhenSamEnters()
         {
             Samuel sam = World.Level();
-            GameObject buddy = Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
+            GameObject buddy = World.Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
             BuddyCutsceneTemplate cutscene = new GameObject("BuddyCutscene").AddComponent<BuddyCutsceneTemplate>();
             cutscene.transform.position = new Vector3(10f, 0f, 0f);
             cutscene.buddyCheckpoints = Checkpoints(World.Child(cutscene.gameObject, "Checkpoints"),
@@ -78,7 +59,7 @@ namespace Inked.Tests
         public void CancelBuddyActionStopsTheTemplateWalk()
         {
             Samuel sam = World.Level();
-            GameObject buddy = Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
+            GameObject buddy = World.Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
             BuddyCutsceneTemplate cutscene = new GameObject("BuddyCutscene").AddComponent<BuddyCutsceneTemplate>();
             cutscene.buddyCheckpoints = Checkpoints(World.Child(cutscene.gameObject, "Checkpoints"),
                 new Vector3(2f, 0f, 0f), new Vector3(2f, 0f, 20f));
@@ -106,7 +87,7 @@ namespace Inked.Tests
         public void BuddyAreaTriggerSpawnWalksItsWaypointsAndWaitsForSam()
         {
             Samuel sam = World.Level();
-            GameObject buddy = Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
+            GameObject buddy = World.Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
             BuddyAreaTriggerSpawn area = new GameObject("BuddyArea").AddComponent<BuddyAreaTriggerSpawn>();
             Checkpoints(area.gameObject, new Vector3(5f, 0f, 0f), new Vector3(5f, 0f, 3f), new Vector3(5f, 0f, 6f));
             area.spawnTriggerPosition = new Vector3(0f, 0f, -10f);
@@ -150,7 +131,7 @@ namespace Inked.Tests
         public void BuddySwitchholeCutscenePushesTheSphereWhileSamWaits()
         {
             Samuel sam = World.Level();
-            GameObject buddy = Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
+            GameObject buddy = World.Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
             BuddySwitchholeCutscene cutscene = new GameObject("Switchhole").AddComponent<BuddySwitchholeCutscene>();
             cutscene.buddyCheckpoints = Checkpoints(World.Child(cutscene.gameObject, "Checkpoints"),
                 new Vector3(6f, 0f, 0f), new Vector3(6f, 0f, 2f), new Vector3(6f, 0f, 5f));
@@ -183,7 +164,7 @@ namespace Inked.Tests
         public void BuddyIntroCutsceneWaitsUntilTheBuddyIsFree()
         {
             Samuel sam = World.Level();
-            GameObject buddy = Walker<BuddyController, Buddy>("Buddy", new Vector3(3f, 0f, 0f));
+            GameObject buddy = World.Walker<BuddyController, Buddy>("Buddy", new Vector3(3f, 0f, 0f));
             BuddyIntroCutscene cutscene = new GameObject("BuddyIntro").AddComponent<BuddyIntroCutscene>();
             cutscene.buddyCheckpoints = Checkpoints(World.Child(cutscene.gameObject, "Checkpoints"),
                 new Vector3(3f, 0f, 2f), new Vector3(3f, 0f, 4f), new Vector3(3f, 0f, 6f), new Vector3(3f, 0f, 30f));
@@ -205,8 +186,8 @@ namespace Inked.Tests
         public void ADrawnObjectHittingTheBuddyOrLoveIsBlastedAway()
         {
             World.Level();
-            Walker<BuddyController, Buddy>("Buddy", new Vector3(-5f, 0f, 0f));
-            Walker<LoveController, Love>("Love", new Vector3(5f, 0f, 0f));
+            World.Walker<BuddyController, Buddy>("Buddy", new Vector3(-5f, 0f, 0f));
+            World.Walker<LoveController, Love>("Love", new Vector3(5f, 0f, 0f));
 
             Rigidbody hitsBuddy = DrawnCube(new Vector3(-5f, 0.5f, 0.6f), "BlueObject");
             Rigidbody hitsLove = DrawnCube(new Vector3(5f, 0.5f, 0.6f), "BlueObject");
@@ -241,7 +222,7 @@ namespace Inked.Tests
         public void LoveRunsToTheMudWhenSamWalksOn()
         {
             Samuel sam = World.Level();
-            GameObject love = Walker<LoveController, Love>("Love", new Vector3(-30f, 0f, 0f));
+            GameObject love = World.Walker<LoveController, Love>("Love", new Vector3(-30f, 0f, 0f));
             FataMorganaPuzzle puzzle = new GameObject("FataMorgana").AddComponent<FataMorganaPuzzle>();
             puzzle.hiddenObjects = new GameObject("Hidden");
             puzzle.checkpoint = new GameObject("Checkpoint").AddComponent<CheckPoint>();

@@ -40,9 +40,7 @@ namespace Inked.Tests
 
         private static void Tab()
         {
-            Input.SetKey(KeyCode.Tab, true);
-            Engine.Step();
-            Input.SetKey(KeyCode.Tab, false);
+            World.TapKey(KeyCode.Tab);
             Engine.Step();
         }
 

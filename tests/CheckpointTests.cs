@@ -8,37 +8,6 @@ namespace Inked.Tests
 {
     public class CheckpointTests : GameTest
     {
-        // A level whose Sam can die and be redrawn at his last checkpoint.
-        private static Samuel Level()
-        {
-            Samuel sam = World.Level();
-            World.Drawing(0);
-            World.Respawn(sam);
-            return sam;
-        }
-
-        private static CheckPoint Checkpoint(Vector3 position, Vector3 respawnPosition)
-        {
-            CheckPoint checkpoint = new GameObject("CheckPoint").AddComponent<CheckPoint>();
-            checkpoint.transform.position = position;
-            checkpoint.respawnPosition = respawnPosition;
-            checkpoint.distance = 2f;
-            return checkpoint;
-        }
-
-        private static SwitchableDoor Door(Vector3 position)
-        {
-            GameObject door = new GameObject("Door");
-            door.transform.position = position;
-            door.AddComponent<Rigidbody>().isKinematic = true;
-            door.AddComponent<BoxCollider>();
-            SwitchableDoor switchable = door.AddComponent<SwitchableDoor>();
-            switchable.finalPosition = new Vector3(0f, 3f, 0f);
-            switchable.openDuration = 1f;
-            door.AddComponent<RememberSwitchableDoor>().id = 101;
-            return switchable;
-        }
-
         private static void AssertNear(Vector3 expected, Vector3 actual)
         {
             Assert.True(Vector3.Distance(expected, actual) < 0.1f, "expected " + expected + ", got " + actual.x + " " + actual.y + " " + actual.z);
@@ -54,14 +23,12 @@ namespace Inked.Tests
         [Fact]
         public void DeathInAKillAreaRespawnsSamAtTheLastCheckpoint()
         {
-            Level();
-            Checkpoint(new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, -1f));
-            CheckPoint second = Checkpoint(new Vector3(20f, 0f, 0f), new Vector3(0f, 0f, 2f));
-            SwitchableDoor door = Door(new Vector3(30f, 1f, 0f));
-            KillArea hole = new GameObject("KillArea").AddComponent<KillArea>();
-            hole.transform.position = new Vector3(-20f, 0f, 0f);
-            hole.killAreaShape = KillAreaShape.Box;
-            hole.killDimensions = new Vector3(4f, 2f, 4f);
+            World.RespawnLevel();
+            World.Checkpoint(new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, -1f));
+            CheckPoint second = World.Checkpoint(new Vector3(20f, 0f, 0f), new Vector3(0f, 0f, 2f));
+            SwitchableDoor door = World.Door(new Vector3(30f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            door.gameObject.AddComponent<RememberSwitchableDoor>().id = 101;
+            World.KillArea(new Vector3(-20f, 0f, 0f), new Vector3(4f, 2f, 4f), SamuelDeathType.FallInHole);
             Engine.Run(1f);
             AssertNear(new Vector3(0f, 0f, -1f), Samuel.respawnPos);
 
@@ -99,7 +66,7 @@ namespace Inked.Tests
         [Fact]
         public void SplatDeathHidesSamUntilTheRedraw()
         {
-            Samuel sam = Level();
+            Samuel sam = World.RespawnLevel();
             Engine.Run(1f);
             Samuel.SetRespawnPosition(new Vector3(5f, 0f, 5f));
             InkedSaveLoad.SaveLocal();
@@ -124,7 +91,7 @@ namespace Inked.Tests
         [Fact]
         public void SamHurtHurtsOnceAndKillsOnTheSecondHurt()
         {
-            Samuel sam = Level();
+            Samuel sam = World.RespawnLevel();
             Engine.Run(6f);
 
             Samuel.SamHurt(SamuelDeathType.Spikes);
@@ -153,7 +120,7 @@ namespace Inked.Tests
             CheckpointCherryTree tree = null;
             Engine.sceneBuilder = name =>
             {
-                Level();
+                World.RespawnLevel();
                 tree = CherryTree(new Vector3(30f, 0f, 0f));
             };
             SceneManager.LoadScene("act1_3_pillars_v4");

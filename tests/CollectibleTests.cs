@@ -1,4 +1,3 @@
-using Rewired;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -7,13 +6,6 @@ namespace Inked.Tests
 {
     public class CollectibleTests : GameTest
     {
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
         // A bird cage: a penhen behind a snap-on door that Sam slides up.
         private static SecretPenhen Penhen(Vector3 position, int index)
         {
@@ -35,19 +27,23 @@ namespace Inked.Tests
 
         private static void OpenCage()
         {
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(4f);
-            Player.SetAxis("Move Vertical", 0f);
-            Tap("Interact");
+            World.HoldAxis("Move Vertical", 1f, 4f);
+            World.Tap("Interact");
             Engine.Run(5f);
         }
 
-        private static bool Achieved(InkedAchievement achievement)
+        // A level with the Steam stats object, its first birds already freed.
+        private static void Level(int birdsFreed)
         {
-            SteamUserStats.GetAchievement(achievement.ToString(), out bool achieved);
-            return achieved;
+            World.Level();
+            new GameObject("SteamStats").AddComponent<SteamStatsAndAchievements>();
+            Engine.Step();
+            for (int i = 0; i < birdsFreed; i++)
+            {
+                RememberGameState.gameState.penhenCollected[i] = true;
+            }
         }
 
         // Sam slides a cage door open: the fifth bird freed is marked and saved, the counter shows
@@ -56,13 +52,7 @@ namespace Inked.Tests
         public void FreeingThePenhenSavesItShowsTheCounterAndUnlocksTheBirdAchievement()
         {
             SteamAPI.clientRunning = true;
-            World.Level();
-            new GameObject("SteamStats").AddComponent<SteamStatsAndAchievements>();
-            Engine.Step();
-            for (int i = 0; i < 4; i++)
-            {
-                RememberGameState.gameState.penhenCollected[i] = true;
-            }
+            Level(4);
             SecretPenhen penhen = Penhen(new Vector3(0f, 0.5f, 1.5f), 7);
             Engine.Run(1f);
 
@@ -72,8 +62,8 @@ namespace Inked.Tests
             Assert.True(penhen.penHenAnimator.GetBool("release"));
             Assert.True(RememberGameState.gameState.penhenCollected[7]);
             Assert.Equal("5", Object.FindObjectOfType<InkedUISecretsCounter>().countText.text);
-            Assert.True(Achieved(InkedAchievement.ACH_BIRDS_1));
-            Assert.False(Achieved(InkedAchievement.ACH_BIRDS_2));
+            Assert.True(World.Achieved(InkedAchievement.ACH_BIRDS_1));
+            Assert.False(World.Achieved(InkedAchievement.ACH_BIRDS_2));
 
             RememberGameState.gameState = null;
             Game.LoadGame();
@@ -89,13 +79,7 @@ namespace Inked.Tests
         public void TwentiethBirdUnlocksEveryBirdAchievementAndTheFinalFlockFlies()
         {
             SteamAPI.clientRunning = true;
-            World.Level();
-            new GameObject("SteamStats").AddComponent<SteamStatsAndAchievements>();
-            Engine.Step();
-            for (int i = 0; i < 19; i++)
-            {
-                RememberGameState.gameState.penhenCollected[i] = true;
-            }
+            Level(19);
             GameObject flockGo = new GameObject("FinalFightPenhens");
             flockGo.SetActive(false);
             flockGo.transform.position = new Vector3(10f, 0f, 0f);
@@ -122,9 +106,9 @@ namespace Inked.Tests
             Engine.Run(0.5f);
 
             OpenCage();
-            Assert.True(Achieved(InkedAchievement.ACH_BIRDS_1));
-            Assert.True(Achieved(InkedAchievement.ACH_BIRDS_2));
-            Assert.True(Achieved(InkedAchievement.ACH_BIRDS_3));
+            Assert.True(World.Achieved(InkedAchievement.ACH_BIRDS_1));
+            Assert.True(World.Achieved(InkedAchievement.ACH_BIRDS_2));
+            Assert.True(World.Achieved(InkedAchievement.ACH_BIRDS_3));
 
             Samuel.samuelTran.position = new Vector3(10f, 0f, 0f);
             Engine.Run(0.5f);
@@ -137,13 +121,7 @@ namespace Inked.Tests
         [Fact]
         public void FreeingABirdWithoutSteamUnlocksNothing()
         {
-            World.Level();
-            new GameObject("SteamStats").AddComponent<SteamStatsAndAchievements>();
-            Engine.Step();
-            for (int i = 0; i < 4; i++)
-            {
-                RememberGameState.gameState.penhenCollected[i] = true;
-            }
+            Level(4);
             Penhen(new Vector3(0f, 0.5f, 1.5f), 4);
             Engine.Run(1f);
 
@@ -151,7 +129,7 @@ namespace Inked.Tests
             Assert.Equal(5, RememberGameState.CollectedPenhens());
             SteamAPI.clientRunning = true;
             SteamAPI.Init();
-            Assert.False(Achieved(InkedAchievement.ACH_BIRDS_1));
+            Assert.False(World.Achieved(InkedAchievement.ACH_BIRDS_1));
             Assert.Empty(Engine.exceptions);
         }
 
@@ -175,7 +153,7 @@ namespace Inked.Tests
             speaker.door = penhen.door;
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(0.5f);
             Assert.False(penhen.door.IsSnappedOn());
 
@@ -218,14 +196,14 @@ namespace Inked.Tests
             Assert.Equal("1", Object.FindObjectOfType<InkedUISecretsCounter>().countText.text);
             Assert.True(Samuel.samuelController.CanControl());
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(secret.IsTranslated());
             Assert.True(Object.FindObjectOfType<InkedUI>().secretBackground.activeSelf);
             Assert.Equal("The Pen", Object.FindObjectOfType<InkedUI>().secretBackground.transform.GetChild(0).GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
 
             Engine.Run(0.5f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(secret.IsTranslated());
             Assert.False(Object.FindObjectOfType<InkedUI>().secretBackground.activeSelf);

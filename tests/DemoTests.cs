@@ -1,5 +1,4 @@
 using System.Linq;
-using Rewired;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -69,9 +68,7 @@ namespace Inked.Tests
         {
             Build(true);
             Load("DemoEnd");
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(1f);
-            Player.SetAxis("Move Horizontal", 0f);
+            World.HoldAxis("Move Horizontal", 1f, 1f);
             Assert.False(Samuel.samuelController.CanControl());
             Assert.False(Samuel.samuelController.CanDraw());
             Assert.InRange(Samuel.samuelTran.position.x, -0.01f, 0.01f);

@@ -25,10 +25,7 @@ namespace Inked.Tests
         // freeze shows in the camera's chromatic aberration (a straight curve).
         private static MountainPassPuzzle MountainPass()
         {
-            GameObject camera = CameraFollow.mainCamera.gameObject;
-            camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
-            camera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
-            camera.AddComponent<UnityStandardAssets.ImageEffects.Fisheye>();
+            World.HeatAndColdEffects();
             new GameObject("DrawnObjects").AddComponent<DrawnObjects>();
             GameObject snow = new GameObject("WindSnow");
             snow.AddComponent<ParticleSystem>();
@@ -113,27 +110,6 @@ namespace Inked.Tests
             return burnable;
         }
 
-        private static SwitchableDoor Door(Vector3 position, Vector3 finalPosition)
-        {
-            GameObject door = new GameObject("Door");
-            door.transform.position = position;
-            door.AddComponent<Rigidbody>().isKinematic = true;
-            SwitchableDoor switchableDoor = door.AddComponent<SwitchableDoor>();
-            switchableDoor.finalPosition = finalPosition;
-            return switchableDoor;
-        }
-
-        private static FireBurning Campfire(Vector3 position)
-        {
-            GameObject fire = new GameObject("Campfire");
-            fire.transform.position = position;
-            fire.AddComponent<BoxCollider>().isTrigger = true;
-            FireBurning burning = fire.AddComponent<FireBurning>();
-            burning.fallDown = false;
-            burning.canBurn = true;
-            return burning;
-        }
-
         // The lighthouse at (20, 0, 0): the coal chunk goes to its foot, the three fires are up
         // the tower; the water door, the burn platform and its door, the big fire and the boat.
         private static LighthousePuzzle Lighthouse(CoalChunk coalChunk)
@@ -153,8 +129,8 @@ namespace Inked.Tests
             waterDoor.AddComponent<Rigidbody>().isKinematic = true;
             puzzle.waterDoor = waterDoor.AddComponent<SnapOnDoor>();
             puzzle.waterDoor.useHandTransform = World.Child(waterDoor, "Hand").transform;
-            puzzle.burnPlatform = Door(new Vector3(25f, 0f, 0f), new Vector3(0f, 10f, 0f));
-            puzzle.burnPlatformDoor = Door(new Vector3(26f, 0f, 0f), new Vector3(0f, 3f, 0f));
+            puzzle.burnPlatform = World.SwitchableDoor(new Vector3(25f, 0f, 0f), new Vector3(0f, 10f, 0f));
+            puzzle.burnPlatformDoor = World.SwitchableDoor(new Vector3(26f, 0f, 0f), new Vector3(0f, 3f, 0f));
             puzzle.bigFire = Burnable(new Vector3(25f, 20f, 0f));
             puzzle.boat = new GameObject("Boat").transform;
             puzzle.boat.position = new Vector3(40f, 0f, 0f);
@@ -166,24 +142,11 @@ namespace Inked.Tests
             return puzzle;
         }
 
-        private static CoalChunk CoalChunk(Vector3 position)
-        {
-            GameObject coal = new GameObject("CoalChunk");
-            coal.SetActive(false);
-            coal.transform.position = position;
-            coal.AddComponent<BoxCollider>();
-            CoalChunk chunk = coal.AddComponent<CoalChunk>();
-            chunk.fireToInstantate = Engine.Prefab("CoalFire");
-            chunk.fireToInstantate.AddComponent<FireBurning>();
-            coal.SetActive(true);
-            return chunk;
-        }
-
         [Fact]
         public void LighthouseFiresLightWhenTheBurningCoalChunkReachesIt()
         {
             World.Level();
-            CoalChunk chunk = CoalChunk(new Vector3(20f, 0.5f, 0f));
+            CoalChunk chunk = World.CoalChunk(new Vector3(20f, 0.5f, 0f));
             LighthousePuzzle puzzle = Lighthouse(chunk);
 
             // the chunk at the lighthouse, but not burning
@@ -192,7 +155,7 @@ namespace Inked.Tests
 
             // lit at a campfire away from the lighthouse: not yet
             chunk.transform.position = new Vector3(-10f, 0.5f, 5f);
-            Campfire(new Vector3(-10f, 0.5f, 5.5f));
+            World.Campfire(new Vector3(-10f, 0.5f, 5.5f));
             Assert.True(Engine.RunUntil(() => chunk.IsBurning(), 2f));
             Engine.Run(1f);
             Assert.False(puzzle.b1.startedBurning);
@@ -223,7 +186,7 @@ namespace Inked.Tests
             }
             GameObject target = new GameObject("HerdTarget");
             target.transform.position = new Vector3(40f, 0.5f, 60f);
-            CoalChunk chunk = CoalChunk(new Vector3(-10f, 0.5f, 5f));
+            CoalChunk chunk = World.CoalChunk(new Vector3(-10f, 0.5f, 5f));
             GameObject trigger = new GameObject("BuffaloHerdPuzzle");
             trigger.SetActive(false);
             trigger.transform.position = new Vector3(20f, 0f, 0f);
@@ -242,7 +205,7 @@ namespace Inked.Tests
             Assert.Equal(new Vector3(40f, 0.5f, 0f), buffaloes[0].transform.position);
 
             chunk.transform.position = new Vector3(-10f, 0.5f, 5f);
-            Campfire(new Vector3(-10f, 0.5f, 5.5f));
+            World.Campfire(new Vector3(-10f, 0.5f, 5.5f));
             Assert.True(Engine.RunUntil(() => chunk.IsBurning(), 2f));
             chunk.transform.position = new Vector3(20f, 0.5f, 0f);
             Engine.Run(2f);

@@ -9,9 +9,7 @@ namespace Inked.Tests
     {
         private static void PressG()
         {
-            Input.SetKey(KeyCode.G, true);
-            Engine.Step();
-            Input.SetKey(KeyCode.G, false);
+            World.TapKey(KeyCode.G);
             Engine.Step();
         }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -7,46 +6,11 @@ namespace Inked.Tests
 {
     public class DrawingTests : GameTest
     {
-        // Where the mouse moves on the wheel to hover a slot (InkedInput.hoverIndex).
-        private static readonly Vector2[] wheelDirections =
-        {
-            new Vector2(0f, 1f), new Vector2(1f, 0.3f), new Vector2(1f, -0.3f),
-            new Vector2(0f, -1f), new Vector2(-1f, -0.3f), new Vector2(-1f, 0.3f)
-        };
-
+        // A tap and the frame that sees its release.
         private static void Tap(string action)
         {
-            Player.Press(action);
+            World.Tap(action);
             Engine.Step();
-            Player.Release(action);
-            Engine.Step();
-        }
-
-        private static void PointAt(Vector3 world)
-        {
-            Input.mousePosition = CameraFollow.mainCamera.WorldToScreenPoint(world);
-        }
-
-        // Holds the wheel open, moves the mouse to the slot and lets go, as a player picks an object.
-        private static void ChooseOnWheel(int slot)
-        {
-            Input.mousePosition = new Vector3(960f, 540f, 0f);
-            Player.Press("WheelOn");
-            Engine.Step();
-            Input.mousePosition += (Vector3)(100f * wheelDirections[slot]);
-            Engine.Step();
-            Player.Release("WheelOn");
-            Engine.Step();
-        }
-
-        // Chooses the slot, moves the sketch to the point and clicks Draw.
-        private static void DrawAt(int slot, Vector3 world)
-        {
-            ChooseOnWheel(slot);
-            PointAt(world);
-            Engine.Run(0.3f);
-            Tap("Draw");
-            Engine.Run(0.5f);
         }
 
         private static GameObject[] Drawn()
@@ -72,14 +36,14 @@ namespace Inked.Tests
             Assert.True(ChargeShown(0) && ChargeShown(1) && ChargeShown(2));
             Assert.True(InkedUIWheel.wheel.activeNormal.GetChild(0).gameObject.activeSelf);
 
-            ChooseOnWheel(0);
+            World.ChooseOnWheel(0);
             Sketch sketch = Object.FindObjectOfType<Sketch>();
             Assert.NotNull(sketch);
             Assert.Equal(Sketch.SketchType.Cube, sketch.sketchType);
             Assert.True(ObjectsScript.objectsScript.IsAdding());
             Assert.Equal(1f, Time.timeScale);
 
-            PointAt(new Vector3(3.2f, 0f, 1.9f));
+            World.PointAt(new Vector3(3.2f, 0f, 1.9f));
             Engine.Run(0.3f);
             Assert.True(Vector3.Distance(new Vector3(3f, 0.5f, 2f), sketch.transform.position) < 0.05f);
             Tap("Draw");
@@ -108,17 +72,17 @@ namespace Inked.Tests
             World.Level();
             World.Drawing(1);
             Engine.Run(1f);
-            DrawAt(0, new Vector3(3f, 0f, 2f));
+            World.DrawAt(0, new Vector3(3f, 0f, 2f));
             Assert.Single(Drawn());
             Assert.Equal(0, ObjectsScript.ChargesLeft(0));
             Assert.False(InkedUIWheel.wheel.activeNormal.GetChild(0).gameObject.activeSelf);
 
-            ChooseOnWheel(1);
+            World.ChooseOnWheel(1);
             Assert.Null(Object.FindObjectOfType<Sketch>());
             Assert.False(ObjectsScript.objectsScript.IsAdding());
 
             ObjectsScript.objectsScript.ChargePlusInstant(0);
-            ChooseOnWheel(4);
+            World.ChooseOnWheel(4);
             Assert.Null(Object.FindObjectOfType<Sketch>());
             Tap("Draw");
             Engine.Run(0.5f);
@@ -137,12 +101,12 @@ namespace Inked.Tests
             noDrawing.tag = "NoDrawing";
             Engine.Run(1f);
 
-            DrawAt(0, new Vector3(4f, 0f, 0f));
+            World.DrawAt(0, new Vector3(4f, 0f, 0f));
             Assert.Empty(Drawn());
             Assert.Equal(3, ObjectsScript.ChargesLeft(0));
             Assert.True(Object.FindObjectOfType<forbidden>().gameObject.activeSelf);
 
-            PointAt(Samuel.samuelTran.position);
+            World.PointAt(Samuel.samuelTran.position);
             Engine.Run(0.3f);
             Tap("Draw");
             Assert.Empty(Drawn());
@@ -151,7 +115,7 @@ namespace Inked.Tests
             GameObject block = new GameObject("Block");
             block.transform.position = new Vector3(-3f, 0.5f, 2f);
             block.AddComponent<BoxCollider>();
-            PointAt(new Vector3(-3f, 0f, 2f));
+            World.PointAt(new Vector3(-3f, 0f, 2f));
             Engine.Run(0.3f);
             Assert.Null(Object.FindObjectOfType<forbidden>());
             Tap("Draw");
@@ -169,14 +133,14 @@ namespace Inked.Tests
             World.Drawing(3, 1);
             ObjectsScript.objectsScript.haveBlower = true;
             Engine.Run(1f);
-            DrawAt(0, new Vector3(3f, 0f, 2f));
-            DrawAt(1, new Vector3(-3f, 0f, 2f));
-            DrawAt(4, new Vector3(0f, 0f, 4f));
+            World.DrawAt(0, new Vector3(3f, 0f, 2f));
+            World.DrawAt(1, new Vector3(-3f, 0f, 2f));
+            World.DrawAt(4, new Vector3(0f, 0f, 4f));
             Assert.Equal(3, Drawn().Length);
             Assert.Equal(1, ObjectsScript.ChargesLeft(0));
             Assert.Equal(0, ObjectsScript.ChargesLeft(1));
 
-            PointAt(new Vector3(3f, 0.5f, 2f));
+            World.PointAt(new Vector3(3f, 0.5f, 2f));
             Tap("Draw");
             Assert.Equal(2, ObjectsScript.ChargesLeft(0));
             Engine.Run(1f);
@@ -198,13 +162,13 @@ namespace Inked.Tests
             World.Level();
             World.Drawing(0, 1);
             Engine.Run(1f);
-            ChooseOnWheel(4);
+            World.ChooseOnWheel(4);
             Engine.Step();
             Sketch sketch = Object.FindObjectOfType<Sketch>();
             Assert.Equal(180f, sketch.transform.eulerAngles.y, 1);
             Tap("RotateLeft");
             Assert.Equal(90f, sketch.transform.eulerAngles.y, 1);
-            PointAt(new Vector3(2f, 0f, 2f));
+            World.PointAt(new Vector3(2f, 0f, 2f));
             Engine.Run(0.3f);
             Tap("Draw");
 
@@ -223,9 +187,9 @@ namespace Inked.Tests
             World.Level();
             World.Drawing(1, 1, 1);
             Engine.Run(1f);
-            DrawAt(0, new Vector3(3f, 0f, 2f));
-            DrawAt(4, new Vector3(-3f, 0f, 2f));
-            DrawAt(5, new Vector3(0f, 0f, 4f));
+            World.DrawAt(0, new Vector3(3f, 0f, 2f));
+            World.DrawAt(4, new Vector3(-3f, 0f, 2f));
+            World.DrawAt(5, new Vector3(0f, 0f, 4f));
             Assert.Equal(new[] { 0, 0, 0 }, new[] { ObjectsScript.ChargesLeft(0), ObjectsScript.ChargesLeft(1), ObjectsScript.ChargesLeft(2) });
             GameObject[] drawn = Drawn();
 
@@ -254,7 +218,7 @@ namespace Inked.Tests
             objects.haveTurbine = true;
             objects.haveBlackCharges = 1;
             Engine.Run(1f);
-            DrawAt(5, new Vector3(3f, 0f, 2f));
+            World.DrawAt(5, new Vector3(3f, 0f, 2f));
             DrawnRealFire realFire = Assert.Single(Drawn()).GetComponent<DrawnRealFire>();
             Assert.Equal(0, ObjectsScript.ChargesLeft(2));
             Assert.Equal(0, ObjectsScript.ChargesLeft(3));
@@ -263,7 +227,7 @@ namespace Inked.Tests
             Assert.True(realFire.realFireParent.activeSelf);
 
             objects.ChargePlusInstant(3);
-            DrawAt(4, new Vector3(-3f, 0f, 2f));
+            World.DrawAt(4, new Vector3(-3f, 0f, 2f));
             GameObject wind = Drawn()[1];
             Assert.NotNull(wind.GetComponent<DrawnRealWind>());
             Assert.Equal(0, ObjectsScript.ChargesLeft(1));
@@ -291,16 +255,16 @@ namespace Inked.Tests
             wall.AddComponent<ColliderOffWhenDrawing>().objectTypes = new[] { Sketch.SketchType.Cube };
             Engine.Run(1f);
 
-            ChooseOnWheel(0);
+            World.ChooseOnWheel(0);
             Engine.Step();
             Assert.False(collider.enabled);
-            PointAt(new Vector3(3f, 0f, 2f));
+            World.PointAt(new Vector3(3f, 0f, 2f));
             Engine.Run(0.3f);
             Tap("Draw");
             Engine.Step();
             Assert.True(collider.enabled);
 
-            ChooseOnWheel(1);
+            World.ChooseOnWheel(1);
             Engine.Step();
             Assert.True(ObjectsScript.objectsScript.IsAdding());
             Assert.True(collider.enabled);

@@ -286,9 +286,7 @@ namespace Inked.Tests
             Engine.Run(0.5f);
             Assert.Empty(Object.FindObjectsOfType<Leaf>());
 
-            Input.SetKey(KeyCode.H, true);
-            Engine.Step();
-            Input.SetKey(KeyCode.H, false);
+            World.TapKey(KeyCode.H);
             Engine.Run(0.2f);
             Leaf[] leaves = Object.FindObjectsOfType<Leaf>();
             Assert.Equal(3, leaves.Length);

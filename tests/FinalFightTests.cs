@@ -71,7 +71,10 @@ namespace Inked.Tests
         // The end of the final fight, as the last scene holds it, with its three ending cutscenes.
         private static FinalFightEnd End(SecretReveal secret, FinalFightPenhens penhens)
         {
-            World.CreatorArms();
+            if (GameObject.Find("Creator Arms") == null)
+            {
+                World.CreatorArms();
+            }
             World.Apartment();
             GameObject sickness = new GameObject("CreatorSickness");
             sickness.AddComponent<AudioSource>();
@@ -728,9 +731,9 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        // The first two waves of the arena 20 ahead of Sam, the first beginning the second; Sam
-        // holds a black charge and fire, behind a wall that stops the buses and lasers.
-        private static FinalFightFirstWave Waves(out FinalFightSecondWave second)
+        // The arena 20 ahead of Sam, who holds a black charge and fire behind a wall that stops
+        // the buses and lasers.
+        private static GameObject Arena()
         {
             World.CreatorArms();
             SplatterParticle splatter = InkedPrefabs.inkedPrefabs.splatterParticlePrefab.GetComponent<SplatterParticle>();
@@ -743,28 +746,49 @@ namespace Inked.Tests
             wall.transform.position = new Vector3(0f, 1f, 8f);
             wall.transform.localScale = new Vector3(40f, 2f, 1f);
             wall.AddComponent<BoxCollider>();
+            GameObject arena = new GameObject("Arena");
+            arena.transform.position = new Vector3(0f, 0f, 20f);
+            return arena;
+        }
+
+        // A gasbus, its gas plant on its root (the waves find it in children).
+        private static GameObject GasbusPrefab()
+        {
             GameObject gasbus = Engine.Prefab("Gasbus");
-            Gasplant plant = World.Child(gasbus, "Gasplant").AddComponent<Gasplant>();
+            Gasplant plant = gasbus.AddComponent<Gasplant>();
             plant.gasPrefab = Engine.Prefab("Gas");
             plant.gasPrefab.AddComponent<MeshRenderer>();
             plant.gasPrefab.AddComponent<Gas>();
+            return gasbus;
+        }
+
+        private static GameObject LaserPrefab()
+        {
             GameObject laser = Engine.Prefab("Laser");
             laser.AddComponent<MeshRenderer>();
             World.Child(laser, "Beam").AddComponent<LineRenderer>();
             laser.AddComponent<Laser>().laserOn = new Material(laser.GetComponent<Renderer>().material);
-            GameObject scalpel = new GameObject("Scalpel");
-            GameObject dummyScalpel = new GameObject("DummyScalpel");
-            dummyScalpel.AddComponent<MeshRenderer>();
+            return laser;
+        }
+
+        private static FMODUnity.EmitterRef Music()
+        {
             FMODUnity.EmitterRef music = new FMODUnity.EmitterRef { Target = new GameObject("Music").AddComponent<FMODUnity.StudioEventEmitter>() };
             music.Params = new[] { new FMODUnity.ParamRef { Name = "Wave", Value = 1f } };
+            return music;
+        }
 
-            GameObject arena = new GameObject("Arena");
-            arena.transform.position = new Vector3(0f, 0f, 20f);
+        // The first two waves of the arena, the first beginning the second.
+        private static FinalFightFirstWave Waves(out FinalFightSecondWave second)
+        {
+            GameObject arena = Arena();
+            GameObject dummyScalpel = new GameObject("DummyScalpel");
+            dummyScalpel.AddComponent<MeshRenderer>();
             second = World.Child(arena, "SecondWave").AddComponent<FinalFightSecondWave>();
-            second.gasbusPrefab = gasbus;
-            second.scalpel = scalpel;
+            second.gasbusPrefab = GasbusPrefab();
+            second.scalpel = new GameObject("Scalpel");
             second.dummyScalpel = dummyScalpel;
-            second.emitterRef = music;
+            second.emitterRef = Music();
             second.goodSubtitle = second.wrongSubtitle1 = Subtitle("Subtitle");
             second.triggerDimensions = new Vector3(6f, 0f, 6f);
             second.blackInkChargePrefab = BlackCharge();
@@ -773,9 +797,9 @@ namespace Inked.Tests
             first.chargePrefab = Engine.Prefab("InkCharge");
             first.chargePrefab.AddComponent<MeshRenderer>();
             first.busPrefab = BusPrefab();
-            first.laserPrefab = laser;
+            first.laserPrefab = LaserPrefab();
             first.finalFightSecondWave = second;
-            first.emitterRef = music;
+            first.emitterRef = second.emitterRef;
             return first;
         }
 
@@ -807,6 +831,75 @@ namespace Inked.Tests
             Engine.Run(0.1f);
             Assert.Empty(Object.FindObjectsOfType<Laser>());
             Assert.False(CreatorArmsHold("FinalFightPen"));
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The third wave of the arena, with the scalpel and music it shares with the second; it
+        // begins the end of the fight.
+        private static FinalFightThirdWave ThirdWave(GameObject arena, GameObject scalpel, FMODUnity.EmitterRef music)
+        {
+            FinalFightThirdWave third = World.Child(arena, "ThirdWave").AddComponent<FinalFightThirdWave>();
+            third.triggerDimensions = new Vector3(6f, 0f, 6f);
+            third.laserPrefab = LaserPrefab();
+            third.gasbusPrefab = GasbusPrefab();
+            third.buzzsawPrefab = Engine.Prefab("Buzzsaw");
+            third.buzzsawPrefab.AddComponent<MeshRenderer>();
+            third.buzzsawPrefab.AddComponent<Buzzsaw>();
+            third.blackInkChargePrefab = BlackCharge();
+            third.scalpel = scalpel;
+            third.emitterRef = music;
+            third.wrongSubtitle1 = third.wrongSubtitle2 = Subtitle("Subtitle");
+            third.finalFightEnd = End(Secret(new Vector3(40f, 0.5f, 40f)), Penhens(new Vector3(-20f, 5.5f, 0f)));
+            return third;
+        }
+
+        // The second wave: gas cycles, then the Creator's scalpel; it goes on until Sam draws the
+        // real fire at the scalpel, which burns it and begins the third wave. (The third wave is
+        // built only then: its 2000 idle gas particles would double the stand-in's time a frame.)
+        [Fact]
+        public void SecondWaveEndsWithTheRealFireAtTheScalpel()
+        {
+            World.Level();
+            Waves(out FinalFightSecondWave second);
+            Engine.Run(1f);
+            Random.InitState(1); // the Creator then runs the fewest gas cycles (three)
+            second.BeginWave();
+            Assert.True(Engine.RunUntil(() => CreatorArmsHold("FinalFightScalpel"), 70f));
+            Assert.True(second.IsInProgress());
+            FinalFightThirdWave third = ThirdWave(second.transform.parent.gameObject, second.scalpel, second.emitterRef);
+            second.finalFightThirdWave = third;
+
+            Draw(5, new Vector3(2f, 0f, 2f));
+            Assert.True(Engine.RunUntil(() => third.IsInProgress(), 2f));
+            Assert.False(second.IsInProgress());
+            Engine.Run(0.1f);
+            Assert.False(CreatorArmsHold("FinalFightScalpel"));
+            Assert.True(Samuel.isAlive);
+            Assert.Empty(Engine.exceptions);
+        }
+
+        // The third wave: lasers, gas, then buzzsaws; it goes on until Sam draws the real wind,
+        // which throws the scalpel at the Creator and begins the end of the fight.
+        [Fact]
+        public void ThirdWaveEndsWithTheRealWindAfterItsGas()
+        {
+            World.Level();
+            FinalFightThirdWave third = ThirdWave(Arena(), new GameObject("Scalpel"), Music());
+            ObjectsScript.objectsScript.haveTurbine = true; // the real wind needs the turbine and a green charge
+            ObjectsScript.objectsScript.haveGreenCharges = 1;
+            Engine.Run(1f);
+            Random.InitState(2); // the Creator then runs the fewest gas cycles (three)
+            third.BeginWave();
+            Assert.True(Engine.RunUntil(() => CreatorArmsHold("FinalFightPen"), 6f));
+            Assert.True(Engine.RunUntil(() => !CreatorArmsHold("FinalFightPen"), 20f));
+            Assert.True(Engine.RunUntil(() => CreatorArmsHold("FinalFightPen"), 70f));
+            Assert.True(third.IsInProgress());
+
+            Draw(4, new Vector3(2f, 0f, 2f));
+            Assert.True(Engine.RunUntil(() => !third.IsInProgress(), 2f));
+            Assert.False(Samuel.samuelController.CanControl());
+            Assert.True(Engine.RunUntil(() => third.finalFightEnd.endFloorCollider.activeSelf, 10f));
+            Assert.Empty(Object.FindObjectsOfType<Buzzsaw>());
             Assert.Empty(Engine.exceptions);
         }
     }

@@ -6,53 +6,16 @@ namespace Inked.Tests
 {
     public class FireTests : GameTest
     {
-        // The drawn red fire as its prefab is instantiated: tagged RedFire, with a collider.
-        private static Fire DrawnFire(Vector3 position)
-        {
-            GameObject fire = new GameObject("Fire");
-            fire.tag = "RedFire";
-            fire.transform.position = position;
-            fire.AddComponent<BoxCollider>().isTrigger = true;
-            return fire.AddComponent<Fire>();
-        }
-
-        // The desert fire that a burnable object spreads over its fire positions.
-        private static void DesertFirePrefab()
-        {
-            GameObject prefab = Engine.Prefab("DesertFire");
-            prefab.AddComponent<FireBurning>();
-            InkedPrefabs.inkedPrefabs.desertFirePrefab = prefab;
-        }
-
-        // A box that burns, with fire positions along its length.
-        private static BurnableObject Burnable(Vector3 position, int firePositions)
-        {
-            GameObject box = new GameObject("Burnable");
-            box.SetActive(false);
-            box.transform.position = position;
-            box.AddComponent<BoxCollider>();
-            GameObject positions = World.Child(box, "FirePositions");
-            for (int i = 0; i < firePositions; i++)
-            {
-                World.Child(positions, "FirePosition" + i).transform.localPosition = new Vector3(i - (firePositions - 1) * 0.5f, 0f, 0f);
-            }
-            BurnableObject burnable = box.AddComponent<BurnableObject>();
-            burnable.burnAreaDimensions = new Vector3(firePositions + 1f, 2f, 2f);
-            burnable.objectHeightOffset = 0f;
-            box.SetActive(true);
-            return burnable;
-        }
-
         [Fact]
         public void DrawnFireSetsABurnableBurningAndItBurnsDown()
         {
             World.Level();
-            DesertFirePrefab();
-            BurnableObject burnable = Burnable(new Vector3(0f, 0.5f, 5f), 3);
+            World.DesertFirePrefab();
+            BurnableObject burnable = World.Burnable(new Vector3(0f, 0.5f, 5f), 3);
             Engine.Run(1f);
             Assert.False(burnable.startedBurning);
 
-            DrawnFire(new Vector3(-1f, 0.5f, 5f));
+            World.DrawnFire(new Vector3(-1f, 0.5f, 5f));
             Assert.True(Engine.RunUntil(() => burnable.BurnDownStarted(), 10f));
 
             Assert.True(burnable.IsAllBurning());
@@ -70,8 +33,8 @@ namespace Inked.Tests
         public void BurnableNeedsAsManyFiresAsAsked()
         {
             World.Level();
-            DesertFirePrefab();
-            BurnableObject burnable = Burnable(new Vector3(0f, 0.5f, 5f), 2);
+            World.DesertFirePrefab();
+            BurnableObject burnable = World.Burnable(new Vector3(0f, 0.5f, 5f), 2);
             burnable.firesNeededToBurn = 2;
             FireBurning(new Vector3(-0.5f, 0.5f, 5f));
             Engine.Run(2f);
@@ -97,19 +60,13 @@ namespace Inked.Tests
         public void CoalChunkLightsFromADrawnFire()
         {
             World.Level();
-            GameObject coal = new GameObject("CoalChunk");
-            coal.SetActive(false);
-            coal.transform.position = new Vector3(0f, 0.5f, 5f);
-            coal.AddComponent<BoxCollider>();
-            CoalChunk chunk = coal.AddComponent<CoalChunk>();
-            chunk.fireToInstantate = Engine.Prefab("CoalFire");
-            chunk.fireToInstantate.AddComponent<FireBurning>();
+            CoalChunk chunk = World.CoalChunk(new Vector3(0f, 0.5f, 5f));
             chunk.burningFirePosition = new Vector3(0f, 0.3f, 0f);
-            coal.SetActive(true);
+            GameObject coal = chunk.gameObject;
             Engine.Run(1f);
             Assert.False(chunk.IsBurning());
 
-            DrawnFire(new Vector3(0.3f, 0.5f, 5f));
+            World.DrawnFire(new Vector3(0.3f, 0.5f, 5f));
             Assert.True(Engine.RunUntil(() => chunk.IsBurning(), 2f));
             Engine.Step();
             FireBurning fire = coal.GetComponentInChildren<FireBurning>();
@@ -137,14 +94,14 @@ namespace Inked.Tests
             held.finalRotation = new Vector3(90f, 0f, 0f);
             bridge.SetActive(true);
 
-            DrawnFire(new Vector3(-2f, 0.5f, 10f));
+            World.DrawnFire(new Vector3(-2f, 0.5f, 10f));
             Assert.True(Engine.RunUntil(() => held.ropes[0].childCount == 0, 5f));
             Engine.Run(1.5f);
             Assert.False(held.IsBurnedDown());
             Assert.Equal(new Vector3(0f, 1.5f, 10f), bridge.transform.position);
             Assert.Equal(1, held.ropes[1].childCount);
 
-            DrawnFire(new Vector3(2f, 0.5f, 10f));
+            World.DrawnFire(new Vector3(2f, 0.5f, 10f));
             Assert.True(Engine.RunUntil(() => held.IsBurnedDown(), 5f));
             Engine.Run(2.5f);
             Assert.Equal(new Vector3(0f, -0.5f, 10f), bridge.transform.position);
@@ -167,20 +124,17 @@ namespace Inked.Tests
         public void TntExplodesAndPushesBodiesAway()
         {
             World.Level();
-            Tnt.lastBlowTime = -10f;
             GameObject crate = new GameObject("Tnt");
             crate.transform.position = new Vector3(0f, 0.5f, 5f);
             crate.AddComponent<BoxCollider>();
             Tnt tnt = crate.AddComponent<Tnt>();
-            GameObject box = new GameObject("Box");
-            box.transform.position = new Vector3(2f, 0.5f, 5f);
-            box.AddComponent<BoxCollider>();
-            Rigidbody body = box.AddComponent<Rigidbody>();
+            Rigidbody body = World.Body("Box", new Vector3(2f, 0.5f, 5f));
+            GameObject box = body.gameObject;
             body.mass = 1000f;
             Engine.Run(1f);
             Assert.False(tnt.IsExploded());
 
-            DrawnFire(new Vector3(0f, 0.5f, 5.3f));
+            World.DrawnFire(new Vector3(0f, 0.5f, 5.3f));
             Assert.True(Engine.RunUntil(() => tnt.IsExploded(), 2f));
             Engine.Run(1.5f);
             Assert.False(crate.activeSelf);
@@ -207,8 +161,8 @@ namespace Inked.Tests
             Engine.Run(1f);
             Assert.Equal(Vector3.one, bush.transform.localScale);
 
-            Fire fire = DrawnFire(new Vector3(0.5f, 0.5f, 5f));
-            DrawnFire(new Vector3(10.5f, 0.5f, 5f));
+            Fire fire = World.DrawnFire(new Vector3(0.5f, 0.5f, 5f));
+            World.DrawnFire(new Vector3(10.5f, 0.5f, 5f));
             Assert.True(Engine.RunUntil(() => burn.IsDone() && redBurn.IsDone(), 10f));
             Assert.True(fire == null);
             Assert.True(Vector3.Distance(new Vector3(0.8f, 0.2f, 0.8f), bush.transform.localScale) < 0.01f);
@@ -316,7 +270,7 @@ namespace Inked.Tests
         public void DeathValleyHeatKillsSamAwayFromWater()
         {
             Samuel sam = World.Level();
-            DeathValley valley = DeathValley();
+            DeathValley valley = World.DeathValley();
             Engine.Run(1f);
             Assert.True(Samuel.isAlive);
 
@@ -333,7 +287,7 @@ namespace Inked.Tests
         public void DeathValleyDoesNotHeatSamByTheWaterOrAfterTheExit()
         {
             Samuel sam = World.Level();
-            DeathValley valley = DeathValley();
+            DeathValley valley = World.DeathValley();
             sam.transform.position = new Vector3(0f, 0.5f, 10f);
             Engine.Step();
             sam.transform.position = new Vector3(0f, 0.5f, 0.5f);
@@ -349,37 +303,6 @@ namespace Inked.Tests
             Assert.True(Samuel.isAlive);
             Assert.Equal(0f, CameraFollow.mainCamera.GetComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>().chromaticAberration);
             Assert.Empty(Engine.exceptions);
-        }
-
-        // The valley with its entrance at z 10, its exit at z 30 and water at the origin and at z 20,
-        // six seconds of heat from one to the next (one when walking away from it).
-        internal static DeathValley DeathValley()
-        {
-            GameObject camera = CameraFollow.mainCamera.gameObject;
-            camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
-            camera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
-            camera.AddComponent<UnityStandardAssets.ImageEffects.Fisheye>();
-            GameObject go = new GameObject("DeathValley");
-            go.SetActive(false);
-            DeathValley valley = go.AddComponent<DeathValley>();
-            AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-            valley.chromaticAbberationCurve = linear;
-            valley.depthOfFieldCurve = linear;
-            valley.fisheyeCurveX = linear;
-            valley.fisheyeCurveY = linear;
-            valley.enterLocations = new[] { new DeathValley.DeathValeyEnter { enterPosition = new Vector3(0f, 0f, 10f), dimensions = new Vector3(4f, 4f, 4f) } };
-            valley.exitLocations = new[]
-            {
-                new DeathValley.DeathValeyExit { exitPosition = new Vector3(0f, 0f, 30f), dimensions = new Vector3(4f, 4f, 4f) },
-                new DeathValley.DeathValeyExit { exitPosition = new Vector3(0f, 0f, -30f), dimensions = new Vector3(4f, 4f, 4f) },
-            };
-            valley.waterLocations = new[]
-            {
-                new DeathValley.WaterLocation { waterPosition = Vector3.zero, secondsToDeath = 6, safeZoneRadius = 2f },
-                new DeathValley.WaterLocation { waterPosition = new Vector3(0f, 0f, 20f), secondsToDeath = 6, safeZoneRadius = 2f },
-            };
-            go.SetActive(true);
-            return valley;
         }
     }
 }

@@ -1,4 +1,3 @@
-using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -48,11 +47,7 @@ namespace Inked.Tests
         public void KillAreaKillsSamOnlyInsideWhileEnabled()
         {
             Samuel sam = World.Level();
-            KillArea area = new GameObject("KillArea").AddComponent<KillArea>();
-            area.transform.position = new Vector3(5f, 0f, 0f);
-            area.killAreaShape = KillAreaShape.Box;
-            area.killDimensions = new Vector3(2f, 3f, 2f);
-            area.killAreaType = SamuelDeathType.Spikes;
+            KillArea area = World.KillArea(new Vector3(5f, 0f, 0f), new Vector3(2f, 3f, 2f), SamuelDeathType.Spikes);
 
             Engine.Run(0.5f);
             Assert.True(Samuel.isAlive);
@@ -275,20 +270,27 @@ namespace Inked.Tests
             Assert.Equal(5f, cube.transform.position.y, 2);
         }
 
+        // A crocodile on land (not floating) that watches Sam within the distance and walks.
+        private static Crocodile WatchingCrocodile(Vector3 position, float watchingDistance)
+        {
+            Crocodile croc = new GameObject("Crocodile").AddComponent<Crocodile>();
+            croc.transform.position = position;
+            croc.dummy = World.Child(croc.gameObject, "dummy").transform;
+            croc.isWatching = true;
+            croc.watchingDistance = watchingDistance;
+            croc.eatingDistance = 2f;
+            croc.walkSpeed = 2f;
+            croc.crocoFloat = false;
+            return croc;
+        }
+
         // On land the crocodile does not chase Sam: it turns off toward a point away from him. When
         // Sam comes within its eating distance it turns to him and eats him.
         [Fact]
         public void CrocodileKeepsAwayFromSamOnLandButEatsHimWithinReach()
         {
             Samuel sam = World.Level();
-            Crocodile croc = new GameObject("Crocodile").AddComponent<Crocodile>();
-            croc.transform.position = new Vector3(0f, 0.5f, 8f);
-            croc.dummy = World.Child(croc.gameObject, "dummy").transform;
-            croc.isWatching = true;
-            croc.watchingDistance = 10f;
-            croc.eatingDistance = 2f;
-            croc.walkSpeed = 2f;
-            croc.crocoFloat = false;
+            Crocodile croc = WatchingCrocodile(new Vector3(0f, 0.5f, 8f), 10f);
 
             Engine.Run(3f);
             Assert.True(croc.transform.position.z > 8.5f);
@@ -519,17 +521,6 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        // A fire drawn by Sam: it settles half a unit above the ground and burns out after a while.
-        private static GameObject DrawnFire(Vector3 position)
-        {
-            GameObject fire = new GameObject("DrawnFire");
-            fire.tag = "RedFire";
-            fire.transform.position = position;
-            fire.AddComponent<BoxCollider>().isTrigger = true;
-            fire.AddComponent<Fire>();
-            return fire;
-        }
-
         private static GameObject Spider<T>(Vector3 position) where T : MonoBehaviour
         {
             GameObject spider = new GameObject(typeof(T).Name);
@@ -551,11 +542,11 @@ namespace Inked.Tests
             small.boundsPositionWorld = new Vector3(0f, 0f, 5f);
             small.boundsDimensionsWorld = new Vector3(10f, 4f, 10f);
             spider.SetActive(true);
-            DrawnFire(new Vector3(8f, 0.5f, 5f));
+            World.DrawnFire(new Vector3(8f, 0.5f, 5f));
             Engine.Run(1f);
             Assert.Equal(Vector3.zero, spider.transform.position);
 
-            GameObject fire = DrawnFire(new Vector3(3f, 0.5f, 6f));
+            Fire fire = World.DrawnFire(new Vector3(3f, 0.5f, 6f));
             Engine.Run(0.6f);
             Assert.True(spider.GetComponent<Animator>().GetBool("isWalking"));
             Engine.Run(2.4f);
@@ -588,12 +579,12 @@ namespace Inked.Tests
 
             Engine.Run(0.5f);
             Assert.Equal(Vector3.zero, spider.transform.position);
-            DrawnFire(new Vector3(0f, 0.5f, 6f));
+            World.DrawnFire(new Vector3(0f, 0.5f, 6f));
             Engine.Run(3f);
             Assert.True(Vector3.Distance(new Vector3(0f, 0f, 6f), spider.transform.position) < 1f);
             Assert.False(pathSpider.IsOnPlatform());
 
-            DrawnFire(new Vector3(10f, 0.5f, 5f));
+            World.DrawnFire(new Vector3(10f, 0.5f, 5f));
             Assert.True(Engine.RunUntil(() => pathSpider.IsOnPlatform(), 10f));
             Assert.Same(pathSpider.platformEnd, spider.transform.parent);
             Assert.True(Vector3.Distance(pathSpider.platformEnd.position, spider.transform.position) <= 1.5f);
@@ -620,12 +611,12 @@ namespace Inked.Tests
             Engine.Run(1.5f);
             Assert.False(spider.GetComponent<Animator>().GetBool("isOneStep"));
 
-            DrawnFire(new Vector3(5f, 0.5f, 0f));
+            World.DrawnFire(new Vector3(5f, 0.5f, 0f));
             Engine.Run(2f);
             Assert.True(spider.GetComponent<Animator>().GetBool("isOneStep"));
             Assert.Equal(Vector3.zero, spider.transform.position);
 
-            DrawnFire(new Vector3(0f, 0.5f, 9f));
+            World.DrawnFire(new Vector3(0f, 0.5f, 9f));
             Engine.Run(1.5f);
             Assert.True(big.coalChunk.IsBurning());
             Assert.True(Engine.RunUntil(() => !spider.GetComponent<Animator>().GetBool("isWalking") && spider.transform.position.z > 3f, 8f));
@@ -745,7 +736,7 @@ namespace Inked.Tests
             sam.transform.position = new Vector3(0f, 0f, -40f);
             BuffaloBus bus = Buffalo(new Vector3(0f, 0.5f, 0f), new Vector3(-30f, 0.5f, 10f));
             Engine.Run(1.5f);
-            DrawnFire(new Vector3(5f, 0.5f, 0f));
+            World.DrawnFire(new Vector3(5f, 0.5f, 0f));
             Engine.Run(1.1f);
             GameObject target = GameObject.Find("buffaloBusTarget");
             Assert.True(Vector3.Distance(new Vector3(-20f, 0.5f, 0f), target.transform.position) < 0.001f);
@@ -778,7 +769,7 @@ namespace Inked.Tests
             Engine.Run(2f);
             Assert.Equal(new Vector3(0f, 0.5f, 0f), bus.transform.position);
 
-            DrawnFire(coal.transform.position);
+            World.DrawnFire(coal.transform.position);
             Engine.Run(3f);
             Assert.True(bus.transform.position.z > 1f);
             Assert.True(bus != null);
@@ -794,18 +785,7 @@ namespace Inked.Tests
         public void UndergroundMonsterCrawlsFasterDuringTheIntroCutscene()
         {
             World.Level();
-            GameObject buddy = new GameObject("Buddy");
-            buddy.SetActive(false);
-            buddy.transform.position = new Vector3(-30f, 0f, 0f);
-            buddy.AddComponent<Rigidbody>();
-            CapsuleCollider capsule = buddy.AddComponent<CapsuleCollider>();
-            capsule.center = new Vector3(0f, 0.5f, 0f);
-            capsule.height = 1f;
-            capsule.radius = 0.25f;
-            buddy.AddComponent<Animator>();
-            buddy.AddComponent<BuddyController>();
-            buddy.AddComponent<Buddy>();
-            buddy.SetActive(true);
+            GameObject buddy = World.Walker<BuddyController, Buddy>("Buddy", new Vector3(-30f, 0f, 0f));
             GameObject monsterObject = new GameObject("UndergroundMonster");
             monsterObject.transform.position = new Vector3(0f, 0f, -50f);
             Animator monsterAnimator = monsterObject.AddComponent<Animator>();
@@ -850,14 +830,11 @@ namespace Inked.Tests
         [Fact]
         public void BouldersKillSamOnlyRollingAndAreClearedOnReload()
         {
-            Samuel sam = World.Level();
-            World.Drawing(0);
-            World.Respawn(sam);
+            World.RespawnLevel();
             UphillPuzzle uphill = new GameObject("UphillPuzzle").AddComponent<UphillPuzzle>();
             uphill.transform.position = new Vector3(0f, 0f, 100f);
             uphill.id = 300;
-            CheckPoint checkpoint = new GameObject("CheckPoint").AddComponent<CheckPoint>();
-            checkpoint.distance = 2f;
+            World.Checkpoint(Vector3.zero, Vector3.zero);
             Engine.Run(1f);
 
             Rigidbody slow = Boulder(new Vector3(0f, 0.5f, 2f), new Vector3(0f, 0f, -0.5f));
@@ -979,52 +956,18 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        // A rowboat on the water (as in SwampBoatTests): its body (without gravity), its trigger
-        // hull, Sam's spot and the paddles; the wave a moving boat leaves.
-        private static SwampBoatRowboat Rowboat(Vector3 position)
-        {
-            InkedPrefabs.inkedPrefabs.swampBoatWavePrefab = Engine.Prefab("SwampBoatWave");
-            InkedPrefabs.inkedPrefabs.swampBoatWavePrefab.AddComponent<MeshRenderer>();
-            GameObject go = new GameObject("Rowboat");
-            go.SetActive(false);
-            go.transform.position = position;
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.isKinematic = true;
-            body.useGravity = false;
-            body.drag = 2f;
-            go.AddComponent<BoxCollider>().isTrigger = true;
-            SwampBoatRowboat boat = go.AddComponent<SwampBoatRowboat>();
-            boat.playerSpotTran = World.Child(go, "PlayerSpot").transform;
-            boat.playerSpotTran.localPosition = new Vector3(0f, 0.3f, 0f);
-            boat.boatSpeed = 4f;
-            boat.swampBoatType = SwampBoatBase.SwampBoatType.Rowboat;
-            boat.paddleL = World.Child(go, "PaddleL").transform;
-            boat.paddleR = World.Child(go, "PaddleR").transform;
-            go.SetActive(true);
-            return boat;
-        }
-
         // While Sam stands on the shore the watching crocodile keeps off; once he is in a boat it
         // comes for him and eats him.
         [Fact]
         public void CrocodileChasesSamOnlyWhileHeIsInABoat()
         {
-            Samuel sam = World.Level();
-            SwampBoatRowboat boat = Rowboat(new Vector3(0f, 0.5f, 2f));
-            Crocodile croc = new GameObject("Crocodile").AddComponent<Crocodile>();
-            croc.transform.position = new Vector3(0f, 0.5f, 9f);
-            croc.dummy = World.Child(croc.gameObject, "dummy").transform;
-            croc.isWatching = true;
-            croc.watchingDistance = 12f;
-            croc.eatingDistance = 2f;
-            croc.walkSpeed = 2f;
-            croc.crocoFloat = false;
+            Samuel sam = World.Swamp();
+            SwampBoatRowboat boat = World.Boat<SwampBoatRowboat>(new Vector3(0f, 0.5f, 2f));
+            Crocodile croc = WatchingCrocodile(new Vector3(0f, 0.5f, 9f), 12f);
             Engine.Run(1f);
             Assert.True(croc.transform.position.z > 9f);
 
-            Player.Press("Interact");
-            Engine.Step();
-            Player.Release("Interact");
+            World.Tap("Interact");
             Assert.True(boat.IsIn());
             float z = croc.transform.position.z;
             Engine.Run(2f);

@@ -8,12 +8,6 @@ namespace Inked.Tests
 {
     public class HudTests : GameTest
     {
-        public HudTests()
-        {
-            SaveLoad.savedGame = null;
-            Tutorial.isActive = false;
-        }
-
         private static float Alpha(string image)
         {
             return GameObject.Find(image).GetComponent<Image>().color.a;
@@ -24,46 +18,25 @@ namespace Inked.Tests
             return GameObject.Find(name) != null;
         }
 
-        // Where the mouse moves on the wheel to hover a slot (InkedInput.hoverIndex).
-        private static readonly Vector2[] wheelDirections =
-        {
-            new Vector2(0f, 1f), new Vector2(1f, 0.3f), new Vector2(1f, -0.3f),
-            new Vector2(0f, -1f), new Vector2(-1f, -0.3f), new Vector2(-1f, 0.3f)
-        };
-
+        // A tap and the frame that sees its release.
         private static void Tap(string action, Joystick joystick = null)
         {
-            Player.Press(action, joystick);
-            Engine.Step();
-            Player.Release(action, joystick);
+            World.Tap(action, joystick);
             Engine.Step();
         }
 
-        private static void PointAt(Vector3 world)
-        {
-            Input.mousePosition = CameraFollow.mainCamera.WorldToScreenPoint(world);
-        }
-
-        // Holds the wheel open, moves the mouse to the slot and lets go: the slot's sketch follows the mouse.
+        // Chooses the slot on the wheel; the slot's sketch follows the mouse for 0.1 s in all.
         private static void ChooseOnWheel(int slot)
         {
-            Input.mousePosition = new Vector3(960f, 540f, 0f);
-            Player.Press("WheelOn");
-            Engine.Step();
-            Input.mousePosition += (Vector3)(100f * wheelDirections[slot]);
-            Engine.Step();
-            Player.Release("WheelOn");
-            Engine.Run(0.1f);
+            World.ChooseOnWheel(slot);
+            Engine.Run(0.08f);
         }
 
         // Chooses the slot, moves the sketch to the point and clicks Draw.
         private static void DrawAt(int slot, Vector3 world)
         {
             ChooseOnWheel(slot);
-            PointAt(world);
-            Engine.Run(0.3f);
-            Tap("Draw");
-            Engine.Run(0.5f);
+            World.DrawAt(world);
         }
 
         // The shown copies of a hint's icon prefab.
@@ -367,7 +340,7 @@ namespace Inked.Tests
             Engine.Run(1f);
 
             ChooseOnWheel(0);
-            PointAt(new Vector3(3f, 0f, 2f));
+            World.PointAt(new Vector3(3f, 0f, 2f));
             Engine.Run(0.3f);
             AssertOver(Assert.Single(Icons("CreateIcon")), Object.FindObjectOfType<Sketch>().transform.position, 1.4f);
             Tap("Draw");
@@ -506,7 +479,7 @@ namespace Inked.Tests
             Engine.Run(0.2f);
             Assert.Equal(2, Icons("CycleIcon").Length);
 
-            PointAt(drawn[0].position);
+            World.PointAt(drawn[0].position);
             Tap("Draw");
             Engine.Run(1f);
             AssertOver(Assert.Single(Icons("CycleIcon")), drawn[1].position, 1.2f);

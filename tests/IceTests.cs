@@ -1,5 +1,4 @@
 using System.Linq;
-using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -7,26 +6,6 @@ namespace Inked.Tests
 {
     public class IceTests : GameTest
     {
-        public override void Dispose()
-        {
-            // The count of ice areas Sam stands in is static: leave it as a scene unload would.
-            foreach (IceArea area in Object.FindObjectsOfType<IceArea>())
-            {
-                area.gameObject.SetActive(false);
-            }
-            base.Dispose();
-        }
-
-        // A floor area that switches its switchables when Sam walks onto it.
-        private static SwitchAreatrigger Area(Vector3 position, params Switchable[] switchables)
-        {
-            SwitchAreatrigger area = new GameObject("Area").AddComponent<SwitchAreatrigger>();
-            area.transform.position = position;
-            area.triggerDimensions = new Vector3(2f, 2f, 2f);
-            area.switchables = switchables;
-            return area;
-        }
-
         private static FreezeRay FreezeRay(Vector3 position, Vector3 direction)
         {
             GameObject machine = new GameObject("FreezeRay");
@@ -64,7 +43,7 @@ namespace Inked.Tests
             fountain.iceBlock.localScale = new Vector3(1f, 0.2f, 1f);
             fountain.maxY = 2f;
             fountainGo.SetActive(true);
-            Area(new Vector3(5f, 0.5f, 0f), ray, fountainRay);
+            World.AreaTrigger(new Vector3(5f, 0.5f, 0f), ray, fountainRay);
             Engine.Run(1f);
             Assert.NotEqual(freezable.iceColor, freezable.mrToChange.material.color);
 
@@ -90,7 +69,7 @@ namespace Inked.Tests
         {
             Samuel sam = World.Level();
             FreezeRay ray = FreezeRay(new Vector3(0f, 1f, 5f), Vector3.left);
-            Area(new Vector3(5f, 0.5f, 0f), ray);
+            World.AreaTrigger(new Vector3(5f, 0.5f, 0f), ray);
             sam.transform.position = new Vector3(5f, 0.5f, 0f);
             Engine.Run(1f);
             Assert.True(ray.IsOn());
@@ -135,7 +114,7 @@ namespace Inked.Tests
             generator.lid = World.Child(machine, "Lid").transform;
             generator.spawnPosition = new Vector3(0f, -1f, 0f);
             generator.finalPosition = new Vector3(0f, 0.5f, -2f);
-            SwitchAreatrigger area = Area(new Vector3(5f, 0.5f, 0f), generator);
+            SwitchAreatrigger area = World.AreaTrigger(new Vector3(5f, 0.5f, 0f), generator);
             Engine.Run(1f);
             Assert.Empty(Object.FindObjectsOfType<IceCube>());
 
@@ -171,11 +150,7 @@ namespace Inked.Tests
             Engine.Run(1f);
             Assert.Equal(Vector3.one, byFire.transform.localScale);
 
-            GameObject fire = new GameObject("Fire");
-            fire.tag = "RedFire";
-            fire.transform.position = new Vector3(1.5f, 0.5f, 5f);
-            fire.AddComponent<BoxCollider>().isTrigger = true;
-            fire.AddComponent<Fire>();
+            World.DrawnFire(new Vector3(1.5f, 0.5f, 5f));
             // Unity sends OnParticleCollision when the flame particles hit a collider.
             Engine.SendMessage(burner, "OnParticleCollision", byBurner.gameObject);
             Engine.Run(6f);
@@ -199,9 +174,7 @@ namespace Inked.Tests
             Assert.True(IceArea.IsSamOnIce());
             Assert.Equal(20f, sam.GetComponent<BlowableObject>().blowForceTurbine);
 
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(1f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 1f);
             Engine.Run(0.1f);
             Vector3 letGo = Samuel.samuelTran.position;
             Engine.Run(0.5f);
@@ -232,10 +205,7 @@ namespace Inked.Tests
             Engine.Run(1f);
             Assert.False(patch.crackMR.enabled);
 
-            GameObject weight = new GameObject("Crate");
-            weight.transform.position = new Vector3(0f, 0.6f, 5f);
-            weight.AddComponent<BoxCollider>();
-            weight.AddComponent<Rigidbody>();
+            GameObject weight = World.Body("Crate", new Vector3(0f, 0.6f, 5f)).gameObject;
             Engine.Run(0.5f);
             Assert.True(patch.crackMR.enabled);
             Assert.True(patchGo.GetComponent<Collider>().enabled);
@@ -272,7 +242,7 @@ namespace Inked.Tests
             generator.cloudDirection = Vector3.right;
             FreezeRay ray = FreezeRay(new Vector3(6f, 0.5f, 6f), Vector3.forward);
             ray.maxDistance = 6f;
-            Area(new Vector3(-5f, 0.5f, 0f), generator, ray);
+            World.AreaTrigger(new Vector3(-5f, 0.5f, 0f), generator, ray);
             Engine.Run(2f);
             Assert.Empty(Object.FindObjectsOfType<FrostlandCloud>());
 

@@ -28,14 +28,6 @@ namespace Inked.Tests
             return blob;
         }
 
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-            Engine.Step();
-        }
-
         // Sam walks up to an ink blob: the camera turns to it, he may not draw meanwhile, his blue
         // charges go up by one, the blob fades away and is saved as collected; after he dies and
         // the checkpoint is reloaded the blob stays gone and the charge stays his.
@@ -178,7 +170,8 @@ namespace Inked.Tests
             World.Lever(new Vector3(1f, 0f, 0f), newBlower);
             Engine.Run(0.5f);
 
-            Tap("Interact");
+            World.Tap("Interact");
+            Engine.Step();
             Assert.True(Engine.RunUntil(() => ObjectsScript.objectsScript.WheelObjectsActive(4), 5f));
             Assert.True(newBlower.blowerCube.activeSelf);
             Engine.Run(1f);
@@ -220,29 +213,17 @@ namespace Inked.Tests
             Level(1, 1);
             ObjectsScript.objectsScript.haveTurbine = true;
             ObjectsScript.objectsScript.haveBlackCharges = 1;
-            GameObject bottleObject = new GameObject("InkBottle");
-            bottleObject.transform.position = new Vector3(3f, 0.5f, 6f);
-            InkBottle bottle = bottleObject.AddComponent<InkBottle>();
-            bottle.id = 12;
-            bottle.bottle = World.Child(bottleObject, "Bottle").transform;
-            bottle.cap = World.Child(bottleObject, "Cap").transform;
+            InkBottle bottle = World.InkBottle(new Vector3(3f, 0.5f, 6f), 12);
             bottle.cap.localPosition = new Vector3(0f, 1f, 0f);
-            bottle.inkCharge = World.Child(bottleObject, "InkCharge");
-            bottle.inkCharge.AddComponent<MeshRenderer>();
             bottle.chargeType = ChargeType.Line;
             Engine.Run(1f);
             Assert.Equal(Vector3.zero, bottle.inkCharge.transform.localScale);
 
-            Input.mousePosition = new Vector3(960f, 540f, 0f);
-            Player.Press("WheelOn");
-            Engine.Step();
-            Input.mousePosition += new Vector3(-100f, -30f, 0f);
-            Engine.Step();
-            Player.Release("WheelOn");
-            Engine.Step();
-            Input.mousePosition = CameraFollow.mainCamera.WorldToScreenPoint(new Vector3(2f, 0f, 2f));
+            World.ChooseOnWheel(4);
+            World.PointAt(new Vector3(2f, 0f, 2f));
             Engine.Run(0.3f);
-            Tap("Draw");
+            World.Tap("Draw");
+            Engine.Step();
             Assert.NotNull(Object.FindObjectOfType<DrawnRealWind>());
 
             Assert.True(Engine.RunUntil(() => bottle.IsDone(), 6f));
@@ -282,16 +263,11 @@ namespace Inked.Tests
             Engine.Run(1f);
 
             // a blower drawn just behind the domino, blowing toward it (two quarter turns)
-            Input.mousePosition = new Vector3(960f, 540f, 0f);
-            Player.Press("WheelOn");
-            Engine.Step();
-            Input.mousePosition += new Vector3(-100f, -30f, 0f);
-            Engine.Step();
-            Player.Release("WheelOn");
-            Engine.Step();
-            Input.mousePosition = CameraFollow.mainCamera.WorldToScreenPoint(new Vector3(0f, 0f, 2f));
+            World.ChooseOnWheel(4);
+            World.PointAt(new Vector3(0f, 0f, 2f));
             Engine.Run(0.3f);
-            Tap("Draw");
+            World.Tap("Draw");
+            Engine.Step();
             Assert.Equal(1, DrawnObjects.drawnObjects.transform.childCount);
             GameObject blower = DrawnObjects.drawnObjects.transform.GetChild(0).gameObject;
 

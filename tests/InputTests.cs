@@ -6,11 +6,6 @@ namespace Inked.Tests
 {
     public class InputTests : GameTest
     {
-        public InputTests()
-        {
-            SaveLoad.savedGame = null;
-        }
-
         private static Vector2 MoveWith(float x, float y, Joystick joystick = null)
         {
             Player.SetAxis("Move Horizontal", x, joystick);

@@ -1,4 +1,3 @@
-using Rewired;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,9 +10,6 @@ namespace Inked.Tests
 
         public LanguageTests()
         {
-            SaveLoad.savedGame = null;
-            InkedUIMenu.isMainMenu = false;
-            InkedUIMenu.turnOnCredits = 0;
             Engine.systemLanguage = SystemLanguage.English;
         }
 
@@ -108,9 +104,7 @@ namespace Inked.Tests
             Assert.Equal(HorizontalWrapMode.Overflow, hello.horizontalOverflow);
 
             // Pause, Settings, the language button, then Japanese
-            Player.Press("Pause");
-            Engine.Step();
-            Player.Release("Pause");
+            World.Tap("Pause");
             Engine.Run(1f);
             menu.pauseGroup.transform.Find("Settings").GetComponent<Button>().Click();
             Engine.Run(1f);

@@ -7,21 +7,6 @@ namespace Inked.Tests
 {
     public class LevelLoadingTests : GameTest
     {
-        // Loads a level scene built by World.Level() plus what `build` adds, as the scene file would.
-        private static void LoadLevel(string sceneName, System.Action build)
-        {
-            Engine.sceneBuilder = name =>
-            {
-                if (name == sceneName)
-                {
-                    World.Level();
-                    build();
-                }
-            };
-            SceneManager.LoadScene(sceneName);
-            Engine.Step();
-        }
-
         private static LoadLevelInBackground LevelExit(Vector3 position, bool isTriggerActive)
         {
             LoadLevelInBackground exit = new GameObject("LoadLevelInBackground").AddComponent<LoadLevelInBackground>();
@@ -79,7 +64,7 @@ namespace Inked.Tests
         [Fact]
         public void LevelExitClosesTheEyesAndLoadsTheNextLevel()
         {
-            LoadLevel("act1_3_pillars_v4", () => LevelExit(new Vector3(20f, 0f, 0f), true));
+            World.LoadLevel("act1_3_pillars_v4", () => LevelExit(new Vector3(20f, 0f, 0f), true));
             Engine.Run(1f);
             Assert.Equal(new[] { "act1_3_pillars_v4" }, SceneManager.loadedScenes);
 
@@ -100,7 +85,7 @@ namespace Inked.Tests
         public void DisarmedLevelExitLoadsNothing()
         {
             LoadLevelInBackground exit = null;
-            LoadLevel("act1_1_prologue_v4", () => exit = LevelExit(new Vector3(20f, 0f, 0f), false));
+            World.LoadLevel("act1_1_prologue_v4", () => exit = LevelExit(new Vector3(20f, 0f, 0f), false));
             exit.ActivateTrigger();
             Engine.Run(0.5f);
             exit.DeactivateTrigger();
@@ -262,7 +247,7 @@ namespace Inked.Tests
         public void PortalMisdirectionPuzzleOpensTheWayToTheNextLevel()
         {
             PortalMisdirectionPuzzle puzzle = null;
-            LoadLevel("act1_4_water_v4", () =>
+            World.LoadLevel("act1_4_water_v4", () =>
             {
                 puzzle = new GameObject("PortalMisdirectionPuzzle").AddComponent<PortalMisdirectionPuzzle>();
                 puzzle.transform.position = new Vector3(10f, 0f, 0f);
@@ -291,7 +276,7 @@ namespace Inked.Tests
         public void StaticFinalWarpArmsTheLevelExitBehindAWhiteCircle()
         {
             StaticFinalWarp warp = null;
-            LoadLevel("act3_12_shortcut_v3", () =>
+            World.LoadLevel("act3_12_shortcut_v3", () =>
             {
                 warp = new GameObject("StaticFinalWarp").AddComponent<StaticFinalWarp>();
                 warp.transform.position = new Vector3(10f, 0f, 0f);

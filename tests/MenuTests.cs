@@ -10,19 +10,10 @@ namespace Inked.Tests
 {
     public class MenuTests : GameTest
     {
-        public MenuTests()
-        {
-            SaveLoad.savedGame = null;
-            InkedUIMenu.isMainMenu = false;
-            InkedUIMenu.isChapterSelect = false;
-            InkedUIMenu.turnOnCredits = 0;
-        }
-
+        // A tap and the frame that sees its release.
         private static void Tap(string action)
         {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
+            World.Tap(action);
             Engine.Step();
         }
 

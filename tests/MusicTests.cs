@@ -27,7 +27,6 @@ namespace Inked.Tests
             GameObject source = new GameObject("MusicSource");
             source.AddComponent<AudioSource>();
             source.AddComponent<MusicSource>();
-            MusicArea.currentMusicArea = null;
             AudioClip first = AudioClip.Create("First", 44100 * 60, 1, 44100, false);
             AudioClip second = AudioClip.Create("Second", 44100 * 60, 1, 44100, false);
             MusicArea firstArea = Area(new Vector3(0f, 0f, 20f), first);
@@ -294,12 +293,7 @@ namespace Inked.Tests
             for (int i = 0; i < cages.Length; i++)
             {
                 CrocCage cage = cages[i];
-                GameObject croc = new GameObject("Crocodile");
-                croc.transform.position = cage.transform.position;
-                croc.AddComponent<Rigidbody>();
-                croc.AddComponent<BoxCollider>();
-                croc.AddComponent<FloatingObject>();
-                croc.AddComponent<Crocodile>().dummy = World.Child(croc, "Dummy").transform;
+                World.Crocodile(cage.transform.position);
                 Engine.Run(0.5f);
                 Assert.True(cage.IsCrocCaught());
                 Assert.Equal(parameters.Take(i + 1), sound.parameters.Keys);

@@ -80,9 +80,7 @@ namespace Inked.Tests
             World.Level();
             Engine.Run(0.5f);
 
-            Player.Press("Jump");
-            Engine.Step();
-            Player.Release("Jump");
+            World.Tap("Jump");
             Engine.Run(0.2f);
             Assert.False(Samuel.samuelController.IsGrounded());
             float height = Samuel.samuelTran.position.y;
@@ -90,9 +88,7 @@ namespace Inked.Tests
 
             // jumping again in the air gives no new lift
             float rising = Samuel.samuelRigid.velocity.y;
-            Player.Press("Jump");
-            Engine.Step();
-            Player.Release("Jump");
+            World.Tap("Jump");
             Assert.True(Samuel.samuelRigid.velocity.y < rising);
 
             Assert.True(Engine.RunUntil(() => Samuel.samuelController.IsGrounded(), 3f));
@@ -136,17 +132,12 @@ namespace Inked.Tests
         public void InteractPicksUpAPickableAndDropsItAgain()
         {
             World.Level();
-            GameObject box = new GameObject("Box");
-            box.transform.position = new Vector3(1.5f, 0.5f, 0f);
-            box.AddComponent<BoxCollider>();
-            box.AddComponent<Rigidbody>();
+            GameObject box = World.Body("Box", new Vector3(1.5f, 0.5f, 0f)).gameObject;
             Pickable pickable = box.AddComponent<Pickable>();
             pickable.inHandPos = new Vector3(0f, 0.1f, 0f);
             Engine.Run(0.5f);
 
-            Player.Press("Interact");
-            Engine.Step();
-            Player.Release("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(Pickable.anyObjectPicked);
             Assert.False(Samuel.samuelController.CanControl());
@@ -156,9 +147,7 @@ namespace Inked.Tests
             Assert.True(box.GetComponent<Rigidbody>().isKinematic);
             Assert.True(Samuel.samuelController.CanControl());
 
-            Player.Press("Interact");
-            Engine.Step();
-            Player.Release("Interact");
+            World.Tap("Interact");
             Engine.Run(0.2f);
             Assert.False(Pickable.anyObjectPicked);
             Assert.Null(box.transform.parent);
@@ -175,16 +164,11 @@ namespace Inked.Tests
         public void APickableOutOfReachIsNotPicked()
         {
             World.Level();
-            GameObject box = new GameObject("Box");
-            box.transform.position = new Vector3(3f, 0.5f, 0f);
-            box.AddComponent<BoxCollider>();
-            box.AddComponent<Rigidbody>();
+            GameObject box = World.Body("Box", new Vector3(3f, 0.5f, 0f)).gameObject;
             box.AddComponent<Pickable>();
             Engine.Run(0.5f);
 
-            Player.Press("Interact");
-            Engine.Step();
-            Player.Release("Interact");
+            World.Tap("Interact");
             Engine.Run(1f);
             Assert.False(Pickable.anyObjectPicked);
             Assert.Null(box.transform.parent);
@@ -238,9 +222,7 @@ namespace Inked.Tests
             Assert.Equal(0.5f, Samuel.samuel.GetComponent<Animator>().speed);
             Assert.Equal(-7.5f, Samuel.samuelController.extraAirGravity);
 
-            Player.Press("Jump");
-            Engine.Step();
-            Player.Release("Jump");
+            World.Tap("Jump");
             Engine.Run(0.6f);
             float lowJump = Samuel.samuelTran.position.y;
             Assert.True(lowJump > 1f, "low gravity jump " + lowJump);

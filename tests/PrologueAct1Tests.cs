@@ -6,23 +6,6 @@ namespace Inked.Tests
 {
     public class PrologueAct1Tests : GameTest
     {
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
-        private static GameObject Block(string tag, Vector3 position)
-        {
-            GameObject block = new GameObject(tag);
-            block.tag = tag;
-            block.transform.position = position;
-            block.AddComponent<BoxCollider>();
-            block.AddComponent<Rigidbody>();
-            return block;
-        }
-
         private static Pillar Pillar(Vector3 position)
         {
             GameObject go = new GameObject("Pillar");
@@ -50,7 +33,7 @@ namespace Inked.Tests
             right.secondPillar = left;
             for (int i = 0; i < 3; i++)
             {
-                Block("Cube", new Vector3(10f, 1f + i, 5f));
+                World.Block("Cube", new Vector3(10f, 1f + i, 5f));
             }
             Engine.Run(5f);
 
@@ -58,8 +41,8 @@ namespace Inked.Tests
             Assert.Equal(-1f, left.transform.position.y, 3);
             Assert.Equal(1f, right.transform.position.y, 3);
 
-            Block("Cube", new Vector3(14f, 2f, 5f));
-            Block("Cube", new Vector3(14f, 3f, 5f));
+            World.Block("Cube", new Vector3(14f, 2f, 5f));
+            World.Block("Cube", new Vector3(14f, 3f, 5f));
             Engine.Run(5f);
 
             Assert.Equal(2, right.CubesNumber());
@@ -100,7 +83,7 @@ namespace Inked.Tests
             Samuel sam = World.Level();
             GameObject[] fountains;
             PressurePuzzle puzzle = Fountains(0f, out fountains);
-            Block("Cube", new Vector3(-10f, 2.5f, 10f)).GetComponent<Rigidbody>().isKinematic = true;
+            World.Block("Cube", new Vector3(-10f, 2.5f, 10f)).GetComponent<Rigidbody>().isKinematic = true;
             World.Lever(new Vector3(1f, 0f, 0f), puzzle);
             sam.transform.position = new Vector3(-10f, 0.5f, 10f);
             Engine.Run(2f);
@@ -108,7 +91,7 @@ namespace Inked.Tests
 
             sam.transform.position = Vector3.zero;
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(5f);
             Assert.Equal(5f, fountains[0].transform.GetChild(1).GetComponent<ParticleSystem>().startSpeed);
             Assert.Equal(10f, fountains[1].transform.GetChild(1).GetComponent<ParticleSystem>().startSpeed);
@@ -131,13 +114,13 @@ namespace Inked.Tests
             World.Level();
             GameObject[] fountains;
             PressurePuzzle puzzle = Fountains(5f, out fountains);
-            Block("Cube", new Vector3(10f, 7.5f, 10f)).GetComponent<Rigidbody>().isKinematic = true;
+            World.Block("Cube", new Vector3(10f, 7.5f, 10f)).GetComponent<Rigidbody>().isKinematic = true;
             Rigidbody open = Plank(new Vector3(-10f, 5.5f, 10f));
             Rigidbody blocked = Plank(new Vector3(10f, 4.75f, 10f));
             World.Lever(new Vector3(1f, 0f, 0f), puzzle);
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.True(Engine.RunUntil(() => open.angularVelocity.z > 0.2f, 10f));
             Engine.Run(1f);
 
@@ -149,7 +132,7 @@ namespace Inked.Tests
 
         private static Rigidbody Plank(Vector3 position)
         {
-            GameObject plank = Block("BluePlank", position);
+            GameObject plank = World.Block("BluePlank", position);
             plank.transform.localScale = new Vector3(0.5f, 0.1f, 0.5f);
             Rigidbody body = plank.GetComponent<Rigidbody>();
             body.mass = 100f;
@@ -189,7 +172,7 @@ namespace Inked.Tests
             Assert.True(cutscene.GetBool("Scene05a1"));
             Assert.False(cutscene.GetBool("Scene05a2"));
 
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.True(Engine.RunUntil(() => CameraFollow.cameraFollow.GetTarget() == birds.cameraTarget, 10f));
             Assert.True(cutscene.GetBool("Scene05a2"));
             Engine.Run(4f);
@@ -206,28 +189,14 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        private static CheckPoint Checkpoint(Vector3 position)
-        {
-            CheckPoint checkpoint = new GameObject("CheckPoint").AddComponent<CheckPoint>();
-            checkpoint.transform.position = position;
-            checkpoint.distance = 2f;
-            return checkpoint;
-        }
-
         // A level where Sam can die and be redrawn at his last checkpoint: a checkpoint where he
         // starts, another at x 20 and spikes at x 30.
         private static void DyingLevel()
         {
-            Samuel sam = World.Level();
-            World.Drawing(0);
-            World.Respawn(sam);
-            Checkpoint(Vector3.zero);
-            Checkpoint(new Vector3(20f, 0f, 0f));
-            KillArea spikes = new GameObject("Spikes").AddComponent<KillArea>();
-            spikes.transform.position = new Vector3(30f, 0f, 0f);
-            spikes.killAreaShape = KillAreaShape.Box;
-            spikes.killDimensions = new Vector3(2f, 2f, 2f);
-            spikes.killAreaType = SamuelDeathType.Spikes;
+            World.RespawnLevel();
+            World.Checkpoint(Vector3.zero, Vector3.zero);
+            World.Checkpoint(new Vector3(20f, 0f, 0f), Vector3.zero);
+            World.KillArea(new Vector3(30f, 0f, 0f), new Vector3(2f, 2f, 2f), SamuelDeathType.Spikes);
         }
 
         // Sam passes the checkpoint at x 20, runs onto the spikes and is redrawn at that checkpoint.

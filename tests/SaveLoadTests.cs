@@ -1,5 +1,4 @@
 using System.IO;
-using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -25,24 +24,10 @@ namespace Inked.Tests
             Engine.Step();
         }
 
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
         private static SwitchableDoor Door(Vector3 position, int id, RememberSwitchableDoor.RememberType rememberType)
         {
-            GameObject door = new GameObject("Door");
-            door.transform.position = position;
-            door.AddComponent<Rigidbody>().isKinematic = true;
-            door.AddComponent<BoxCollider>();
-            SwitchableDoor switchable = door.AddComponent<SwitchableDoor>();
-            switchable.finalPosition = new Vector3(0f, 3f, 0f);
-            switchable.openDuration = 1f;
-            switchable.closeDuration = 1f;
-            RememberSwitchableDoor remember = door.AddComponent<RememberSwitchableDoor>();
+            SwitchableDoor switchable = World.Door(position, new Vector3(0f, 3f, 0f));
+            RememberSwitchableDoor remember = switchable.gameObject.AddComponent<RememberSwitchableDoor>();
             remember.id = id;
             remember.rememberType = rememberType;
             return switchable;
@@ -50,10 +35,7 @@ namespace Inked.Tests
 
         private static RememberTransform Crate(Vector3 position, int id, RememberTransform.RememberType rememberType)
         {
-            GameObject crate = new GameObject("Crate");
-            crate.transform.position = position;
-            crate.AddComponent<BoxCollider>();
-            crate.AddComponent<Rigidbody>();
+            GameObject crate = World.Body("Crate", position).gameObject;
             RememberTransform remember = crate.AddComponent<RememberTransform>();
             remember.id = id;
             remember.rememberType = rememberType;
@@ -123,18 +105,11 @@ namespace Inked.Tests
             Rigidbody crateBody = crate.GetComponent<Rigidbody>();
             crateBody.mass = 2f;
             crate.gameObject.AddComponent<RememberRigidbody>().id = 22;
-            GameObject bottleObject = new GameObject("InkBottle");
-            bottleObject.transform.position = new Vector3(3f, 0.5f, 6f);
-            InkBottle bottle = bottleObject.AddComponent<InkBottle>();
-            bottle.id = 23;
-            bottle.bottle = World.Child(bottleObject, "Bottle").transform;
-            bottle.cap = World.Child(bottleObject, "Cap").transform;
-            bottle.inkCharge = World.Child(bottleObject, "InkCharge");
-            bottle.inkCharge.AddComponent<MeshRenderer>();
+            InkBottle bottle = World.InkBottle(new Vector3(3f, 0.5f, 6f), 23);
             Engine.Run(3f);
             InkedSaveLoad.SaveLocal();
 
-            Tap("Interact");
+            World.Tap("Interact");
             crateBody.velocity = new Vector3(2f, 0f, 0f);
             GameObject wind = new GameObject("RealWind");
             wind.transform.position = new Vector3(3f, 0.5f, 3f);

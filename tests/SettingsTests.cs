@@ -8,12 +8,6 @@ namespace Inked.Tests
 {
     public class SettingsTests : GameTest
     {
-        public SettingsTests()
-        {
-            // a new run of the game: nothing read from a save yet
-            SaveLoad.savedGame = null;
-        }
-
         private static float Alpha(string overlay)
         {
             return GameObject.Find(overlay).GetComponent<Image>().color.a;

@@ -6,41 +6,29 @@ namespace Inked.Tests
 {
     public class SnapOnTests : GameTest
     {
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
         // Sam snaps onto a crate with Interact, pushes it with the move input while he holds it,
         // and lets go with Interact again; then the move input moves him, not the crate.
         [Fact]
         public void SamSnapsOnACrateAndPushesItUntilHeLetsGo()
         {
             World.Level();
-            GameObject crate = new GameObject("Crate");
-            crate.transform.position = new Vector3(0f, 0.5f, 1.2f);
-            crate.AddComponent<BoxCollider>();
-            crate.AddComponent<Rigidbody>();
+            GameObject crate = World.Body("Crate", new Vector3(0f, 0.5f, 1.2f)).gameObject;
             SnapOnCube cube = crate.AddComponent<SnapOnCube>();
             cube.extraColliders = new Collider[0];
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(0.5f);
             Assert.True(cube.IsSnappedOn());
             Assert.True(SnapOnBase.AnyObjectSnapped());
             Assert.False(Samuel.samuelController.CanControl());
 
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(1f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 1f);
             Engine.Run(0.5f);
             float pushedTo = crate.transform.position.z;
             Assert.True(pushedTo > 2f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(0.5f);
             Assert.False(cube.IsSnappedOn());
             Assert.False(SnapOnBase.AnyObjectSnapped());
@@ -64,19 +52,17 @@ namespace Inked.Tests
             Engine.Run(1f);
 
             Player.SetAxis("Move Vertical", -1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(1f);
             Assert.True(snapOnDoor.IsSnappedOn());
             Assert.Equal(0f, snapOnDoor.GetProgress());
 
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(4f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 4f);
             Assert.True(snapOnDoor.GetProgress() > 0.9f);
             Assert.False(snapOnDoor.canSnapOn);
             Assert.True(door.transform.position.y > 2.3f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(0.5f);
             Assert.False(snapOnDoor.IsSnappedOn());
             Assert.Empty(Engine.exceptions);
@@ -88,31 +74,23 @@ namespace Inked.Tests
         public void GlowstoneIsPushedWithinItsBoundsToALock()
         {
             World.Level();
-            GameObject stone = new GameObject("Glowstone");
-            stone.transform.position = new Vector3(0f, 0.5f, 1.2f);
-            stone.AddComponent<BoxCollider>();
-            stone.AddComponent<Rigidbody>().isKinematic = true;
-            SnapOnGlowstone glowstone = stone.AddComponent<SnapOnGlowstone>();
-            glowstone.moveBounds = new SnapOnGlowstone.MoveBounds[]
+            SnapOnGlowstone glowstone = Glowstone("Glowstone", new Vector3(0f, 0.5f, 1.2f), new[]
             {
                 new SnapOnGlowstone.MoveBounds { boundsPosition = new Vector3(0f, 0f, 2.5f), boundsDimensions = new Vector3(1f, 2f, 6f), isActive = true }
-            };
+            });
+            GameObject stone = glowstone.gameObject;
             GlowstoneLock glowstoneLock = new GameObject("Lock").AddComponent<GlowstoneLock>();
             glowstoneLock.transform.position = new Vector3(0f, 0f, 6f);
             glowstoneLock.triggerDimensions = new Vector3(1f, 2f, 1f);
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(glowstone.IsSnappedOn());
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(1f);
-            Player.SetAxis("Move Horizontal", 0f);
+            World.HoldAxis("Move Horizontal", 1f, 1f);
             Assert.Equal(0f, stone.transform.position.x, 2);
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(3f);
-            Player.SetAxis("Move Vertical", 0f);
-            Tap("Interact");
+            World.HoldAxis("Move Vertical", 1f, 3f);
+            World.Tap("Interact");
             Engine.Run(1.5f);
 
             Assert.False(glowstone.IsSnappedOn());
@@ -155,13 +133,13 @@ namespace Inked.Tests
 
             Samuel.samuelTran.position = new Vector3(-3f, 0f, 0f);
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.Equal(2, rail.railSegments[0].next);
 
             Samuel.samuelTran.position = Vector3.zero;
             Engine.Run(0.5f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(cart.IsSnappedOn());
             Player.SetAxis("Move Vertical", 1f);
@@ -174,7 +152,7 @@ namespace Inked.Tests
             Assert.Equal(2, cart.CurrentRailSegmentIndex());
             Assert.True(Vector3.Distance(new Vector3(5f, 0f, 10f), cartGo.transform.position) < 0.1f);
             Assert.True(Vector3.Distance(handle.transform.position, Samuel.samuelTran.position) < 0.5f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(cart.IsSnappedOn());
             Assert.Empty(Engine.exceptions);
@@ -201,31 +179,27 @@ namespace Inked.Tests
             SnapOnWheel free = Wheel(new Vector3(10f, 0.5f, 1.5f), SnapOnWheel.WheelPhase.Free);
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(well.IsSnappedOn());
             Player.SetAxis("Move Vertical", 1f);
             Engine.Run(8f);
             Assert.InRange(well.WellAngle(), 180f, 181f);
-            Player.SetAxis("Move Vertical", -1f);
-            Engine.Run(2f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", -1f, 2f);
             Assert.InRange(well.WellAngle(), 110f, 130f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(well.IsSnappedOn());
 
             Samuel.samuelTran.position = new Vector3(10f, 0f, 0f);
             Engine.Run(0.5f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(free.IsSnappedOn());
             Assert.Equal(90f, free.transform.eulerAngles.z, 1);
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(2f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 2f);
             Assert.True(free.transform.position.z > 2f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(free.IsSnappedOn());
             Assert.Empty(Engine.exceptions);
@@ -260,7 +234,7 @@ namespace Inked.Tests
             door.finalPosition = new Vector3(0f, 3f, 0f);
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(winch.IsSnappedOn());
             Player.SetAxis("Move Vertical", 1f);
@@ -268,13 +242,11 @@ namespace Inked.Tests
             Assert.InRange(winch.WinchProgress(), 0.99f, 1.01f);
             Assert.InRange(gate.transform.position.y, 2.95f, 3.05f);
 
-            Player.SetAxis("Move Vertical", -1f);
-            Engine.Run(1.5f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", -1f, 1.5f);
             Engine.Step();
             Assert.InRange(winch.WinchProgress(), 0.45f, 0.55f);
             Assert.InRange(gate.transform.position.y, 1.35f, 1.65f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(winch.IsSnappedOn());
             Assert.True(Samuel.samuelController.CanControl());
@@ -298,16 +270,12 @@ namespace Inked.Tests
             bird.cableTransform.localScale = new Vector3(1f, 1f, 4f);
             Engine.Run(1f);
 
-            Tap("Interact");
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(1.5f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.Tap("Interact");
+            World.HoldAxis("Move Vertical", 1f, 1.5f);
             Engine.Step();
             Assert.True(Vector3.Distance(new Vector3(5f, 2f, 5f), birdGo.transform.position) < 0.1f);
 
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(2f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 2f);
             Engine.Step();
             Assert.True(Vector3.Distance(new Vector3(5f, 2f, 1f), birdGo.transform.position) < 0.1f);
             Assert.InRange(bird.cableTransform.localScale.z, 0.5f, 0.7f);
@@ -337,16 +305,6 @@ namespace Inked.Tests
             return spinner;
         }
 
-        private static GameObject BlueCube(Vector3 position)
-        {
-            GameObject cube = new GameObject("BlueCube");
-            cube.tag = "BlueCube";
-            cube.transform.position = position;
-            cube.AddComponent<BoxCollider>();
-            cube.AddComponent<Rigidbody>();
-            return cube;
-        }
-
         // Walking the turnstile round raises the door; let go, it turns back and the door drops,
         // unless a blue object stands under the door, which holds it (and the turnstile) open.
         [Fact]
@@ -363,7 +321,7 @@ namespace Inked.Tests
             door.finalPosition = new Vector3(0f, 3f, 0f);
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(spinner.IsSnappedOn());
             Player.SetAxis("Move Horizontal", 1f);
@@ -371,18 +329,16 @@ namespace Inked.Tests
             Assert.InRange(spinner.GetProgress(), 0.99f, 1.01f);
             Assert.InRange(doorGo.transform.position.y, 3.45f, 3.55f);
             Player.SetAxis("Move Horizontal", 0f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(3f);
             Assert.False(spinner.IsSnappedOn());
             Assert.InRange(spinner.GetProgress(), -0.05f, 0.01f);
             Assert.InRange(doorGo.transform.position.y, 0.45f, 0.55f);
 
-            Tap("Interact");
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(5f);
-            Player.SetAxis("Move Horizontal", 0f);
-            BlueCube(new Vector3(6f, 0.5f, 5f));
-            Tap("Interact");
+            World.Tap("Interact");
+            World.HoldAxis("Move Horizontal", 1f, 5f);
+            World.Block("BlueCube", new Vector3(6f, 0.5f, 5f));
+            World.Tap("Interact");
             Engine.Run(3f);
             float heldAt = doorGo.transform.position.y;
             Assert.InRange(heldAt, 1.3f, 1.6f);
@@ -412,7 +368,7 @@ namespace Inked.Tests
             gate.blockTriggers = new BlockTrigger[] { trigger.AddComponent<BlockTrigger>() };
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Player.SetAxis("Move Horizontal", 1f);
             Engine.Run(2.25f);
             Assert.InRange(spinner.GetProgress(), 0.45f, 0.55f);
@@ -424,8 +380,8 @@ namespace Inked.Tests
             Assert.True(Vector3.Distance(new Vector3(-4.25f, 0f, 0f), gate.part1.localPosition) < 0.05f);
             Assert.Equal(Vector3.zero, gate.part2.localPosition);
 
-            GameObject cube = BlueCube(new Vector3(6f, 0.5f, 5f));
-            Tap("Interact");
+            GameObject cube = World.Block("BlueCube", new Vector3(6f, 0.5f, 5f));
+            World.Tap("Interact");
             Engine.Run(3f);
             Assert.False(spinner.IsSnappedOn());
             Assert.InRange(spinner.GetProgress(), 0.99f, 1.01f);
@@ -439,7 +395,7 @@ namespace Inked.Tests
 
         private static GameObject DrawnCube(Vector3 position)
         {
-            GameObject cube = BlueCube(position);
+            GameObject cube = World.Block("BlueCube", position);
             cube.AddComponent<DrawnObject>().drawnObjectType = Sketch.SketchType.Cube;
             return cube;
         }
@@ -488,7 +444,7 @@ namespace Inked.Tests
 
             GameObject first = DrawnCube(new Vector3(0f, 3f, 4f));
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(crane.IsSnappedOn());
             Player.SetAxis("Move Vertical", 1f);
@@ -503,7 +459,7 @@ namespace Inked.Tests
             Assert.InRange(crane.GetAngle(), 89f, 91f);
             Assert.True(Vector3.Distance(new Vector3(2.5f, 3f, 1.5f), first.transform.position) < 0.1f);
             Assert.Equal(-1, rail.railSegments[0].next);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(crane.IsSnappedOn());
 
@@ -530,20 +486,18 @@ namespace Inked.Tests
             SnapOnSphere sphere = ball.AddComponent<SnapOnSphere>();
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(sphere.IsSnappedOn());
             Player.SetAxis("Move Vertical", 1f);
             Engine.Run(2f);
             Assert.True(ball.transform.position.z > 3f);
             Player.SetAxis("Move Vertical", 0f);
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(2f);
-            Player.SetAxis("Move Horizontal", 0f);
+            World.HoldAxis("Move Horizontal", 1f, 2f);
             Assert.True(ball.transform.position.x > 1f);
             Assert.True(Samuel.samuelTran.position.x < ball.transform.position.x - 0.5f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(sphere.IsSnappedOn());
             Assert.True(Samuel.samuelController.CanControl());
@@ -569,11 +523,11 @@ namespace Inked.Tests
             ladder.useHandTransform = World.Child(ladderGo, "Hand").transform;
             Engine.Run(1f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(ladder.IsSnappedOn());
             Assert.True(Samuel.samuelRigid.isKinematic);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.True(ladder.IsSnappedOn());
 
@@ -589,6 +543,18 @@ namespace Inked.Tests
             Assert.True(Samuel.samuelController.CanControl());
             Assert.True(Vector3.Distance(new Vector3(0f, 3f, 2f), Samuel.samuelTran.position) < 0.2f);
             Assert.Empty(Engine.exceptions);
+        }
+
+        // A glowstone (or a platform pushed like one) on a kinematic body, pushed within its move bounds.
+        private static SnapOnGlowstone Glowstone(string name, Vector3 position, SnapOnGlowstone.MoveBounds[] moveBounds)
+        {
+            GameObject stone = new GameObject(name);
+            stone.transform.position = position;
+            stone.AddComponent<BoxCollider>();
+            stone.AddComponent<Rigidbody>().isKinematic = true;
+            SnapOnGlowstone glowstone = stone.AddComponent<SnapOnGlowstone>();
+            glowstone.moveBounds = moveBounds;
+            return glowstone;
         }
 
         private static SnapOnGlowstone.MoveBounds[] Bounds(int count, Vector3 dimensions)
@@ -621,13 +587,9 @@ namespace Inked.Tests
             table.transform.position = new Vector3(20f, 0f, 20f);
             spinner.spinnerTransform = table.transform;
 
-            GameObject stone = new GameObject("Glowstone");
-            stone.transform.position = new Vector3(21f, 0.5f, 20f);
-            stone.AddComponent<BoxCollider>();
-            stone.AddComponent<Rigidbody>().isKinematic = true;
-            SnapOnGlowstone glowstone = stone.AddComponent<SnapOnGlowstone>();
-            glowstone.moveBounds = Bounds(4, new Vector3(2f, 2f, 2f));
+            SnapOnGlowstone glowstone = Glowstone("Glowstone", new Vector3(21f, 0.5f, 20f), Bounds(4, new Vector3(2f, 2f, 2f)));
             glowstone.moveBounds[2].isActive = true;
+            GameObject stone = glowstone.gameObject;
             spinner.glowstoneTransforms = new Transform[] { stone.transform };
 
             GameObject bridge = new GameObject("Bridge");
@@ -640,21 +602,17 @@ namespace Inked.Tests
             spinner.pz = puzzle;
             Engine.Run(1f);
 
-            Tap("Interact");
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(2.25f);
-            Player.SetAxis("Move Horizontal", 0f);
-            Tap("Interact");
+            World.Tap("Interact");
+            World.HoldAxis("Move Horizontal", 1f, 2.25f);
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(spinner.IsSnappedOn());
             Assert.InRange(spinner.GetAngle(), 40f, 50f);
             Assert.DoesNotContain(glowstone.moveBounds, b => b.isActive);
 
-            Tap("Interact");
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(2.25f);
-            Player.SetAxis("Move Horizontal", 0f);
-            Tap("Interact");
+            World.Tap("Interact");
+            World.HoldAxis("Move Horizontal", 1f, 2.25f);
+            World.Tap("Interact");
             Engine.Step();
             Assert.Equal(90f, spinner.GetAngle());
             Assert.Equal(new[] { true, true, false, false }, System.Array.ConvertAll(glowstone.moveBounds, b => b.isActive));
@@ -669,26 +627,20 @@ namespace Inked.Tests
         public void MidairMushroomSettlesOntoTheGridWhenLetGo()
         {
             World.Level();
-            GameObject platform = new GameObject("MushroomPlatform");
-            platform.transform.position = new Vector3(0.5f, 0.5f, 1.5f);
-            platform.AddComponent<BoxCollider>();
-            platform.AddComponent<Rigidbody>().isKinematic = true;
-            SnapOnGlowstone glowstone = platform.AddComponent<SnapOnGlowstone>();
-            glowstone.moveBounds = Bounds(1, new Vector3(10f, 2f, 10f));
+            SnapOnGlowstone glowstone = Glowstone("MushroomPlatform", new Vector3(0.5f, 0.5f, 1.5f), Bounds(1, new Vector3(10f, 2f, 10f)));
             glowstone.moveBounds[0].isActive = true;
+            GameObject platform = glowstone.gameObject;
             platform.AddComponent<StaticMidairMushroom>().snapOnPlatform = glowstone;
             Engine.Run(1f);
 
-            Tap("Interact");
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(0.3f);
-            Player.SetAxis("Move Horizontal", 0f);
+            World.Tap("Interact");
+            World.HoldAxis("Move Horizontal", 1f, 0.3f);
             Engine.Run(1f);
             Assert.True(glowstone.IsSnappedOn());
             float pushedTo = platform.transform.position.x;
             Assert.InRange(pushedTo, 1f, 1.4f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(2f);
             Assert.False(glowstone.IsSnappedOn());
             Assert.Equal(new Vector3(1.5f, 0.5f, 1.5f), platform.transform.position);

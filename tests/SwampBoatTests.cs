@@ -6,69 +6,17 @@ namespace Inked.Tests
 {
     public class SwampBoatTests : GameTest
     {
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
-        // The swamp level: Sam on the shore and the wave prefab that a moving boat leaves.
-        private static Samuel Swamp()
-        {
-            Samuel sam = World.Level();
-            GameObject wave = Engine.Prefab("SwampBoatWave");
-            wave.AddComponent<MeshRenderer>();
-            InkedPrefabs.inkedPrefabs.swampBoatWavePrefab = wave;
-            return sam;
-        }
-
-        // A boat on the water two units in front of Sam: its body (kept at the water's height, so
-        // without gravity), its trigger hull and the spot where Sam sits (with the paddles of the
-        // rowboat, the cage colliders of the motorboat).
-        private static T Boat<T>(Vector3 position) where T : SwampBoatBase
-        {
-            GameObject go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            go.transform.position = position;
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.isKinematic = true;
-            body.useGravity = false;
-            body.drag = 2f;
-            go.AddComponent<BoxCollider>().isTrigger = true;
-            GameObject spot = World.Child(go, "PlayerSpot");
-            spot.transform.localPosition = new Vector3(0f, 0.3f, 0f);
-            T boat = go.AddComponent<T>();
-            boat.playerSpotTran = spot.transform;
-            boat.boatSpeed = 4f;
-            if (boat is SwampBoatRowboat rowboat)
-            {
-                boat.swampBoatType = SwampBoatBase.SwampBoatType.Rowboat;
-                rowboat.paddleL = World.Child(go, "PaddleL").transform;
-                rowboat.paddleR = World.Child(go, "PaddleR").transform;
-            }
-            if (boat is SwampBoatMotorboat)
-            {
-                boat.swampBoatType = SwampBoatBase.SwampBoatType.Motorboat;
-                GameObject cage = World.Child(go, "CageColliders");
-                cage.AddComponent<BoxCollider>();
-                cage.SetActive(false);
-            }
-            go.SetActive(true);
-            return boat;
-        }
-
         // Interact by the rowboat boards it; pushing forward rows it (paddles and rowing sound)
         // with Sam in his spot; Sam cannot walk or draw while in it.
         [Fact]
         public void InteractBoardsTheRowboatAndTheMoveInputRowsIt()
         {
-            Samuel sam = Swamp();
-            SwampBoatRowboat boat = Boat<SwampBoatRowboat>(new Vector3(0f, 0.5f, 2f));
+            Samuel sam = World.Swamp();
+            SwampBoatRowboat boat = World.Boat<SwampBoatRowboat>(new Vector3(0f, 0.5f, 2f));
             Engine.Run(1f);
             Assert.False(boat.IsIn());
 
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.True(boat.IsIn());
             Assert.Same(boat, SwampBoatBase.currentSwampBoat);
             Assert.False(Samuel.samuelController.CanControl());
@@ -78,9 +26,7 @@ namespace Inked.Tests
             Assert.Equal(boat.playerSpotTran.position, sam.transform.position);
             Assert.False(boat.GetComponent<Rigidbody>().isKinematic);
 
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(2f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 2f);
             Assert.True(boat.transform.position.z < 0f);
             Assert.Equal(0f, boat.transform.position.x, 3);
             Assert.Equal(boat.playerSpotTran.position, sam.transform.position);
@@ -99,23 +45,19 @@ namespace Inked.Tests
         [Fact]
         public void MoveInputDrivesAndTurnsTheMotorboat()
         {
-            Swamp();
-            SwampBoatMotorboat boat = Boat<SwampBoatMotorboat>(new Vector3(0f, 0.5f, 2f));
+            World.Swamp();
+            SwampBoatMotorboat boat = World.Boat<SwampBoatMotorboat>(new Vector3(0f, 0.5f, 2f));
             Engine.Run(1f);
             Assert.True(Sound("Motorboat engine").paused);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(3f);
             Assert.False(Sound("Motorboat engine").paused);
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(1f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 1f);
             Assert.True(boat.transform.position.z < 1f);
             Assert.Equal(Quaternion.identity, boat.transform.rotation);
 
-            Player.SetAxis("Move Horizontal", 1f);
-            Engine.Run(1f);
-            Player.SetAxis("Move Horizontal", 0f);
+            World.HoldAxis("Move Horizontal", 1f, 1f);
             Assert.InRange(boat.transform.eulerAngles.y, 55f, 65f);
             Assert.Equal(0f, boat.transform.eulerAngles.x);
             Assert.Equal(0f, boat.transform.eulerAngles.z);
@@ -130,29 +72,29 @@ namespace Inked.Tests
         [Fact]
         public void BlowerPushesTheSailboatToItsNextStopOnlyFromTheNeededSide()
         {
-            Swamp();
-            SwampBoatSailboat boat = Boat<SwampBoatSailboat>(new Vector3(0f, 0.5f, 2f));
+            World.Swamp();
+            SwampBoatSailboat boat = World.Boat<SwampBoatSailboat>(new Vector3(0f, 0.5f, 2f));
             boat.sailboatStops = new[]
             {
                 new SwampBoatSailboat.SailboatStop { worldPosition = new Vector3(0f, 0.5f, 2f), neededRotation = 2 },
                 new SwampBoatSailboat.SailboatStop { worldPosition = new Vector3(0f, 0.5f, 12f), neededRotation = 3 },
             };
             Exit(new Vector3(0f, 0.5f, 4f));
-            WindTests.Blower(new Vector3(0f, 0.5f, -1f), 2);
+            World.Blower(new Vector3(0f, 0.5f, -1f), 2);
             Engine.Run(2f);
             Assert.Equal(new Vector3(0f, 0.5f, 2f), boat.transform.position);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(3f);
             Assert.True(Samuel.samuelController.CanDraw());
-            WindTests.Blower(new Vector3(-3f, 0.5f, 2f), 3);
+            World.Blower(new Vector3(-3f, 0.5f, 2f), 3);
             Engine.Run(2f);
             Assert.Equal(new Vector3(0f, 0.5f, 2f), boat.transform.position);
 
-            WindTests.Blower(new Vector3(0f, 0.5f, -1f), 2);
+            World.Blower(new Vector3(0f, 0.5f, -1f), 2);
             Engine.Run(2f);
             Assert.True(boat.transform.position.z > 2f);
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.True(boat.IsIn());
             Engine.Run(8f);
             Assert.Equal(new Vector3(0f, 0.5f, 12f), boat.transform.position);
@@ -167,8 +109,8 @@ namespace Inked.Tests
         [Fact]
         public void CrocCageHooksToTheMotorboatAndTrapsACrocodile()
         {
-            Swamp();
-            SwampBoatMotorboat boat = Boat<SwampBoatMotorboat>(new Vector3(0f, 0.5f, 2f));
+            World.Swamp();
+            SwampBoatMotorboat boat = World.Boat<SwampBoatMotorboat>(new Vector3(0f, 0.5f, 2f));
             GameObject hook = World.Child(boat.gameObject, "hookboat_hook");
             hook.transform.localPosition = new Vector3(0f, 0f, -1f);
             hook.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
@@ -196,15 +138,11 @@ namespace Inked.Tests
             cage.hookDistance = 3f;
             cageGo.SetActive(true);
 
-            GameObject crocGo = new GameObject("Crocodile");
-            crocGo.transform.position = new Vector3(0f, 0.5f, -12f);
-            Rigidbody crocBody = crocGo.AddComponent<Rigidbody>();
-            crocGo.AddComponent<BoxCollider>();
-            crocGo.AddComponent<FloatingObject>();
-            Crocodile croc = crocGo.AddComponent<Crocodile>();
-            croc.dummy = World.Child(crocGo, "Dummy").transform;
+            Crocodile croc = World.Crocodile(new Vector3(0f, 0.5f, -12f));
+            GameObject crocGo = croc.gameObject;
+            Rigidbody crocBody = croc.GetComponent<Rigidbody>();
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(3f);
 
             Player.SetAxis("Move Vertical", 1f);
@@ -224,7 +162,7 @@ namespace Inked.Tests
             Assert.InRange(cage.cageDoor.localPosition.y, 0f, 0.05f);
             Assert.Contains(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Cage close"));
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.False(CrocCage.IsAnyHooked());
             Assert.False(cageGo.GetComponent<Rigidbody>().isKinematic);
@@ -241,7 +179,7 @@ namespace Inked.Tests
         [Fact]
         public void SwampBoatOldDropsIntoTheWaterWhenSwitchedAndIsPaddled()
         {
-            Samuel sam = Swamp();
+            Samuel sam = World.Swamp();
             GameObject go = new GameObject("SwampBoatOld");
             go.SetActive(false);
             go.transform.position = new Vector3(0f, 2.5f, 2f);
@@ -255,12 +193,9 @@ namespace Inked.Tests
             boat.wave = Engine.Prefab("Wave");
             boat.wave.AddComponent<MeshRenderer>();
             go.SetActive(true);
-            SwitchAreatrigger area = new GameObject("Area").AddComponent<SwitchAreatrigger>();
-            area.transform.position = new Vector3(-5f, 0.5f, 0f);
-            area.triggerDimensions = new Vector3(2f, 2f, 2f);
-            area.switchables = new Switchable[] { boat };
+            World.AreaTrigger(new Vector3(-5f, 0.5f, 0f), boat);
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Step();
             Assert.Null(SwampBoatOld.currentBoat);
 
@@ -271,26 +206,15 @@ namespace Inked.Tests
             Assert.Equal(new Vector3(0f, 0.5f, 2f), go.transform.position);
             Assert.True(boat.isInWater);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.Same(boat, SwampBoatOld.currentBoat);
             Engine.Run(3f);
             Assert.True(sam.GetComponent<Animator>().GetBool("SwampBoat"));
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(1f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.HoldAxis("Move Vertical", 1f, 1f);
             Assert.InRange(go.transform.position.z, 0.4f, 0.6f);
             Assert.Equal(boat.playerSpotTran.position, sam.transform.position);
             Assert.Contains(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Boat rowing"));
             Assert.Empty(Engine.exceptions);
-        }
-
-        private static CheckPoint Checkpoint(Vector3 position, Vector3 respawnPosition)
-        {
-            CheckPoint checkpoint = new GameObject("CheckPoint").AddComponent<CheckPoint>();
-            checkpoint.transform.position = position;
-            checkpoint.respawnPosition = respawnPosition;
-            checkpoint.distance = 2f;
-            return checkpoint;
         }
 
         // Sam rows past a checkpoint on the water (whose respawn point is on the shore, by the
@@ -300,18 +224,13 @@ namespace Inked.Tests
         [Fact]
         public void SwampCheckpointBoatLoadBringsTheBoatBackAfterAReload()
         {
-            Samuel sam = Swamp();
+            Samuel sam = World.Swamp();
             World.Drawing(0);
-            World.CreatorArms();
-            BehindTheWallEffect wallEffect = sam.gameObject.AddComponent<BehindTheWallEffect>();
-            wallEffect.positionOffsets = new[] { new Vector3(0f, 0.5f, 0f) };
-            wallEffect.renderers = new Renderer[] { sam.GetComponentInChildren<SkinnedMeshRenderer>() };
-            sam.gameObject.AddComponent<RememberSamuel>().id = 100;
-            CameraFollow.mainCamera.gameObject.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
-            SwampBoatRowboat boat = Boat<SwampBoatRowboat>(new Vector3(0f, 0.5f, 2f));
+            World.Respawn(sam);
+            SwampBoatRowboat boat = World.Boat<SwampBoatRowboat>(new Vector3(0f, 0.5f, 2f));
             boat.gameObject.AddComponent<RememberSwampBoat>().id = 101;
-            Checkpoint(new Vector3(0f, 0f, -1f), Vector3.zero);
-            Checkpoint(new Vector3(0f, 0f, -10f), new Vector3(10f, 0f, 0f));
+            World.Checkpoint(new Vector3(0f, 0f, -1f), Vector3.zero);
+            World.Checkpoint(new Vector3(0f, 0f, -10f), new Vector3(10f, 0f, 0f));
             GameObject loaderGo = new GameObject("SwampCheckpointBoatLoad");
             loaderGo.transform.position = new Vector3(10f, 0.5f, -10f);
             SwampCheckpointBoatLoad loader = loaderGo.AddComponent<SwampCheckpointBoatLoad>();
@@ -321,7 +240,7 @@ namespace Inked.Tests
             loader.targetBoatTransform.localPosition = new Vector3(0f, 0f, -3f);
             loader.targetBoatTransform.localRotation = Quaternion.Euler(0f, 90f, 0f);
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(3f);
             Player.SetAxis("Move Vertical", 1f);
             Assert.True(Engine.RunUntil(() => boat.transform.position.z < -14f, 10f));
@@ -362,20 +281,20 @@ namespace Inked.Tests
         [Fact]
         public void SwampBoatExitLetsSamOffOnlyAtTheExit()
         {
-            Samuel sam = Swamp();
-            SwampBoatRowboat boat = Boat<SwampBoatRowboat>(new Vector3(0f, 0.5f, 2f));
+            Samuel sam = World.Swamp();
+            SwampBoatRowboat boat = World.Boat<SwampBoatRowboat>(new Vector3(0f, 0.5f, 2f));
             SwampBoatExit exit = Exit(new Vector3(0f, 0.5f, -6f));
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(3f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(1f);
             Assert.True(boat.IsIn());
 
             Player.SetAxis("Move Vertical", 1f);
             Assert.True(Engine.RunUntil(() => boat.transform.position.z < -5f, 5f));
             Player.SetAxis("Move Vertical", 0f);
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.False(boat.IsIn());
             Assert.Null(SwampBoatBase.currentSwampBoat);
             Assert.Equal(new Vector3(1f, 0.5f, -6f), boat.transform.position);

@@ -1,4 +1,3 @@
-using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -6,26 +5,6 @@ namespace Inked.Tests
 {
     public class SwitchTests : GameTest
     {
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
-        private static SwitchableDoor Door(Vector3 position, Vector3 finalPosition)
-        {
-            GameObject door = new GameObject("Door");
-            door.transform.position = position;
-            door.AddComponent<Rigidbody>().isKinematic = true;
-            door.AddComponent<BoxCollider>();
-            SwitchableDoor switchable = door.AddComponent<SwitchableDoor>();
-            switchable.finalPosition = finalPosition;
-            switchable.openDuration = 1f;
-            switchable.closeDuration = 1f;
-            return switchable;
-        }
-
         private static SwitchPlate Plate(Vector3 position, params Switchable[] switchables)
         {
             GameObject plate = new GameObject("Plate");
@@ -41,33 +20,23 @@ namespace Inked.Tests
             return switchPlate;
         }
 
-        private static GameObject Box(string tag, Vector3 position)
-        {
-            GameObject box = new GameObject(tag);
-            box.tag = tag;
-            box.transform.position = position;
-            box.AddComponent<BoxCollider>();
-            box.AddComponent<Rigidbody>();
-            return box;
-        }
-
         // Sam pulls a lever with Interact: the door opens to its final position; the next pull
         // (a two-sided lever) closes it again.
         [Fact]
         public void LeverOpensDoorAndClosesItOnTheNextPull()
         {
             World.Level();
-            SwitchableDoor door = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor door = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             SwitchLever lever = World.Lever(new Vector3(1f, 0f, 0f), door);
             lever.useBothSides = true;
             Engine.Run(3f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.True(door.IsOpen());
             Assert.Equal(new Vector3(10f, 4f, 0f), door.transform.position);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.True(door.IsAtStart());
             Assert.Equal(new Vector3(10f, 1f, 0f), door.transform.position);
@@ -79,18 +48,18 @@ namespace Inked.Tests
         public void LeverOutOfReachOrAlreadyPulledDoesNothing()
         {
             World.Level();
-            SwitchableDoor door = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor door = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             World.Lever(new Vector3(5f, 0f, 0f), door);
             Engine.Run(3f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.True(door.IsAtStart());
 
             Samuel.samuelTran.position = new Vector3(4f, 0f, 0f);
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.True(door.IsOpen());
             Assert.Empty(Engine.exceptions);
@@ -102,17 +71,17 @@ namespace Inked.Tests
         public void PlateHoldsDoorOpenAndBlueObjectBlocksItsClosing()
         {
             World.Level();
-            SwitchableDoor door = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor door = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             door.canBeBlocked = true;
             Plate(new Vector3(5f, 0f, 5f), door);
             Engine.Run(3f);
 
-            GameObject box = Box("Cube", new Vector3(5f, 0.5f, 5f));
+            GameObject box = World.Block("Cube", new Vector3(5f, 0.5f, 5f));
             Engine.Run(3f);
             Assert.True(door.IsOpen());
             Assert.Equal(new Vector3(10f, 4f, 0f), door.transform.position);
 
-            GameObject blue = Box("BlueCube", new Vector3(10f, 0.5f, 0f));
+            GameObject blue = World.Block("BlueCube", new Vector3(10f, 0.5f, 0f));
             Object.Destroy(box);
             Engine.Run(3f);
             Assert.InRange(door.transform.position.y, 1.45f, 1.55f);
@@ -142,7 +111,7 @@ namespace Inked.Tests
             SwitchLever lever = World.Lever(new Vector3(1f, 0f, 0f), door);
             Engine.Run(3f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.Equal(new Vector3(10f, 4f, 0f), door.transform.position);
 
@@ -153,25 +122,16 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        private static SwitchAreatrigger Area(Vector3 position, params Switchable[] switchables)
-        {
-            SwitchAreatrigger area = new GameObject("Area").AddComponent<SwitchAreatrigger>();
-            area.transform.position = position;
-            area.triggerDimensions = new Vector3(2f, 2f, 2f);
-            area.switchables = switchables;
-            return area;
-        }
-
         // An area trigger switches when Sam walks in; a door that closes by itself resets it, and
         // Sam walking in again opens the door again.
         [Fact]
         public void AreaTriggerIsArmedAgainWhenItsDoorClosesByItself()
         {
             World.Level();
-            SwitchableDoor door = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor door = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             door.closeAfterOpened = true;
             door.closeAfterOpenedDelay = 1f;
-            Area(new Vector3(0f, 0f, 5f), door);
+            World.AreaTrigger(new Vector3(0f, 0f, 5f), door);
             Engine.Run(3f);
             Assert.True(door.IsAtStart());
 
@@ -193,17 +153,17 @@ namespace Inked.Tests
         public void MultiswitchFiresOnlyWhenAllItsSwitchesAreOn()
         {
             World.Level();
-            SwitchableDoor door = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor door = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             SwitchableMultiswitch multi = new GameObject("Multi").AddComponent<SwitchableMultiswitch>();
             multi.switchables = new Switchable[] { door };
             multi.switches = new Switch[] { Plate(new Vector3(5f, 0f, 5f), multi), Plate(new Vector3(-5f, 0f, 5f), multi) };
             Engine.Run(3f);
 
-            GameObject box = Box("Cube", new Vector3(5f, 0.5f, 5f));
+            GameObject box = World.Block("Cube", new Vector3(5f, 0.5f, 5f));
             Engine.Run(3f);
             Assert.True(door.IsAtStart());
 
-            Box("Cube", new Vector3(-5f, 0.5f, 5f));
+            World.Block("Cube", new Vector3(-5f, 0.5f, 5f));
             Engine.Run(3f);
             Assert.Equal(new Vector3(10f, 4f, 0f), door.transform.position);
 
@@ -227,7 +187,7 @@ namespace Inked.Tests
         // A ball rolled onto a button.
         private static void Roll(SwitchButton button)
         {
-            Box("Sphere", button.transform.position + new Vector3(-2f, 0f, 0f)).GetComponent<Rigidbody>().velocity = new Vector3(2f, 0f, 0f);
+            World.Block("Sphere", button.transform.position + new Vector3(-2f, 0f, 0f)).GetComponent<Rigidbody>().velocity = new Vector3(2f, 0f, 0f);
         }
 
         // A delay multiswitch fires only when its buttons are hit within its delay.
@@ -235,11 +195,11 @@ namespace Inked.Tests
         public void MultiswitchDelayFiresOnlyWithinItsDelay()
         {
             World.Level();
-            SwitchableDoor late = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor late = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             SwitchableMultiswitchDelay lateMulti = new GameObject("LateMulti").AddComponent<SwitchableMultiswitchDelay>();
             lateMulti.switchables = new Switchable[] { late };
             lateMulti.switches = new Switch[] { Button(new Vector3(5f, 0.5f, 10f), lateMulti), Button(new Vector3(5f, 0.5f, 20f), lateMulti) };
-            SwitchableDoor soon = Door(new Vector3(-10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor soon = World.Door(new Vector3(-10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             SwitchableMultiswitchDelay soonMulti = new GameObject("SoonMulti").AddComponent<SwitchableMultiswitchDelay>();
             soonMulti.switchables = new Switchable[] { soon };
             soonMulti.switches = new Switch[] { Button(new Vector3(-5f, 0.5f, 10f), soonMulti), Button(new Vector3(-5f, 0.5f, 20f), soonMulti) };
@@ -264,7 +224,7 @@ namespace Inked.Tests
         public void MultiswitchPatternFiresOnlyInTheRightOrder()
         {
             World.Level();
-            SwitchableDoor door = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor door = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             SwitchableMultiswitchPattern pattern = new GameObject("Pattern").AddComponent<SwitchableMultiswitchPattern>();
             pattern.switchables = new Switchable[] { door };
             SwitchLever first = World.Lever(new Vector3(1f, 0f, 5f), pattern);
@@ -276,7 +236,7 @@ namespace Inked.Tests
             {
                 Samuel.samuelTran.position = lever.transform.position + Vector3.left;
                 Engine.Run(0.5f);
-                Tap("Interact");
+                World.Tap("Interact");
                 Engine.Run(6f);
                 if (lever == first)
                 {
@@ -333,7 +293,7 @@ namespace Inked.Tests
             aqueduct.waterTransform = World.Child(aqueductGo, "Water").transform;
             aqueduct.waterProjector = aqueduct.waterTransform.gameObject.AddComponent<WaterProjector>();
             aqueduct.forceAreaDimensions = new Vector3(4f, 4f, 4f);
-            GameObject plank = Box("BluePlank", new Vector3(-20f, 0.5f, 0f));
+            GameObject plank = World.Block("BluePlank", new Vector3(-20f, 0.5f, 0f));
 
             Rail rail = new GameObject("Rail").AddComponent<Rail>();
             rail.railSegments = new Rail.RailSegment[] { new Rail.RailSegment { next = 1 }, new Rail.RailSegment(), new Rail.RailSegment() };
@@ -349,7 +309,7 @@ namespace Inked.Tests
             Assert.False(dissolveGo.activeSelf);
             Assert.False(portal.portalMR.enabled);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(4.5f);
             Assert.True(switchableGate.IsOpen());
             Assert.Equal(270f, switchableGate.gateLeft.transform.eulerAngles.y, 1);
@@ -371,13 +331,13 @@ namespace Inked.Tests
         public void HoleAndWindmillOpenDoorsThatACloseDoorTriggerShuts()
         {
             World.Level();
-            SwitchableDoor holeDoor = Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor holeDoor = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             GameObject hole = new GameObject("Hole");
             hole.transform.position = new Vector3(5f, 0f, 5f);
             hole.AddComponent<BoxCollider>().isTrigger = true;
             hole.AddComponent<SwitchHole>().switchables = new Switchable[] { holeDoor };
 
-            SwitchableDoor windDoor = Door(new Vector3(-10f, 1f, 0f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor windDoor = World.Door(new Vector3(-10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             GameObject windmill = new GameObject("Windmill");
             windmill.transform.position = new Vector3(-5f, 0.5f, 5f);
             windmill.AddComponent<BoxCollider>();
@@ -389,7 +349,7 @@ namespace Inked.Tests
             closer.switchableDoor = new SwitchableDoor[] { holeDoor, windDoor };
             Engine.Run(3f);
 
-            Box("Sphere", new Vector3(3f, 0.5f, 5f)).GetComponent<Rigidbody>().velocity = new Vector3(2f, 0f, 0f);
+            World.Block("Sphere", new Vector3(3f, 0.5f, 5f)).GetComponent<Rigidbody>().velocity = new Vector3(2f, 0f, 0f);
             GameObject blower = new GameObject("Blower");
             blower.transform.position = new Vector3(-5f, 0.5f, 7f);
             blower.AddComponent<Blower>();
@@ -428,13 +388,13 @@ namespace Inked.Tests
             World.Lever(new Vector3(1f, 0f, 0f), sliding).useBothSides = true;
             Engine.Run(3f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.Equal(new Vector3(-4.25f, 0f, 0f), sliding.part1.localPosition);
             Assert.Equal(Vector3.zero, sliding.part3.localPosition);
 
-            GameObject blue = Box("BlueCube", new Vector3(10f, 0.5f, 3f));
-            Tap("Interact");
+            GameObject blue = World.Block("BlueCube", new Vector3(10f, 0.5f, 3f));
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.Equal(Vector3.zero, sliding.part3.localPosition);
             Assert.Equal(new Vector3(-4.25f, 0f, 0f), sliding.part1.localPosition);
@@ -467,7 +427,7 @@ namespace Inked.Tests
             SwitchLever lever = World.Lever(new Vector3(1f, 0f, 0f), generator);
             Engine.Run(3f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             GameObject ball = GameObject.FindWithTag("BlueSphere");
             Assert.NotNull(ball);
@@ -480,7 +440,7 @@ namespace Inked.Tests
             SwitchableCrushingCube crushing = cube.AddComponent<SwitchableCrushingCube>();
             crushing.finalPosition = new Vector3(0f, -4.5f, 0f);
             crushing.duration = 1f;
-            Area(new Vector3(0f, 0f, 5f), crushing);
+            World.AreaTrigger(new Vector3(0f, 0f, 5f), crushing);
             Engine.Run(1f);
             Samuel.samuelTran.position = new Vector3(0f, 0f, 5f);
             Engine.Run(2f);

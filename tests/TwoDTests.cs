@@ -1,4 +1,3 @@
-using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,19 +12,13 @@ namespace Inked.Tests
         // that follows the corkboard papers; `build` adds the chapter's own objects.
         private static void LoadTwoDScene(System.Action build)
         {
-            Engine.sceneBuilder = name =>
+            World.LoadLevel(TwoDScene, () =>
             {
-                if (name == TwoDScene)
-                {
-                    World.Level();
-                    World.CreatorArms();
-                    World.Apartment();
-                    new GameObject("CorkboardCameraFollow").AddComponent<CorkboardCameraFollow>();
-                    build();
-                }
-            };
-            SceneManager.LoadScene(TwoDScene);
-            Engine.Step();
+                World.CreatorArms();
+                World.Apartment();
+                new GameObject("CorkboardCameraFollow").AddComponent<CorkboardCameraFollow>();
+                build();
+            });
         }
 
         // The corkboard section at (0, 0, 50) with one paper, its camera over Sam's start.
@@ -56,23 +49,6 @@ namespace Inked.Tests
             return twoDSection;
         }
 
-        private static SwitchableDoor Door(Vector3 position, Vector3 finalPosition)
-        {
-            GameObject door = new GameObject("Door");
-            door.transform.position = position;
-            door.AddComponent<Rigidbody>().isKinematic = true;
-            SwitchableDoor switchableDoor = door.AddComponent<SwitchableDoor>();
-            switchableDoor.finalPosition = finalPosition;
-            return switchableDoor;
-        }
-
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
         // Sam pulls the lever of the paper elevator: the elevator paper rolls, Sam is held still,
         // then he is moved up by the elevator's offset and the crocodile's door opens.
         [Fact]
@@ -84,9 +60,9 @@ namespace Inked.Tests
             elevator.SetActive(false);
             TwoDElevator twoDElevator = elevator.AddComponent<TwoDElevator>();
             twoDElevator.positionOffset = new Vector3(0f, 6f, 0f);
-            twoDElevator.elevatorPaper = Door(new Vector3(0f, 0f, 5f), new Vector3(0f, 6f, 0f));
+            twoDElevator.elevatorPaper = World.SwitchableDoor(new Vector3(0f, 0f, 5f), new Vector3(0f, 6f, 0f));
             twoDElevator.elevatorFinalPaper = World.Child(elevator, "FinalPaper");
-            twoDElevator.crocDoor = Door(new Vector3(0f, 6f, 8f), new Vector3(0f, 3f, 0f));
+            twoDElevator.crocDoor = World.SwitchableDoor(new Vector3(0f, 6f, 8f), new Vector3(0f, 3f, 0f));
             twoDElevator.elevatorBackgroundCameraLayerMask = new LayerMask { value = 1 << LayerMask.NameToLayer("RealWorld") };
             twoDElevator.elevatorBackgroundCamera = World.Child(elevator, "BackgroundCamera").AddComponent<Camera>();
             elevator.SetActive(true);
@@ -94,7 +70,7 @@ namespace Inked.Tests
             Engine.Run(1f);
             Assert.False(twoDElevator.elevatorFinalPaper.activeSelf);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.True(Engine.RunUntil(() => twoDElevator.IsDone(), 5f));
             Assert.Equal(1 << LayerMask.NameToLayer("RealWorld"), twoDElevator.elevatorBackgroundCamera.cullingMask);
             Engine.Run(4.5f);
@@ -183,7 +159,7 @@ namespace Inked.Tests
             World.CreatorArms();
             World.Apartment();
             World.Drawing(1);
-            SwitchableDoor water = Door(new Vector3(0f, -3f, 10f), new Vector3(0f, 3f, 0f));
+            SwitchableDoor water = World.SwitchableDoor(new Vector3(0f, -3f, 10f), new Vector3(0f, 3f, 0f));
             MeshRenderer waterMesh = World.Child(water.gameObject, "Water").AddComponent<MeshRenderer>();
 
             GameObject transition = new GameObject("CorkboardTransition");
@@ -248,8 +224,8 @@ namespace Inked.Tests
             steamboat.transform.position = new Vector3(0f, 0f, 10f);
             TwoDSteamboat twoDSteamboat = steamboat.AddComponent<TwoDSteamboat>();
             twoDSteamboat.triggerDimensions = new Vector3(4f, 4f, 4f);
-            twoDSteamboat.planePaper = Door(new Vector3(5f, 1f, 10f), new Vector3(20f, 0f, 0f));
-            twoDSteamboat.invisibleDoor = Door(new Vector3(3f, 1f, 10f), new Vector3(0f, -5f, 0f));
+            twoDSteamboat.planePaper = World.SwitchableDoor(new Vector3(5f, 1f, 10f), new Vector3(20f, 0f, 0f));
+            twoDSteamboat.invisibleDoor = World.SwitchableDoor(new Vector3(3f, 1f, 10f), new Vector3(0f, -5f, 0f));
             steamboat.SetActive(true);
             Engine.Run(2.5f);
 

@@ -6,25 +6,6 @@ namespace Inked.Tests
 {
     public class UndergroundSwampTests : GameTest
     {
-        private static void Tap(string action)
-        {
-            Player.Press(action);
-            Engine.Step();
-            Player.Release(action);
-        }
-
-        private static SwitchableDoor Door(Vector3 position)
-        {
-            GameObject door = new GameObject("Door");
-            door.transform.position = position;
-            door.AddComponent<Rigidbody>().isKinematic = true;
-            door.AddComponent<BoxCollider>();
-            SwitchableDoor switchable = door.AddComponent<SwitchableDoor>();
-            switchable.finalPosition = new Vector3(0f, 3f, 0f);
-            switchable.openDuration = 1f;
-            return switchable;
-        }
-
         // A floor plate that lights when Sam steps on it: its mesh (child 0) and its light's mask.
         private static Lightplate Plate(Vector3 position)
         {
@@ -55,7 +36,7 @@ namespace Inked.Tests
         {
             World.Level();
             Lightplate[] plates = { Plate(new Vector3(4f, 0.45f, 5f)), Plate(new Vector3(6f, 0.45f, 5f)), Plate(new Vector3(8f, 0.45f, 5f)) };
-            SwitchableDoor door = Door(new Vector3(0f, 1f, 10f));
+            SwitchableDoor door = World.Door(new Vector3(0f, 1f, 10f), new Vector3(0f, 3f, 0f));
             SwitchableLightplatePuzzle puzzle = new GameObject("LightplatePuzzle").AddComponent<SwitchableLightplatePuzzle>();
             puzzle.lightplates = plates;
             puzzle.patternIndexes = new[] { 2, 0, 1 };
@@ -73,7 +54,7 @@ namespace Inked.Tests
 
             Samuel.samuelTran.position = new Vector3(0f, 0.5f, 0f);
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(5f);
             Assert.False(plates[0].IsLighted() || plates[1].IsLighted() || plates[2].IsLighted());
             Assert.Equal(new Vector3(4f, 0.45f, 5f), plates[0].transform.position);
@@ -125,7 +106,7 @@ namespace Inked.Tests
             puzzle.glowstoneLocks = locks;
             puzzle.glowType = SnapOnGlowstone.GlowstoneType.Magenta;
             puzzle.maskRenderer = new GameObject("Mask").AddComponent<MeshRenderer>();
-            SwitchableDoor gate = Door(new Vector3(6.5f, 1f, 20f));
+            SwitchableDoor gate = World.Door(new Vector3(6.5f, 1f, 20f), new Vector3(0f, 3f, 0f));
             puzzle.switchable = gate;
             SnapOnGlowstone first = Glowstone(SnapOnGlowstone.GlowstoneType.Magenta, new Vector3(-5f, 0.55f, -5f), Vector3.zero, Vector3.one);
             SnapOnGlowstone cyan = Glowstone(SnapOnGlowstone.GlowstoneType.Cyan, new Vector3(-8f, 0.55f, -5f), Vector3.zero, Vector3.one);
@@ -144,7 +125,7 @@ namespace Inked.Tests
             Assert.False(locks[1].IsLocked());
             Samuel.samuelTran.position = new Vector3(8f, 0.5f, 1f);
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.True(pushed.IsSnappedOn());
             Player.SetAxis("Move Vertical", 1f);
             Assert.True(Engine.RunUntil(() => pushed.transform.position.z > 4.6f, 5f));
@@ -237,7 +218,7 @@ namespace Inked.Tests
             Assert.True(first.IsOpen());
             Samuel.samuelTran.position = new Vector3(0f, 0.5f, 0f);
             Engine.Run(1f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(6f);
             Assert.True(first.IsAtStart());
             Assert.False(row1[0].IsLighted() || row1[1].IsLighted());
@@ -264,9 +245,9 @@ namespace Inked.Tests
             puzzle.lightplates2 = row2;
             puzzle.patternIndexes1 = new[] { 1, 0 };
             puzzle.patternIndexes2 = new[] { 0, 1 };
-            puzzle.switchable1 = Door(new Vector3(0f, 1f, 12f));
-            puzzle.switchable2 = Door(new Vector3(4f, 1f, 12f));
-            puzzle.switchableMusicSwitch = Door(new Vector3(8f, 1f, 12f));
+            puzzle.switchable1 = World.Door(new Vector3(0f, 1f, 12f), new Vector3(0f, 3f, 0f));
+            puzzle.switchable2 = World.Door(new Vector3(4f, 1f, 12f), new Vector3(0f, 3f, 0f));
+            puzzle.switchableMusicSwitch = World.Door(new Vector3(8f, 1f, 12f), new Vector3(0f, 3f, 0f));
             puzzle.glowstone = Glowstone(SnapOnGlowstone.GlowstoneType.Cyan, new Vector3(-5f, 0.55f, -5f), Vector3.zero, Vector3.one);
             puzzle.glowstone.canSnapOn = false;
             return puzzle;
@@ -310,20 +291,16 @@ namespace Inked.Tests
 
             Samuel.samuelTran.position = new Vector3(10f, 0.5f, -1f);
             Engine.Run(0.5f);
-            Tap("Interact");
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(3f);
-            Player.SetAxis("Move Vertical", 0f);
+            World.Tap("Interact");
+            World.HoldAxis("Move Vertical", 1f, 3f);
             Assert.InRange(pushed.transform.position.z, 0.9f, 1.1f);
 
             key.transform.position = new Vector3(-5f, 0.55f, 5f);
             Engine.Run(3f);
             Assert.True(bridge.GetComponent<Collider>().enabled);
             Assert.Equal(3f, bridgeLight.lightRange);
-            Player.SetAxis("Move Vertical", 1f);
-            Engine.Run(3f);
-            Player.SetAxis("Move Vertical", 0f);
-            Tap("Interact");
+            World.HoldAxis("Move Vertical", 1f, 3f);
+            World.Tap("Interact");
             Assert.True(pushed.transform.position.z > 4f);
 
             key.transform.position = new Vector3(-5f, 0.55f, 0f);
@@ -377,7 +354,7 @@ namespace Inked.Tests
 
             sam.transform.position = new Vector3(0f, 0.5f, 5f);
             Engine.Run(0.5f);
-            Tap("Interact");
+            World.Tap("Interact");
             Engine.Run(0.5f);
             Assert.True(sickness.fisheyeScript.strengthY > 0.05f);
             Assert.True(arms.GetComponent<Animator>().GetBool("Sickness"));

@@ -55,10 +55,7 @@ namespace Inked.Tests
             Samuel sam = World.Level();
             SwitchableWaterrise full = Pool(new Vector3(0f, 1f, 10f), 3);
             SwitchableWaterrise leaking = Pool(new Vector3(10f, 1f, 10f), 2);
-            SwitchAreatrigger area = new GameObject("Area").AddComponent<SwitchAreatrigger>();
-            area.transform.position = new Vector3(-5f, 0.5f, 0f);
-            area.triggerDimensions = new Vector3(2f, 2f, 2f);
-            area.switchables = new Switchable[] { full, leaking };
+            World.AreaTrigger(new Vector3(-5f, 0.5f, 0f), full, leaking);
             Engine.Run(1f);
 
             sam.transform.position = new Vector3(-5f, 0.5f, 0f);
@@ -89,10 +86,7 @@ namespace Inked.Tests
             water.transform.localScale = new Vector3(0.4f, 1f, 0.4f);
             water.AddComponent<BoxCollider>();
             water.AddComponent<WaterPhysics>();
-            GameObject box = new GameObject("Box");
-            box.transform.position = new Vector3(0f, 0.6f, 10f);
-            box.AddComponent<BoxCollider>();
-            box.AddComponent<Rigidbody>();
+            GameObject box = World.Body("Box", new Vector3(0f, 0.6f, 10f)).gameObject;
             FloatingObject floating = box.AddComponent<FloatingObject>();
             floating.floatingOffsetY = -1f;
             RiseFloatableTrigger trigger = new GameObject("RiseFloatableTrigger").AddComponent<RiseFloatableTrigger>();
@@ -174,7 +168,8 @@ namespace Inked.Tests
             cube.AddComponent<BoxCollider>();
             cube.AddComponent<Rigidbody>().velocity = new Vector3(1f, 0f, 3f);
         }
-            // Switched, the drain first sets the pouring sound going, then after a second floats the
+
+        // Switched, the drain first sets the pouring sound going, then after a second floats the
         // buoys over to their middle points and on to their targets, turning them to the target's
         // rotation, each at its own height.
         [Fact]
@@ -200,7 +195,7 @@ namespace Inked.Tests
             FMOD.Studio.EventInstance pouring = FMODUnity.RuntimeManager.instances.Find(e => e.path.EndsWith("Water pouring loop"));
             Assert.Equal(1f, pouring.parameters["End"]);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.True(Engine.RunUntil(() => pouring.parameters["End"] == 0f, 3f));
             Engine.Run(0.9f);
             Assert.Equal(new Vector3(0f, 1f, 10f), drain.buoyTransform[0].position);
@@ -278,7 +273,7 @@ namespace Inked.Tests
         public void DrinkingAtAWaterBarrelCoolsSamOnce()
         {
             Samuel sam = World.Level();
-            DeathValley valley = FireTests.DeathValley();
+            DeathValley valley = World.DeathValley();
             valley.waterLocations = new[]
             {
                 valley.waterLocations[0],
@@ -298,25 +293,18 @@ namespace Inked.Tests
             sam.transform.position = new Vector3(5f, 0.5f, 8.5f);
             Engine.Run(0.5f);
 
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.False(barrel.canDrink);
             Assert.StartsWith("Off", barrelRenderer.material.name);
             Engine.Run(10f);
             Assert.True(Samuel.isAlive);
-            Tap("Interact");
+            World.Tap("Interact");
             Assert.Single(FMODUnity.RuntimeManager.oneShots, s => s.path.EndsWith("Water drinking"));
 
             barrel.OnCheckpointLoad(true);
             Assert.True(barrel.canDrink);
             Assert.DoesNotContain("Off", barrelRenderer.material.name);
             Assert.Empty(Engine.exceptions);
-        }
-
-        private static void Tap(string action)
-        {
-            Rewired.Player.Press(action);
-            Engine.Step();
-            Rewired.Player.Release(action);
         }
     }
 }

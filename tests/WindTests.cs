@@ -6,28 +6,10 @@ namespace Inked.Tests
 {
     public class WindTests : GameTest
     {
-        // The drawn green blower as its prefab is instantiated and the sketch turns it (0 blows
-        // toward -z, 1 toward -x, 2 toward +z, 3 toward +x).
-        internal static Blower Blower(Vector3 position, int rotation)
-        {
-            GameObject go = new GameObject("Blower");
-            go.tag = "GreenBlower";
-            go.transform.position = position;
-            go.AddComponent<BoxCollider>();
-            go.AddComponent<AudioSource>();
-            World.Child(go, "Mesh").AddComponent<MeshRenderer>();
-            Blower blower = go.AddComponent<Blower>();
-            blower.setBlowerRotation(rotation);
-            return blower;
-        }
-
         private static Rigidbody Box(Vector3 position)
         {
-            GameObject box = new GameObject("Box");
-            box.transform.position = position;
-            box.AddComponent<BoxCollider>();
-            Rigidbody body = box.AddComponent<Rigidbody>();
-            box.AddComponent<BlowableObject>();
+            Rigidbody body = World.Body("Box", position);
+            body.gameObject.AddComponent<BlowableObject>();
             return body;
         }
 
@@ -39,8 +21,8 @@ namespace Inked.Tests
             Rigidbody behind = Box(new Vector3(0f, 0.5f, 3f));
             Rigidbody aside = Box(new Vector3(2f, 0.5f, 7f));
             Rigidbody left = Box(new Vector3(8f, 0.5f, 5f));
-            Blower(new Vector3(0f, 0.5f, 5f), 2);
-            Blower(new Vector3(10f, 0.5f, 5f), 1);
+            World.Blower(new Vector3(0f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(10f, 0.5f, 5f), 1);
             Engine.Run(0.5f);
             Assert.Equal(new Vector3(0f, 0.5f, 7f), front.position);
 
@@ -60,14 +42,7 @@ namespace Inked.Tests
         public void BlownWindmillTurnsAndSwitchesTheDoor()
         {
             World.Level();
-            GameObject doorGo = new GameObject("Door");
-            doorGo.transform.position = new Vector3(10f, 1f, 0f);
-            doorGo.AddComponent<Rigidbody>().isKinematic = true;
-            doorGo.AddComponent<BoxCollider>();
-            SwitchableDoor door = doorGo.AddComponent<SwitchableDoor>();
-            door.finalPosition = new Vector3(0f, 3f, 0f);
-            door.openDuration = 1f;
-            door.closeDuration = 1f;
+            SwitchableDoor door = World.Door(new Vector3(10f, 1f, 0f), new Vector3(0f, 3f, 0f));
             GameObject mill = new GameObject("Windmill");
             mill.transform.position = new Vector3(0f, 0.5f, 7f);
             mill.AddComponent<BoxCollider>();
@@ -76,10 +51,10 @@ namespace Inked.Tests
             windmill.automaticClose = true;
             windmill.automaticCloseDelay = 5f;
 
-            Blower(new Vector3(0f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(0f, 0.5f, 5f), 2);
             Engine.Run(2f);
             Assert.True(door.IsOpen());
-            Blower(new Vector3(0f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(0f, 0.5f, 5f), 2);
             Engine.Run(2.5f);
             Assert.Equal(180f, Quaternion.Angle(Quaternion.identity, mill.transform.rotation), 0);
             Assert.True(door.IsOpen());
@@ -98,8 +73,8 @@ namespace Inked.Tests
             World.Level();
             Windalator low = Windalator(new Vector3(0f, 0.5f, 7f));
             Windalator high = Windalator(new Vector3(10f, 5f, 7f));
-            Blower(new Vector3(0f, 0.5f, 5f), 2);
-            Blower(new Vector3(10f, 5f, 5f), 2);
+            World.Blower(new Vector3(0f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(10f, 5f, 5f), 2);
             Engine.Run(1f);
             Assert.True(low.platformTransform.position.y > 0.5f);
             Assert.True(high.platformTransform.position.y > 5f);
@@ -151,7 +126,7 @@ namespace Inked.Tests
             Engine.Step();
             Assert.False(killArea.activeSelf);
 
-            Blower(new Vector3(0f, 1f, 5f), 2);
+            World.Blower(new Vector3(0f, 1f, 5f), 2);
             Assert.True(Engine.RunUntil(() => domino.IsDone(), 1f));
             Assert.All(bodies, body => Assert.Equal(RigidbodyConstraints.None, body.constraints));
             Engine.Run(1.2f);
@@ -168,20 +143,20 @@ namespace Inked.Tests
         public void BlowerTurnsTotemAndPipeAndPushesCactus()
         {
             World.Level();
-            Rigidbody cactus = Body("Cactus", new Vector3(0f, 0.5f, 7f));
+            Rigidbody cactus = World.Body("Cactus", new Vector3(0f, 0.5f, 7f));
             cactus.isKinematic = true;
             cactus.gameObject.AddComponent<Cactus>();
-            Rigidbody totem = Body("Totem", new Vector3(10f, 0.5f, 7f));
+            Rigidbody totem = World.Body("Totem", new Vector3(10f, 0.5f, 7f));
             totem.gameObject.AddComponent<BlowableTotem>();
             World.Floor(new Vector3(20f, 1f, 7f), Vector3.one);
-            Rigidbody lowTotem = Body("LowTotem", new Vector3(20f, 1.5f, 7f));
+            Rigidbody lowTotem = World.Body("LowTotem", new Vector3(20f, 1.5f, 7f));
             lowTotem.gameObject.AddComponent<BlowableTotem>();
-            Rigidbody pipe = Body("Pipe", new Vector3(30f, 0.5f, 7f));
+            Rigidbody pipe = World.Body("Pipe", new Vector3(30f, 0.5f, 7f));
             pipe.gameObject.AddComponent<BlowableWaterPipe>();
-            Blower(new Vector3(0f, 0.5f, 5f), 2);
-            Blower(new Vector3(10.3f, 0.5f, 5f), 2);
-            Blower(new Vector3(20.3f, 0.5f, 5f), 2);
-            Blower(new Vector3(30.3f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(0f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(10.3f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(20.3f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(30.3f, 0.5f, 5f), 2);
             Engine.Run(1f);
 
             Assert.False(cactus.isKinematic);
@@ -191,14 +166,6 @@ namespace Inked.Tests
             Assert.True(pipe.angularVelocity.magnitude > 0f);
             Assert.Contains(FMODUnity.RuntimeManager.instances, i => i.path.EndsWith("Totem turning wind") && i.parameters["RPM"] > 0f);
             Assert.Empty(Engine.exceptions);
-        }
-
-        private static Rigidbody Body(string name, Vector3 position)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.position = position;
-            go.AddComponent<BoxCollider>();
-            return go.AddComponent<Rigidbody>();
         }
 
         // Blown gas drifts off the way the blower faces and is gone; a blown leaf is pushed away.
@@ -212,10 +179,10 @@ namespace Inked.Tests
             cloud.AddComponent<MeshRenderer>();
             cloud.AddComponent<BoxCollider>().isTrigger = true;
             cloud.AddComponent<Gas>();
-            Rigidbody leaf = Body("Leaf", new Vector3(10f, 0.5f, 7f));
+            Rigidbody leaf = World.Body("Leaf", new Vector3(10f, 0.5f, 7f));
             leaf.gameObject.AddComponent<Leaf>();
-            Blower(new Vector3(0f, 0.5f, 5f), 2);
-            Blower(new Vector3(10f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(0f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(10f, 0.5f, 5f), 2);
             Engine.Run(1.2f);
             Assert.True(cloud.transform.position.z > 8f);
             Assert.True(leaf.position.z > 7f);
@@ -269,12 +236,6 @@ namespace Inked.Tests
             Assert.Equal(5f, WindManager.GetWindSpeed());
             Assert.Equal(Vector3.right, WindManager.GetWindDirection());
             Assert.Empty(Engine.exceptions);
-
-            // As when the scene unloads: the wind followers leave the static wind event.
-            Object.Destroy(flag);
-            Object.Destroy(snowGo);
-            Object.Destroy(fogGo);
-            Engine.Step();
         }
 
         private static WindTriggerArea WindArea(Vector3 position, WindTriggerArea.WindType type, float speed, Vector3 direction)
@@ -289,7 +250,8 @@ namespace Inked.Tests
             area.oneTimeWindDuration = 2f;
             return area;
         }
-            // A frost cloud drifting to the right turns, a second after a blower blows it, the way the
+
+        // A frost cloud drifting to the right turns, a second after a blower blows it, the way the
         // blower faces (it keeps its height).
         [Fact]
         public void BlowerTurnsAFrostlandCloud()
@@ -304,7 +266,7 @@ namespace Inked.Tests
             cloud.fireCheckDimensions = Vector3.one;
             cloud.SetGenerator(generator);
             cloud.SetDirection(new Vector3(0.2f, 0f, 0f));
-            Blower(new Vector3(0f, 0.5f, 5f), 2);
+            World.Blower(new Vector3(0f, 0.5f, 5f), 2);
             Engine.Run(1.5f);
             Assert.Equal(7f, cloudGo.transform.position.z);
             Assert.True(cloudGo.transform.position.x > 0.25f);

@@ -4,7 +4,8 @@ using UnityEngine.UI;
 namespace Inked.Tests
 {
     // Builds the objects that every level scene holds, as the scene would, with their public
-    // fields set as the inspector would: the managers, the HUD canvas, the main camera and Sam.
+    // fields set as the inspector would: the managers, the HUD canvas, the main camera and Sam;
+    // also the puzzle pieces and the input sequences that several test classes use.
     public static class World
     {
         public static GameObject Child(GameObject parent, string name)
@@ -49,6 +50,21 @@ namespace Inked.Tests
             floor.transform.localScale = size;
             floor.AddComponent<BoxCollider>();
             return floor;
+        }
+
+        // Loads a level scene built by Level() plus what `build` adds, as the scene file would.
+        public static void LoadLevel(string sceneName, System.Action build)
+        {
+            Engine.sceneBuilder = name =>
+            {
+                if (name == sceneName)
+                {
+                    Level();
+                    build();
+                }
+            };
+            UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
+            Engine.Step();
         }
 
         // The managers: input, the save system with the game state and settings, the prefabs,
@@ -164,8 +180,6 @@ namespace Inked.Tests
         // eyes, so it goes in a level (World.Level()).
         public static InkedUIMenu Menu()
         {
-            // the menu times its switches on the host's clock, which starts again with each run
-            typeof(InkedUIMenu).GetField("lastPauseTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             GameObject canvas = new GameObject("Menu", typeof(RectTransform));
             canvas.SetActive(false);
@@ -358,12 +372,7 @@ namespace Inked.Tests
             sam.tag = "Player";
             sam.layer = LayerMask.NameToLayer("SamuelCollision");
             sam.transform.position = position;
-            sam.AddComponent<Rigidbody>();
-            CapsuleCollider capsule = sam.AddComponent<CapsuleCollider>();
-            capsule.center = new Vector3(0f, 0.5f, 0f);
-            capsule.height = 1f;
-            capsule.radius = 0.25f;
-            sam.AddComponent<Animator>();
+            CharacterBody(sam);
             sam.AddComponent<SamuelController>();
             sam.AddComponent<BlowableObject>();
             Child(sam, "Shadow").AddComponent<Projector>();
@@ -550,6 +559,381 @@ namespace Inked.Tests
             switchLever.switchables = switchables;
             lever.SetActive(true);
             return switchLever;
+        }
+
+        // Presses an input action for one frame and lets it go (the release is seen in the next frame).
+        public static void Tap(string action, Rewired.Joystick joystick = null)
+        {
+            Rewired.Player.Press(action, joystick);
+            Engine.Step();
+            Rewired.Player.Release(action, joystick);
+        }
+
+        // Presses a key for one frame and lets it go.
+        public static void TapKey(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            Engine.Step();
+            Input.SetKey(key, false);
+        }
+
+        // Holds a move axis (e.g. "Move Vertical") at the value for the given time, then lets it go.
+        public static void HoldAxis(string axis, float value, float seconds)
+        {
+            Rewired.Player.SetAxis(axis, value);
+            Engine.Run(seconds);
+            Rewired.Player.SetAxis(axis, 0f);
+        }
+
+        // Where the mouse moves on the drawing wheel to hover each slot (InkedInput.hoverIndex).
+        private static readonly Vector2[] wheelDirections =
+        {
+            new Vector2(0f, 1f), new Vector2(1f, 0.3f), new Vector2(1f, -0.3f),
+            new Vector2(0f, -1f), new Vector2(-1f, -0.3f), new Vector2(-1f, 0.3f)
+        };
+
+        // Points the mouse at a place in the world.
+        public static void PointAt(Vector3 world)
+        {
+            Input.mousePosition = CameraFollow.mainCamera.WorldToScreenPoint(world);
+        }
+
+        // Holds the wheel open, moves the mouse to the slot and lets go, as a player picks an object;
+        // a frame later the slot's sketch follows the mouse.
+        public static void ChooseOnWheel(int slot)
+        {
+            Input.mousePosition = new Vector3(960f, 540f, 0f);
+            Rewired.Player.Press("WheelOn");
+            Engine.Step();
+            Input.mousePosition += (Vector3)(100f * wheelDirections[slot]);
+            Engine.Step();
+            Rewired.Player.Release("WheelOn");
+            Engine.Step();
+        }
+
+        // Chooses the slot on the wheel, moves its sketch to the point and clicks Draw.
+        public static void DrawAt(int slot, Vector3 world)
+        {
+            ChooseOnWheel(slot);
+            DrawAt(world);
+        }
+
+        // Moves the sketch being placed to the point and clicks Draw.
+        public static void DrawAt(Vector3 world)
+        {
+            PointAt(world);
+            Engine.Run(0.3f);
+            Tap("Draw");
+            Engine.Step();
+            Engine.Run(0.5f);
+        }
+
+        // Whether Steam's user stats hold the achievement.
+        public static bool Achieved(InkedAchievement achievement)
+        {
+            Steamworks.SteamUserStats.GetAchievement(achievement.ToString(), out bool achieved);
+            return achieved;
+        }
+
+        // A level whose Sam can die and be redrawn at his last checkpoint.
+        public static Samuel RespawnLevel()
+        {
+            Samuel sam = Level();
+            Drawing(0);
+            Respawn(sam);
+            return sam;
+        }
+
+        // A checkpoint that Sam reaches within two units; it sets his respawn point.
+        public static CheckPoint Checkpoint(Vector3 position, Vector3 respawnPosition)
+        {
+            CheckPoint checkpoint = new GameObject("CheckPoint").AddComponent<CheckPoint>();
+            checkpoint.transform.position = position;
+            checkpoint.respawnPosition = respawnPosition;
+            checkpoint.distance = 2f;
+            return checkpoint;
+        }
+
+        // A box in which Sam dies.
+        public static KillArea KillArea(Vector3 position, Vector3 dimensions, SamuelDeathType type)
+        {
+            KillArea area = new GameObject("KillArea").AddComponent<KillArea>();
+            area.transform.position = position;
+            area.killAreaShape = KillAreaShape.Box;
+            area.killDimensions = dimensions;
+            area.killAreaType = type;
+            return area;
+        }
+
+        // A door (a box with a kinematic body) that slides by finalPosition when switched, opening
+        // and closing in a second.
+        public static SwitchableDoor Door(Vector3 position, Vector3 finalPosition)
+        {
+            GameObject door = new GameObject("Door");
+            door.transform.position = position;
+            door.AddComponent<Rigidbody>().isKinematic = true;
+            door.AddComponent<BoxCollider>();
+            SwitchableDoor switchable = door.AddComponent<SwitchableDoor>();
+            switchable.finalPosition = finalPosition;
+            switchable.openDuration = 1f;
+            switchable.closeDuration = 1f;
+            return switchable;
+        }
+
+        // A bare SwitchableDoor: a kinematic body without a collider that moves by finalPosition when
+        // switched, at the inspector's pace; the levels move papers and platforms with it too.
+        public static SwitchableDoor SwitchableDoor(Vector3 position, Vector3 finalPosition)
+        {
+            GameObject door = new GameObject("Door");
+            door.transform.position = position;
+            door.AddComponent<Rigidbody>().isKinematic = true;
+            SwitchableDoor switchableDoor = door.AddComponent<SwitchableDoor>();
+            switchableDoor.finalPosition = finalPosition;
+            return switchableDoor;
+        }
+
+        // A floor area (2 x 2 x 2) that switches its switchables when Sam walks into it.
+        public static SwitchAreatrigger AreaTrigger(Vector3 position, params Switchable[] switchables)
+        {
+            SwitchAreatrigger area = new GameObject("Area").AddComponent<SwitchAreatrigger>();
+            area.transform.position = position;
+            area.triggerDimensions = new Vector3(2f, 2f, 2f);
+            area.switchables = switchables;
+            return area;
+        }
+
+        // A loose box: a box collider and a body.
+        public static Rigidbody Body(string name, Vector3 position)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.position = position;
+            go.AddComponent<BoxCollider>();
+            return go.AddComponent<Rigidbody>();
+        }
+
+        // A loose block (a box collider and a body) with the tag: a "Cube" that plates feel, a
+        // "Sphere" ball, a blue drawing...
+        public static GameObject Block(string tag, Vector3 position)
+        {
+            GameObject block = new GameObject(tag);
+            block.tag = tag;
+            block.transform.position = position;
+            block.AddComponent<BoxCollider>();
+            block.AddComponent<Rigidbody>();
+            return block;
+        }
+
+        // The drawn green blower as its prefab is instantiated and the sketch turns it (0 blows
+        // toward -z, 1 toward -x, 2 toward +z, 3 toward +x).
+        public static Blower Blower(Vector3 position, int rotation)
+        {
+            GameObject go = new GameObject("Blower");
+            go.tag = "GreenBlower";
+            go.transform.position = position;
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<AudioSource>();
+            Child(go, "Mesh").AddComponent<MeshRenderer>();
+            Blower blower = go.AddComponent<Blower>();
+            blower.setBlowerRotation(rotation);
+            return blower;
+        }
+
+        // The drawn red fire as its prefab is instantiated: tagged RedFire, with a trigger.
+        public static Fire DrawnFire(Vector3 position)
+        {
+            GameObject fire = new GameObject("Fire");
+            fire.tag = "RedFire";
+            fire.transform.position = position;
+            fire.AddComponent<BoxCollider>().isTrigger = true;
+            return fire.AddComponent<Fire>();
+        }
+
+        // A fire burning on the ground (it does not fall) that lights what comes near.
+        public static FireBurning Campfire(Vector3 position)
+        {
+            GameObject fire = new GameObject("Campfire");
+            fire.transform.position = position;
+            fire.AddComponent<BoxCollider>().isTrigger = true;
+            FireBurning burning = fire.AddComponent<FireBurning>();
+            burning.fallDown = false;
+            burning.canBurn = true;
+            return burning;
+        }
+
+        // The desert fire that a burnable object spreads over its fire positions.
+        public static void DesertFirePrefab()
+        {
+            GameObject prefab = Engine.Prefab("DesertFire");
+            prefab.AddComponent<FireBurning>();
+            InkedPrefabs.inkedPrefabs.desertFirePrefab = prefab;
+        }
+
+        // A box that burns, with fire positions along its length (x).
+        public static BurnableObject Burnable(Vector3 position, int firePositions)
+        {
+            GameObject box = new GameObject("Burnable");
+            box.SetActive(false);
+            box.transform.position = position;
+            box.AddComponent<BoxCollider>();
+            GameObject positions = Child(box, "FirePositions");
+            for (int i = 0; i < firePositions; i++)
+            {
+                Child(positions, "FirePosition" + i).transform.localPosition = new Vector3(i - (firePositions - 1) * 0.5f, 0f, 0f);
+            }
+            BurnableObject burnable = box.AddComponent<BurnableObject>();
+            burnable.burnAreaDimensions = new Vector3(firePositions + 1f, 2f, 2f);
+            burnable.objectHeightOffset = 0f;
+            box.SetActive(true);
+            return burnable;
+        }
+
+        // A coal chunk that a fire lights, and the fire it then burns with.
+        public static CoalChunk CoalChunk(Vector3 position)
+        {
+            GameObject coal = new GameObject("CoalChunk");
+            coal.SetActive(false);
+            coal.transform.position = position;
+            coal.AddComponent<BoxCollider>();
+            CoalChunk chunk = coal.AddComponent<CoalChunk>();
+            chunk.fireToInstantate = Engine.Prefab("CoalFire");
+            chunk.fireToInstantate.AddComponent<FireBurning>();
+            coal.SetActive(true);
+            return chunk;
+        }
+
+        // The desert valley with its entrance at z 10, its exit at z 30 and water at the origin and
+        // at z 20, six seconds of heat from one to the next (one when walking away from it); the
+        // heat shows in the camera's effects.
+        public static DeathValley DeathValley()
+        {
+            HeatAndColdEffects();
+            GameObject go = new GameObject("DeathValley");
+            go.SetActive(false);
+            DeathValley valley = go.AddComponent<DeathValley>();
+            AnimationCurve linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            valley.chromaticAbberationCurve = linear;
+            valley.depthOfFieldCurve = linear;
+            valley.fisheyeCurveX = linear;
+            valley.fisheyeCurveY = linear;
+            valley.enterLocations = new[] { new DeathValley.DeathValeyEnter { enterPosition = new Vector3(0f, 0f, 10f), dimensions = new Vector3(4f, 4f, 4f) } };
+            valley.exitLocations = new[]
+            {
+                new DeathValley.DeathValeyExit { exitPosition = new Vector3(0f, 0f, 30f), dimensions = new Vector3(4f, 4f, 4f) },
+                new DeathValley.DeathValeyExit { exitPosition = new Vector3(0f, 0f, -30f), dimensions = new Vector3(4f, 4f, 4f) },
+            };
+            valley.waterLocations = new[]
+            {
+                new DeathValley.WaterLocation { waterPosition = Vector3.zero, secondsToDeath = 6, safeZoneRadius = 2f },
+                new DeathValley.WaterLocation { waterPosition = new Vector3(0f, 0f, 20f), secondsToDeath = 6, safeZoneRadius = 2f },
+            };
+            go.SetActive(true);
+            return valley;
+        }
+
+        // The image effects of the main camera that the desert's heat and the frostland's cold drive.
+        public static void HeatAndColdEffects()
+        {
+            GameObject camera = CameraFollow.mainCamera.gameObject;
+            camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+            camera.AddComponent<UnityStandardAssets.ImageEffects.DepthOfField>();
+            camera.AddComponent<UnityStandardAssets.ImageEffects.Fisheye>();
+        }
+
+        // An ink bottle that the real wind knocks over: its bottle, its cap and the ink charge inside.
+        public static InkBottle InkBottle(Vector3 position, int id)
+        {
+            GameObject bottleObject = new GameObject("InkBottle");
+            bottleObject.transform.position = position;
+            InkBottle bottle = bottleObject.AddComponent<InkBottle>();
+            bottle.id = id;
+            bottle.bottle = Child(bottleObject, "Bottle").transform;
+            bottle.cap = Child(bottleObject, "Cap").transform;
+            bottle.inkCharge = Child(bottleObject, "InkCharge");
+            bottle.inkCharge.AddComponent<MeshRenderer>();
+            return bottle;
+        }
+
+        // The swamp level: a level and the wave prefab that a moving boat leaves.
+        public static Samuel Swamp()
+        {
+            Samuel sam = Level();
+            GameObject wave = Engine.Prefab("SwampBoatWave");
+            wave.AddComponent<MeshRenderer>();
+            InkedPrefabs.inkedPrefabs.swampBoatWavePrefab = wave;
+            return sam;
+        }
+
+        // A boat on the water (in Swamp()): its body (kept at the water's height, so without
+        // gravity), its trigger hull and the spot where Sam sits (with the paddles of the rowboat,
+        // the cage colliders of the motorboat).
+        public static T Boat<T>(Vector3 position) where T : SwampBoatBase
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.transform.position = position;
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.isKinematic = true;
+            body.useGravity = false;
+            body.drag = 2f;
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            GameObject spot = Child(go, "PlayerSpot");
+            spot.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+            T boat = go.AddComponent<T>();
+            boat.playerSpotTran = spot.transform;
+            boat.boatSpeed = 4f;
+            if (boat is SwampBoatRowboat rowboat)
+            {
+                boat.swampBoatType = SwampBoatBase.SwampBoatType.Rowboat;
+                rowboat.paddleL = Child(go, "PaddleL").transform;
+                rowboat.paddleR = Child(go, "PaddleR").transform;
+            }
+            if (boat is SwampBoatMotorboat)
+            {
+                boat.swampBoatType = SwampBoatBase.SwampBoatType.Motorboat;
+                GameObject cage = Child(go, "CageColliders");
+                cage.AddComponent<BoxCollider>();
+                cage.SetActive(false);
+            }
+            go.SetActive(true);
+            return boat;
+        }
+
+        // A crocodile swimming in the water: a floating body.
+        public static Crocodile Crocodile(Vector3 position)
+        {
+            GameObject go = new GameObject("Crocodile");
+            go.transform.position = position;
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<FloatingObject>();
+            Crocodile crocodile = go.AddComponent<Crocodile>();
+            crocodile.dummy = Child(go, "Dummy").transform;
+            return crocodile;
+        }
+
+        // A walking character (the buddy or Love) as its prefab holds it, standing on the floor.
+        public static GameObject Walker<TController, TCharacter>(string name, Vector3 position)
+            where TController : Component where TCharacter : Component
+        {
+            GameObject go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = position;
+            CharacterBody(go);
+            go.AddComponent<TController>();
+            go.AddComponent<TCharacter>();
+            go.SetActive(true);
+            return go;
+        }
+
+        // The body of a walking character: a body, a capsule a unit high and an animator.
+        private static void CharacterBody(GameObject character)
+        {
+            character.AddComponent<Rigidbody>();
+            CapsuleCollider capsule = character.AddComponent<CapsuleCollider>();
+            capsule.center = new Vector3(0f, 0.5f, 0f);
+            capsule.height = 1f;
+            capsule.radius = 0.25f;
+            character.AddComponent<Animator>();
         }
     }
 }
