@@ -24,6 +24,10 @@ namespace UnityEngine
         internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
 
         public static int frame { get; private set; }
+
+        // Changes whenever an object is activated, deactivated, moved in the tree or destroyed,
+        // so that activeInHierarchy is worked out again only then.
+        internal static int hierarchyVersion;
         public static int fixedStep { get; private set; }
 
         // What the game asked of the host.
@@ -58,6 +62,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(name, false, false);
             go.isAsset = true;
+            hierarchyVersion++;
             return go;
         }
 
@@ -140,6 +145,7 @@ namespace UnityEngine
             {
                 return;
             }
+            hierarchyVersion++;
             if (obj is GameObject go)
             {
                 if (go.activeInHierarchy)
@@ -173,6 +179,7 @@ namespace UnityEngine
             {
                 obj.isDestroyed = true;
             }
+            hierarchyVersion++;
         }
 
         private static void DestroyTree(GameObject go)
@@ -198,7 +205,9 @@ namespace UnityEngine
             objects.Remove(go);
         }
 
-        private static List<MonoBehaviour> LiveBehaviours()
+        // The enabled, awake behaviours of active objects; with a message, only those whose class
+        // has it.
+        private static List<MonoBehaviour> LiveBehaviours(string message = null)
         {
             List<MonoBehaviour> live = new List<MonoBehaviour>();
             foreach (GameObject go in objects.ToArray())
@@ -209,7 +218,8 @@ namespace UnityEngine
                 }
                 foreach (Component c in go.components)
                 {
-                    if (c is MonoBehaviour mb && mb.enabledFlag && mb.awakened && !mb.isDestroyed)
+                    if (c is MonoBehaviour mb && mb.enabledFlag && mb.awakened && !mb.isDestroyed
+                        && (message == null || HasMethod(mb.GetType(), message)))
                     {
                         live.Add(mb);
                     }
@@ -232,7 +242,7 @@ namespace UnityEngine
 
         private static void CallOnStarted(string message)
         {
-            foreach (MonoBehaviour mb in LiveBehaviours())
+            foreach (MonoBehaviour mb in LiveBehaviours(message))
             {
                 if (mb.started && !mb.isDestroyed && mb.enabledFlag && mb.gameObject.activeInHierarchy)
                 {
@@ -322,6 +332,7 @@ namespace UnityEngine
             }
             objects.Clear();
             registered.Clear();
+            hierarchyVersion++;
             destroyQueue.Clear();
             coroutines.Clear();
             operations.Clear();

@@ -55,16 +55,20 @@ namespace UnityEngine
 
         public bool activeSelf { get { return activeSelfFlag; } }
 
+        private int activeVersion = -1;
+        private bool activeCached;
+
         public bool activeInHierarchy
         {
             get
             {
-                if (isDestroyed || !activeSelfFlag)
+                if (activeVersion != Engine.hierarchyVersion)
                 {
-                    return false;
+                    Transform parent = ownTransform.parent;
+                    activeCached = !isDestroyed && activeSelfFlag && (parent == null ? !isAsset : parent.gameObject.activeInHierarchy);
+                    activeVersion = Engine.hierarchyVersion;
                 }
-                Transform parent = ownTransform.parent;
-                return parent == null ? !isAsset : parent.gameObject.activeInHierarchy;
+                return activeCached;
             }
         }
 
@@ -78,6 +82,7 @@ namespace UnityEngine
             }
             bool wasActive = activeInHierarchy;
             activeSelfFlag = value;
+            Engine.hierarchyVersion++;
             if (!wasActive && activeInHierarchy)
             {
                 ActivateTree();

@@ -186,6 +186,7 @@ namespace UnityEngine
             clone.tag = source.tag;
             clone.layer = source.layer;
             clone.activeSelfFlag = source.activeSelf;
+            Engine.hierarchyVersion++;
             Transform st = source.transform, ct = clone.transform;
             ct.localPosition = st.localPosition;
             ct.localRotation = st.localRotation;

@@ -39,6 +39,7 @@ namespace UnityEngine
                 parentTransform.children[parentTransform.children.IndexOf(old)] = this;
             }
             children = old.children;
+            Engine.hierarchyVersion++;
             foreach (Transform child in children)
             {
                 child.parentTransform = this;
@@ -115,6 +116,7 @@ namespace UnityEngine
             {
                 newParent.children.Add(this);
             }
+            Engine.hierarchyVersion++;
             if (worldPositionStays)
             {
                 position = pos;
