@@ -243,17 +243,17 @@ namespace Inked.Tests
         }
 
         // ColliderOffWhenDrawing turns its collider off while one of its object types is being
-        // sketched, and back on once it is drawn; other sketches leave it on.
+        // sketched, and back on once it is drawn; other sketches leave it on. With no types listed
+        // it is off while anything is sketched.
         [Fact]
         public void ColliderOffWhenDrawingTheListedObjects()
         {
             World.Level();
             World.Drawing(3);
-            GameObject wall = new GameObject("Wall");
-            wall.transform.position = new Vector3(-5f, 1f, 0f);
-            Collider collider = wall.AddComponent<BoxCollider>();
-            wall.AddComponent<ColliderOffWhenDrawing>().objectTypes = new[] { Sketch.SketchType.Cube };
+            Collider collider = Wall(new Vector3(-5f, 1f, 0f), new[] { Sketch.SketchType.Cube });
+            Collider anyDrawing = Wall(new Vector3(-5f, 1f, 6f), new Sketch.SketchType[0]);
             Engine.Run(1f);
+            Assert.True(anyDrawing.enabled);
 
             World.ChooseOnWheel(0);
             Engine.Step();
@@ -263,12 +263,23 @@ namespace Inked.Tests
             Tap("Draw");
             Engine.Step();
             Assert.True(collider.enabled);
+            Assert.True(anyDrawing.enabled);
 
             World.ChooseOnWheel(1);
             Engine.Step();
             Assert.True(ObjectsScript.objectsScript.IsAdding());
             Assert.True(collider.enabled);
+            Assert.False(anyDrawing.enabled);
             Assert.Empty(Engine.exceptions);
+        }
+
+        private static Collider Wall(Vector3 position, Sketch.SketchType[] objectTypes)
+        {
+            GameObject wall = new GameObject("Wall");
+            wall.transform.position = position;
+            Collider collider = wall.AddComponent<BoxCollider>();
+            wall.AddComponent<ColliderOffWhenDrawing>().objectTypes = objectTypes;
+            return collider;
         }
     }
 }

@@ -445,9 +445,6 @@ namespace Inked.Tests
             GameObject splatter = InkedPrefabs.inkedPrefabs.splatterParticlePrefab;
             splatter.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
             SplatterParticle particles = splatter.GetComponent<SplatterParticle>();
-            particles.splatterPrefab = Engine.Prefab("SplatterDecal");
-            particles.splatterPrefab.AddComponent<MeshRenderer>().enabled = false;
-            particles.splatterPrefab.AddComponent<SplatterDecal>();
             particles.decalColorOverLifetime = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
             particles.decalScaleOverLifetime = new AnimationCurve(new Keyframe(0f, 2f), new Keyframe(1f, 1f));
             particles.decalLifetime = 2f;
@@ -464,6 +461,7 @@ namespace Inked.Tests
             Assert.Equal(new Color(0.8f, 0f, 0f, 1f), renderer.material.color);
 
             Engine.Run(1f);
+            Assert.Single(Object.FindObjectsOfType<SplatterDecal>());
             Assert.Equal(0.5f, renderer.material.color.a, 1);
             Assert.InRange(decal.transform.lossyScale.x, 0.6f * 1.4f, 0.9f * 1.6f);
             Assert.True(Engine.RunUntil(() => decal == null, 1.1f));

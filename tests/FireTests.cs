@@ -185,27 +185,36 @@ namespace Inked.Tests
             return bush;
         }
 
-        // The plank only burns a ball once it is set on fire (OnFire has no caller in the game's code:
-        // a scene event would make it) and has turned red.
+        // A fire drawn away from the plank leaves it as it is; one drawn on it turns it red, and then
+        // a ball that rolls onto it burns away; once the fire has gone the plank cools back.
         [Fact]
-        public void APlankOnFireBurnsTheBallOnIt()
+        public void AFireOnThePlankTurnsItRedAndItBurnsTheBallOnIt()
         {
             World.Level();
             GameObject plank = new GameObject("Plank");
             plank.transform.position = new Vector3(0f, 0.5f, 5f);
             plank.transform.localScale = new Vector3(4f, 0.2f, 1f);
             plank.AddComponent<BoxCollider>();
-            World.Child(plank, "Mesh").AddComponent<MeshRenderer>();
-            PlankFire plankFire = plank.AddComponent<PlankFire>();
+            Material material = World.Child(plank, "Mesh").AddComponent<MeshRenderer>().material;
+            plank.AddComponent<PlankFire>();
+            Color start = material.color;
+            Color red = new Color(203f / 255f, 85f / 255f, 65f / 255f, 1f);
+            World.DrawnFire(new Vector3(0f, 0.5f, 8f));
             GameObject ball = Ball(new Vector3(-1f, 0.7f, 5f));
-            Engine.Run(1f);
+            Engine.Run(4f);
+            Assert.Equal(start, material.color);
             Assert.Equal(0.6f * Vector3.one, ball.transform.localScale);
 
-            plankFire.OnFire();
+            Fire fire = World.DrawnFire(new Vector3(1f, 1f, 5f));
             Engine.Run(3.5f);
+            Assert.Equal(red.g, material.color.g, 2);
             Assert.True(ball != null);
             GameObject second = Ball(new Vector3(1f, 0.7f, 5f));
             Assert.True(Engine.RunUntil(() => second == null, 3f));
+
+            Object.Destroy(fire.gameObject);
+            Engine.Run(7f);
+            Assert.Equal(start.g, material.color.g, 2);
             Assert.Empty(Engine.exceptions);
         }
 
@@ -220,23 +229,22 @@ namespace Inked.Tests
             return ball;
         }
 
-        // The burner's flames kill Sam only where it is meant to.
+        // Burning burners' flames reach Sam who walks into them after they started: the harmless
+        // one leaves him alive, the one set to kill kills him.
         [Fact]
         public void BurnerFlamesKillSamOnlyWhenSetTo()
         {
             Samuel sam = World.Level();
-            Burner harmless = new GameObject("Burner").AddComponent<Burner>();
-            Burner deadly = new GameObject("Burner").AddComponent<Burner>();
-            deadly.killSam = true;
-            Engine.Step();
+            Burner harmless = World.Burner(new Vector3(-5f, 0.5f, 0f), false);
+            World.Burner(new Vector3(5f, 0.5f, 0f), true);
+            Engine.Run(2f);
             Assert.Equal(2, FMODUnity.RuntimeManager.instances.Count(i => i.path == harmless.soundClip && i.playing));
 
-            // Unity sends OnParticleCollision when the flame particles hit a collider.
-            Engine.SendMessage(harmless, "OnParticleCollision", sam.gameObject);
+            sam.transform.position = new Vector3(-5f, 0f, 3f);
+            Engine.Run(1f);
             Assert.True(Samuel.isAlive);
-            Engine.SendMessage(deadly, "OnParticleCollision", sam.gameObject);
-            Assert.False(Samuel.isAlive);
-            Engine.Step();
+            sam.transform.position = new Vector3(5f, 0f, 3f);
+            Assert.True(Engine.RunUntil(() => !Samuel.isAlive, 0.1f));
             Assert.Empty(Engine.exceptions);
         }
 

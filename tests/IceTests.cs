@@ -137,22 +137,22 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
-        // Fire melts an ice cube: a drawn fire beside it, or a burner's flames reaching it.
+        // Fire melts an ice cube: a drawn fire beside it, or a burning burner's flames it is pushed into.
         [Fact]
         public void FireMeltsAnIceCube()
         {
             World.Level();
             IceCubePrefab();
             IceCube byFire = IceCube(new Vector3(0f, 0.5f, 5f));
-            IceCube byBurner = IceCube(new Vector3(10f, 0.5f, 5f));
+            IceCube byBurner = IceCube(new Vector3(12f, 0.5f, 5f));
             IceCube far = IceCube(new Vector3(20f, 0.5f, 5f));
-            Burner burner = new GameObject("Burner").AddComponent<Burner>();
+            World.Burner(new Vector3(10f, 0.5f, 2f), false);
             Engine.Run(1f);
             Assert.Equal(Vector3.one, byFire.transform.localScale);
+            Assert.Equal(Vector3.one, byBurner.transform.localScale);
 
             World.DrawnFire(new Vector3(1.5f, 0.5f, 5f));
-            // Unity sends OnParticleCollision when the flame particles hit a collider.
-            Engine.SendMessage(burner, "OnParticleCollision", byBurner.gameObject);
+            byBurner.transform.position = new Vector3(10f, 0.5f, 5f); // pushed into the burning flames
             Engine.Run(6f);
             Assert.True(Vector3.Distance(new Vector3(0.7f, 0.05f, 0.7f), byFire.transform.localScale) < 0.02f);
             Assert.True(Vector3.Distance(new Vector3(0.7f, 0.05f, 0.7f), byBurner.transform.localScale) < 0.02f);

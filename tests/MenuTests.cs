@@ -147,7 +147,7 @@ namespace Inked.Tests
         }
 
         // In the main menu with a save: "New game" asks, then deletes the save and loads "Loading";
-        // the Pause key asks to exit to the desktop, and yes quits.
+        // there the Pause key asks to exit to the desktop, and yes quits (the player is torn down).
         [Fact]
         public void MainMenuNewGameAndExitToDesktop()
         {
@@ -171,12 +171,6 @@ namespace Inked.Tests
             Engine.Run(0.5f);
             Assert.True(File.Exists(save));
 
-            Tap("Pause");
-            Engine.Run(0.5f);
-            Assert.True(InkedUIModals.inkedUIModals.exitToDesktopText.activeSelf);
-            yes.Click();
-            Assert.True(Engine.quitRequested);
-
             menu.newGameButton.Click();
             Engine.Step();
             yes.Click();
@@ -184,6 +178,17 @@ namespace Inked.Tests
             Assert.False(File.Exists(save));
             Assert.Empty(Game.currentGlobal.objects);
             Assert.Equal(new[] { "Loading" }, SceneManager.loadedScenes);
+
+            World.Level();
+            InkedUIMenu.isMainMenu = true;
+            menu = World.Menu();
+            Engine.Run(1f);
+            Tap("Pause");
+            Engine.Run(0.5f);
+            Assert.True(InkedUIModals.inkedUIModals.exitToDesktopText.activeSelf);
+            ButtonIn(InkedUIModals.inkedUIModals, "Yes").Click();
+            Assert.True(Engine.quitRequested);
+            Assert.True(menu == null);
             Assert.Empty(Engine.exceptions);
         }
 

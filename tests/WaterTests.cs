@@ -306,5 +306,36 @@ namespace Inked.Tests
             Assert.DoesNotContain("Off", barrelRenderer.material.name);
             Assert.Empty(Engine.exceptions);
         }
+
+        // A drawn blower by the water blows the crate floating in its lane the way it faces; the
+        // crate floating beside the lane stays.
+        [Fact]
+        public void BlowerBlowsTheCrateFloatingInItsLane()
+        {
+            World.Level();
+            GameObject water = new GameObject("Water");
+            water.transform.position = new Vector3(0f, 1f, 10f);
+            water.AddComponent<BoxCollider>();
+            water.AddComponent<WaterPhysics>();
+            Rigidbody inLane = World.Body("Crate", new Vector3(0f, 1f, 8f));
+            Rigidbody beside = World.Body("Crate", new Vector3(3f, 1f, 8f));
+            inLane.gameObject.AddComponent<FloatingObject>();
+            beside.gameObject.AddComponent<FloatingObject>();
+            Engine.Run(2f);
+            Assert.True(inLane.GetComponent<FloatingObject>().IsInWater());
+            Vector3 start = inLane.position;
+            Vector3 besideStart = beside.position;
+
+            GameObject blower = new GameObject("Blower");
+            blower.tag = "GreenBlower";
+            blower.transform.position = new Vector3(0f, 0.5f, 5f);
+            blower.AddComponent<BoxCollider>();
+            blower.AddComponent<Blower>().setBlowerRotation(2);
+            Engine.Run(4f);
+            Assert.True(inLane.position.z - start.z > 0.5f);
+            Assert.Equal(start.x, inLane.position.x, 2);
+            Assert.True(Vector3.Distance(besideStart, beside.position) < 0.05f);
+            Assert.Empty(Engine.exceptions);
+        }
     }
 }

@@ -79,7 +79,11 @@ namespace Inked.Tests
             prefabs.creationProjectilePrefab.AddComponent<ParticleSystem>();
             prefabs.splatterParticlePrefab = Engine.Prefab("SplatterParticle");
             prefabs.splatterParticlePrefab.AddComponent<ParticleSystem>();
-            prefabs.splatterParticlePrefab.AddComponent<SplatterParticle>();
+            SplatterParticle splatter = prefabs.splatterParticlePrefab.AddComponent<SplatterParticle>();
+            splatter.splatterPrefab = Engine.Prefab("SplatterDecal");
+            splatter.splatterPrefab.AddComponent<MeshRenderer>().enabled = false;
+            splatter.splatterPrefab.AddComponent<SplatterDecal>();
+            splatter.decalColorOverLifetime = splatter.decalScaleOverLifetime = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
             prefabs.inkChargePickupParticlePrefab = Engine.Prefab("InkChargePickupParticle");
             prefabs.inkChargePickupParticlePrefab.AddComponent<ParticleSystem>();
             prefabs.inkChargePickupLoopParticlePrefab = Engine.Prefab("InkChargePickupLoopParticle");
@@ -736,6 +740,19 @@ namespace Inked.Tests
             Blower blower = go.AddComponent<Blower>();
             blower.setBlowerRotation(rotation);
             return blower;
+        }
+
+        // A burner whose flames (its particle system, playing) reach 5 ahead of it along +z.
+        public static Burner Burner(Vector3 position, bool killSam)
+        {
+            GameObject burner = new GameObject("Burner");
+            burner.transform.position = position;
+            ParticleSystem flames = burner.AddComponent<ParticleSystem>();
+            flames.startSpeed = 5f;
+            flames.startLifetime = 1f;
+            Burner burning = burner.AddComponent<Burner>();
+            burning.killSam = killSam;
+            return burning;
         }
 
         // The drawn red fire as its prefab is instantiated: tagged RedFire, with a trigger.

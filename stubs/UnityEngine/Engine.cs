@@ -182,27 +182,44 @@ namespace UnityEngine
             hierarchyVersion++;
         }
 
+        // OnDestroy goes to the whole tree before any of it is destroyed, so each can still reach the rest.
         private static void DestroyTree(GameObject go)
+        {
+            List<GameObject> tree = new List<GameObject>();
+            CollectTree(go, tree);
+            foreach (GameObject g in tree)
+            {
+                foreach (Component c in g.components.ToArray())
+                {
+                    if (c is MonoBehaviour mb)
+                    {
+                        mb.StopAllCoroutines();
+                        if (mb.awakened)
+                        {
+                            SendMessage(mb, "OnDestroy");
+                        }
+                    }
+                }
+            }
+            foreach (GameObject g in tree)
+            {
+                foreach (Component c in g.components)
+                {
+                    c.isDestroyed = true;
+                }
+                g.isDestroyed = true;
+                registered.Remove(g);
+                objects.Remove(g);
+            }
+        }
+
+        private static void CollectTree(GameObject go, List<GameObject> tree)
         {
             foreach (Transform child in go.transform.Children())
             {
-                DestroyTree(child.gameObject);
+                CollectTree(child.gameObject, tree);
             }
-            foreach (Component c in go.components.ToArray())
-            {
-                if (c is MonoBehaviour mb)
-                {
-                    mb.StopAllCoroutines();
-                    if (mb.awakened)
-                    {
-                        SendMessage(mb, "OnDestroy");
-                    }
-                }
-                c.isDestroyed = true;
-            }
-            go.isDestroyed = true;
-            registered.Remove(go);
-            objects.Remove(go);
+            tree.Add(go);
         }
 
         // The enabled, awake behaviours of active objects; with a message, only those whose class
@@ -435,7 +452,22 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        public static void Quit() { Engine.quitRequested = true; }
+        // The player shuts down: the loop stops and every object is destroyed (OnDisable, OnDestroy).
+        public static void Quit()
+        {
+            if (Engine.quitRequested)
+            {
+                return;
+            }
+            Engine.quitRequested = true;
+            foreach (GameObject go in Engine.AllGameObjects())
+            {
+                if (go.transform.parent == null)
+                {
+                    Engine.DestroyNow(go);
+                }
+            }
+        }
 
         // The renderer is a stand-in, so the screenshot is a blank image of the screen's size.
         public static void CaptureScreenshot(string filename, int superSize)

@@ -45,25 +45,25 @@ namespace UnityEngine
             }
         }
 
-        public void Play() { playing = true; collided = false; }
+        public void Play() { playing = true; hitColliders.Clear(); }
 
         public void Stop() { playing = false; }
 
-        private bool collided;
+        private readonly HashSet<Collider> hitColliders = new HashSet<Collider>();
 
         // Collisions, plainly (Physics.Simulate calls it each fixed step): a playing system whose
-        // object has an OnParticleCollision receiver throws its particles along its forward; once a
-        // play, the first solid collider within startSpeed * startLifetime is hit: the collision is
-        // recorded for GetCollisionEvents and OnParticleCollision(the collider's object) is sent to
-        // the system's object.
+        // object has an OnParticleCollision receiver throws its particles along its forward; the
+        // first solid collider within startSpeed * startLifetime is hit, once a play for each
+        // collider that comes first in the path: the collision is recorded for GetCollisionEvents
+        // and OnParticleCollision(the collider's object) is sent to the system's object.
         internal void Collide()
         {
-            if (!playing || collided || !gameObject.components.Exists(c => c is MonoBehaviour && Engine.HasMethod(c.GetType(), "OnParticleCollision")))
+            if (!playing || !gameObject.components.Exists(c => c is MonoBehaviour && Engine.HasMethod(c.GetType(), "OnParticleCollision")))
             {
                 return;
             }
-            collided = true;
-            if (Physics.Raycast(transform.position, transform.forward, out RaycastHit hit, startSpeed * startLifetime, Physics.AllLayers, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(transform.position, transform.forward, out RaycastHit hit, startSpeed * startLifetime, Physics.AllLayers, QueryTriggerInteraction.Ignore)
+                && hitColliders.Add(hit.collider))
             {
                 collisionEvents.Clear();
                 collisionEvents.Add(new ParticleCollisionEvent(hit.point, hit.normal, hit.collider));

@@ -27,6 +27,9 @@ public class ColliderOffWhenDrawing : MonoBehaviour
 
     private bool IsCorrectObject()
     {
+        if (objectTypes.Length == 0)
+            return true;
+
         foreach (Sketch.SketchType st in objectTypes)
         {
             if ((int)st == ObjectsScript.objectsScript.LastDrawnIndex())

@@ -21,7 +21,12 @@ public class PlankFire : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-	
+		Bounds bounds = GetComponent<Collider> ().bounds;
+		foreach (Collider col in Physics.OverlapBox (bounds.center, bounds.extents)) {
+			if (col.gameObject.GetComponent<FireBurning> () != null || col.gameObject.GetComponent<Fire> () != null) {
+				OnFire ();
+			}
+		}
 	}
 
 	void OnCollisionEnter(Collision collision) {

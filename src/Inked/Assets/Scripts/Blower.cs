@@ -86,9 +86,18 @@ public class Blower : MonoBehaviour
         }
 
         List<IBlowable> blownObjects = new List<IBlowable>();
+        List<FloatingObject> blownFloatingObjects = new List<FloatingObject>();
         Collider[] colliders = Physics.OverlapBox(transform.position + 0.5f * blowDistance * blowDirection, halfExtents);
         foreach (Collider col in colliders)
         {
+            //Objects floating in water drift with the blowing
+            FloatingObject floatingObject = col.GetComponentInParent<FloatingObject>();
+            if (floatingObject != null && floatingObject.IsInWater() && !blownFloatingObjects.Contains(floatingObject))
+            {
+                blownFloatingObjects.Add(floatingObject);
+                floatingObject.BlowerBlow(blowDirection);
+            }
+
             IBlowable blowable = col.GetComponentInParent<IBlowable>();
             if (blowable == null || blownObjects.Contains(blowable))
             {

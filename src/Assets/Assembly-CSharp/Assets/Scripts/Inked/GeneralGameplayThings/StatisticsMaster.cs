@@ -10,6 +10,12 @@ public class StatisticsMaster : MonoBehaviour
 	{
 		statisticsMaster = this;
 	}
+
+	// The player leaves the level: another scene loads in its place, or the game quits
+	void OnDestroy()
+	{
+		SaveStatistics();
+	}
 		
 	public void SaveStatistics()
 	{
