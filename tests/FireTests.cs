@@ -36,24 +36,14 @@ namespace Inked.Tests
             World.DesertFirePrefab();
             BurnableObject burnable = World.Burnable(new Vector3(0f, 0.5f, 5f), 2);
             burnable.firesNeededToBurn = 2;
-            FireBurning(new Vector3(-0.5f, 0.5f, 5f));
+            World.Campfire(new Vector3(-0.5f, 0.5f, 5f));
             Engine.Run(2f);
             Assert.False(burnable.StartedBurning());
 
-            FireBurning(new Vector3(0.5f, 0.5f, 5f));
+            World.Campfire(new Vector3(0.5f, 0.5f, 5f));
             Assert.True(Engine.RunUntil(() => burnable.IsAllBurning(), 5f));
             Assert.True(Engine.RunUntil(() => burnable.doneBurning, 10f));
             Assert.Empty(Engine.exceptions);
-        }
-
-        private static FireBurning FireBurning(Vector3 position)
-        {
-            GameObject fire = new GameObject("FireBurning");
-            fire.transform.position = position;
-            fire.AddComponent<BoxCollider>().isTrigger = true;
-            FireBurning burning = fire.AddComponent<FireBurning>();
-            burning.canBurn = true;
-            return burning;
         }
 
         [Fact]

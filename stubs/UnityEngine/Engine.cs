@@ -127,6 +127,18 @@ namespace UnityEngine
             destroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.timeAsDouble + delay));
         }
 
+        // Destroys every root object with its tree (a scene load leaves those kept on load).
+        internal static void DestroyRoots(bool keptOnLoadToo)
+        {
+            foreach (GameObject go in AllGameObjects())
+            {
+                if (go.transform.parent == null && (keptOnLoadToo || !go.keptOnLoad))
+                {
+                    DestroyNow(go);
+                }
+            }
+        }
+
         private static void FlushDestroyed()
         {
             foreach (KeyValuePair<Object, double> entry in destroyQueue.ToArray())
@@ -460,13 +472,7 @@ namespace UnityEngine
                 return;
             }
             Engine.quitRequested = true;
-            foreach (GameObject go in Engine.AllGameObjects())
-            {
-                if (go.transform.parent == null)
-                {
-                    Engine.DestroyNow(go);
-                }
-            }
+            Engine.DestroyRoots(true);
         }
 
         // The renderer is a stand-in, so the screenshot is a blank image of the screen's size.

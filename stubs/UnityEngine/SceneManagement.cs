@@ -55,13 +55,7 @@ namespace UnityEngine.SceneManagement
 
         private static void Load(string sceneName)
         {
-            foreach (GameObject go in Engine.AllGameObjects())
-            {
-                if (go.transform.parent == null && !go.keptOnLoad)
-                {
-                    Engine.DestroyNow(go);
-                }
-            }
+            Engine.DestroyRoots(false);
             activeScene = sceneName;
             loadedScenes.Add(sceneName);
             Time.LevelLoaded();
