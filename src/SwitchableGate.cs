@@ -133,7 +133,10 @@ public class SwitchableGate : Switchable
         {
             yield return new WaitForSeconds(closeAfterOpenedDelay);
             OnSwitch(null);
-            lastSwitch.ResetSwitch();
+            if (lastSwitch != null)
+            {
+                lastSwitch.ResetSwitch();
+            }
         }
     }
 

@@ -126,7 +126,10 @@ public class SwitchableSlidingGate : Switchable
         {
             yield return new WaitForSeconds(closeAfterOpenedDelay);
             OnSwitch(null);
-            lastSwitch.ResetSwitch();
+            if (lastSwitch != null)
+            {
+                lastSwitch.ResetSwitch();
+            }
         }
     }
 

@@ -68,7 +68,10 @@ public class PlankStairsPuzzle : Switchable
     private IEnumerator ResetLever()
     {
         yield return new WaitForSeconds(4f);
-        lastSwitch.ResetSwitch();
+        if (lastSwitch != null)
+        {
+            lastSwitch.ResetSwitch();
+        }
         foreach (Switchable s in doors)
             s.OnSwitch(null);
     }

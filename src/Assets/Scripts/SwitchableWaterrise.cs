@@ -104,7 +104,10 @@ public class SwitchableWaterrise : Switchable
             yield return null;
         }
 
-        lastSwitch.ResetSwitch();
+        if (lastSwitch != null)
+        {
+            lastSwitch.ResetSwitch();
+        }
     }
 
     private bool HolePlugged()

@@ -56,7 +56,10 @@ public class TwoDElevator : Switchable
         if (isDone && !newIsDone)
         {
             isDone = false;
-            lastSwitch.ResetSwitch();
+            if (lastSwitch != null)
+            {
+                lastSwitch.ResetSwitch();
+            }
             elevatorPaper.gameObject.SetActive(true);
             elevatorPaper.ResetDoor(true);
             crocDoor.ResetDoor(true);

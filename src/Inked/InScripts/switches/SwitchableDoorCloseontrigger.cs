@@ -38,7 +38,10 @@ public class SwitchableDoorCloseontrigger : SwitchableDoor {
                 {
                     if (isOpen == true && col.gameObject.Equals(Samuel.samuel) == true)
                     {
-                        lastSwitch.ResetSwitch();
+                        if (lastSwitch != null)
+                        {
+                            lastSwitch.ResetSwitch();
+                        }
 
                         StartCoroutine(CloseDoor());
                         isOpen = false;

@@ -87,7 +87,10 @@ public class IceGenerator : Switchable
 
 		spawnedIcecubeIndex = (spawnedIcecubeIndex + 1) % spawnedIcecube.Length;
 
-		lastSwitch.ResetSwitch();
+		if (lastSwitch != null)
+		{
+			lastSwitch.ResetSwitch();
+		}
 
 		yield return new WaitForSeconds(2);
 
