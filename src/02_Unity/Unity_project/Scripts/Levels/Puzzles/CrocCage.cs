@@ -297,6 +297,11 @@ public class CrocCage : MonoBehaviour
 	{
 		InkedSaveLoad.onCheckpointReload -= OnCheckpointReload;
 
+		if (isHooked)
+		{
+			isAnyHooked = false;
+		}
+
 		Destroy(interactIconGO);
 	}
 }
