@@ -33,6 +33,8 @@ public class SteamGateMechanism : MonoBehaviour
 
 	bool isDone;
 
+	Vector3 hatchStartPosition;
+
 	Transform iceCubeTransform;
 
 	[FMODUnity.EventRef]
@@ -96,6 +98,7 @@ public class SteamGateMechanism : MonoBehaviour
 	IEnumerator CloseHatch ()
 	{
 		Vector3 startPos = mechanismHatch.position;
+		hatchStartPosition = startPos;
 		for (float i = 0; i < 1; i += Time.deltaTime)
 		{
 			mechanismHatch.position = Vector3.Lerp(startPos, startPos + Vector3.down * 1.06f, i);
@@ -155,6 +158,7 @@ public class SteamGateMechanism : MonoBehaviour
 
 		if (restartAfterDone)
 		{
+			mechanismHatch.position = hatchStartPosition;
 			isIceCubeIn = false;
 			isIceCubeOnPosition = false;
 			isDone = false;
