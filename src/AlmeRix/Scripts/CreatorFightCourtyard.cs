@@ -119,7 +119,7 @@ public class CreatorFightCourtyard : MonoBehaviour
         for (int i = 0; i < busSpawnPositions21.Length; ++i)
         {
             busSpawnPositions21[i] = Samuel.samuelTran.position + new Vector3(0.0f, 0.0f, 4.0f) * 3.0f;
-            busSpawnPositions21[i] += (-7.0f + 3.0f * i) * Vector3.right;
+            busSpawnPositions21[i] += (-7.0f + 3.0f * i) * Vector3.left;
         }
 
         yield return StartCoroutine(CreateProjectiles(busSpawnPositions21));
@@ -182,7 +182,7 @@ public class CreatorFightCourtyard : MonoBehaviour
         for (int i = 0; i < busSpawnPositions31.Length; ++i)
         {
             busSpawnPositions31[i] = Samuel.samuelTran.position + new Vector3(4.0f, 0.0f, 0.0f) * 3.0f;
-            busSpawnPositions31[i] += (-7.0f + 3.0f * i) * Vector3.right;
+            busSpawnPositions31[i] += (-7.0f + 3.0f * i) * Vector3.forward;
         }
 
         yield return StartCoroutine(CreateProjectiles(busSpawnPositions31));
@@ -212,7 +212,7 @@ public class CreatorFightCourtyard : MonoBehaviour
         for (int i = 0; i < busSpawnPositions32.Length; ++i)
         {
             busSpawnPositions32[i] = Samuel.samuelTran.position + new Vector3(-4.0f, 0.0f, 0.0f) * 3.0f;
-            busSpawnPositions32[i] += (8.5f - 3.0f * i) * Vector3.right;
+            busSpawnPositions32[i] += (8.5f - 3.0f * i) * Vector3.back;
         }
 
         yield return StartCoroutine(CreateProjectiles(busSpawnPositions32));
