@@ -127,6 +127,7 @@ public class Buzzsaw : MonoBehaviour
     public void ResetBuzzsaw()
     {
         StopAllCoroutines();
+        cutDrawnObject = null;
         transform.position = startPos;
         StartCoroutine(MoveSaw());
     }
