@@ -136,6 +136,7 @@ public class FirstSurfCutscene : RememberIsDone {
 			surfBoard.SetActive (true);
 			surfBoard.transform.position = startSurfboardPosition;
 			surfBoard.transform.rotation = startSurfboardRotation;
+			surfBoard.GetComponent<Rigidbody> ().isKinematic = true;
 			Samuel.ToggleSurfLoop (false);
 			StartCoroutine (CheckTrigger ());
 		}

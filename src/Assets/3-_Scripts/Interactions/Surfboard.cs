@@ -218,6 +218,7 @@ public class Surfboard : RememberIsDone
             surfBoard.SetActive(true);
             surfBoard.transform.position = startSurfboardPosition;
             surfBoard.transform.rotation = startSurfboardRotation;
+            surfBoard.GetComponent<Rigidbody>().isKinematic = true;
 
             Samuel.ToggleSurfLoop(false);
         }
