@@ -54,6 +54,26 @@ namespace Inked.Tests
             Assert.Empty(Engine.exceptions);
         }
 
+        // A clip that does not loop ends while Sam stays in its area: the area plays it again.
+        [Fact]
+        public void MusicAreaPlaysItsClipAgainWhenSamStaysAfterItEnds()
+        {
+            Samuel sam = World.Level();
+            GameObject source = new GameObject("MusicSource");
+            source.AddComponent<AudioSource>();
+            source.AddComponent<MusicSource>();
+            AudioClip clip = AudioClip.Create("Short", 44100, 1, 44100, false);
+            MusicArea area = Area(new Vector3(0f, 0f, 20f), clip);
+
+            sam.transform.position = new Vector3(0f, 0.5f, 18f);
+            Assert.True(Engine.RunUntil(() => MusicSource.audioSource.isPlaying, 5f));
+            Assert.True(Engine.RunUntil(() => !MusicSource.audioSource.isPlaying, 2f));
+            Assert.True(Engine.RunUntil(() => MusicSource.audioSource.isPlaying, 8f));
+            Assert.Same(area, MusicArea.currentMusicArea);
+            Assert.Equal(1f, MusicSource.audioSource.volume, 3);
+            Assert.Empty(Engine.exceptions);
+        }
+
         // Sam's foot touching the ground leaves a footprint and plays the footstep sound with the
         // parameter of the ground's surface tag (none known: the regular one).
         [Fact]

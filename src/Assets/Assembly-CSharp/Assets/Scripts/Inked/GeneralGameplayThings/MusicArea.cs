@@ -52,7 +52,7 @@ public class MusicArea : MonoBehaviour
 
 	IEnumerator StartMusic()
 	{
-		if (currentMusicArea != null)
+		if (currentMusicArea != null && currentMusicArea != this)
 		{
 			currentMusicArea.StopMusic(stopLast);
 			MusicArea oldArea = currentMusicArea;
