@@ -90,6 +90,7 @@ public class Spike : MonoBehaviour
             }
 
             Samuel.SamSpike(transform);
+            lastCollisionTime = Time.time;
         }
     }
 }
