@@ -10,6 +10,7 @@ public class FallingBridge : MonoBehaviour {
     private bool isDone;
 
     private Vector3[] fallingPartsStartPosition;
+    private Quaternion[] fallingPartsStartRotation;
     public Rigidbody[] fallingParts;
     public float fallingPartsDelay = 0.5f;
 
@@ -18,8 +19,10 @@ public class FallingBridge : MonoBehaviour {
         StartCoroutine(CheckTrigger());
 
         fallingPartsStartPosition = new Vector3[fallingParts.Length];
+        fallingPartsStartRotation = new Quaternion[fallingParts.Length];
         for (int i = 0; i < fallingParts.Length; i++) {
             fallingPartsStartPosition[i] = fallingParts[i].transform.position;
+            fallingPartsStartRotation[i] = fallingParts[i].transform.rotation;
         }
     }
 
@@ -53,6 +56,7 @@ public class FallingBridge : MonoBehaviour {
             }
             for (int i = 0; i < fallingParts.Length; i++) {
                 fallingParts[i].transform.position = fallingPartsStartPosition[i];
+                fallingParts[i].transform.rotation = fallingPartsStartRotation[i];
             }
         }
         StopAllCoroutines();
