@@ -82,6 +82,7 @@ public class Rocketbus : MonoBehaviour {
         }
         GameObject newBus = (GameObject)Instantiate(crashedBusPrefab, transform.position, transform.rotation);
         newBus.transform.SetParent(transform);
+        StopAllCoroutines();
         StartCoroutine(DestroyRocketbus());
     }
 
