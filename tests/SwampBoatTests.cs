@@ -305,6 +305,13 @@ namespace Inked.Tests
             Assert.True(Samuel.samuelController.CanControl());
             Assert.True(Samuel.samuelController.CanDraw());
             Assert.False(sam.GetComponent<Animator>().GetBool("SwampBoat"));
+
+            // Back in the boat, rowing plays the sailing sound again.
+            World.Tap("Interact");
+            Engine.Run(3f);
+            Assert.True(boat.IsIn());
+            World.HoldAxis("Move Vertical", 1f, 1f);
+            Assert.True(Sound("Boat coasting").playing && !Sound("Boat coasting").paused);
             Assert.Empty(Engine.exceptions);
         }
     }

@@ -115,7 +115,8 @@ public abstract class SwampBoatBase : MonoBehaviour
 					Samuel.samuelTran.position = playerSpotTran.position;
 					Samuel.samuelTran.rotation = playerSpotTran.rotation;
 
-					soundEventSailing.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+					soundEventSailing.setPaused(true);
+					isSailingSoundPlaying = false;
 
 					StartCoroutine(ExitBoat());
 				}
@@ -322,7 +323,7 @@ public abstract class SwampBoatBase : MonoBehaviour
 			return;
 		}
 
-		if (collision.gameObject.tag == "Untagged" && collision.transform.parent.name != "BoatColliders" && collision.gameObject.name != "footstepPlaceholder")
+		if (collision.gameObject.tag == "Untagged" && (collision.transform.parent == null || collision.transform.parent.name != "BoatColliders") && collision.gameObject.name != "footstepPlaceholder")
 		{
 			FMODUnity.RuntimeManager.PlayOneShot(soundClipHit, transform.position);
 		}

@@ -68,7 +68,7 @@ public class SwampBoatMotorboat : SwampBoatBase
 		SwampBoatBase.currentSwampBoat = null;
 		transform.position = pos;
 		transform.rotation = rot;
-		soundEventSailing.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+		soundEventSailing.setPaused(true);
 		soundEvent.setPaused(true);
 		Samuel.ToggleSwampBoat(false);
 		Samuel.ToggleProjector(true);

@@ -75,7 +75,7 @@ public class SwampBoatRowboat : SwampBoatBase
 		SwampBoatBase.currentSwampBoat = null;
 		transform.position = pos;
 		transform.rotation = rot;
-		soundEventSailing.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+		soundEventSailing.setPaused(true);
 		Samuel.ToggleSwampBoat(false);
 		Samuel.ToggleProjector(true);
 	}
