@@ -148,5 +148,6 @@ public class Moth : MonoBehaviour
         }
         isGettingUp = false;
         GetComponent<Rigidbody>().useGravity = true;
+        GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
     }
 }
