@@ -123,7 +123,7 @@ public class SwampBoatSailboat : SwampBoatBase, IBlowable {
 
     public override void OnTriggerEnter(Collider other) {
         base.OnTriggerEnter(other);
-        if (!other.isTrigger && other.gameObject.tag.Equals("Untagged") && !other.transform.parent.name.Equals("BoatColliders") && !other.gameObject.name.Equals("footstepPlaceholder")) {
+        if (!other.isTrigger && other.gameObject.tag.Equals("Untagged") && (other.transform.parent == null || !other.transform.parent.name.Equals("BoatColliders")) && !other.gameObject.name.Equals("footstepPlaceholder")) {
             isCollision = true;
         }
     }
