@@ -12,7 +12,7 @@ public class Shadowmen : MonoBehaviour {
 
     void Start () {
         character =  GetComponent<ThirdPersonCharacter>();
-        if (target.parent.Equals(transform)) { 
+        if (target.parent == transform) { 
             target.SetParent(target.parent.parent);
         }
         foreach (MeshRenderer meshRenderer in target.GetComponentsInChildren<MeshRenderer>()) {
