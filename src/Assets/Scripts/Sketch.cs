@@ -292,6 +292,8 @@ public class Sketch : MonoBehaviour
                 if (dirX == 0f && dirY == 0f)
                     controllerMouseSimMagnitude = 0f;
                 mouseSim += new Vector2(dirX, dirY).normalized * controllerMouseSimMagnitude;
+                mouseSim.x = Mathf.Clamp(mouseSim.x, Screen.width / 10, Screen.width * 9 / 10);
+                mouseSim.y = Mathf.Clamp(mouseSim.y, Screen.height / 10, Screen.height * 9 / 10);
                 rayCastDir = mouseSim;
 
             }
@@ -299,7 +301,7 @@ public class Sketch : MonoBehaviour
             Ray ray = CameraFollow.mainCamera.ScreenPointToRay(rayCastDir);
             RaycastHit hit = new RaycastHit();
             RaycastHit[] hits = Physics.RaycastAll(ray).OrderBy(h => h.distance).ToArray();
-            bool hasHit = true;
+            bool hasHit = hits.Length != 0;
             if (hits.Length != 0)
             {
                 int hitsToIgnore = 0;
