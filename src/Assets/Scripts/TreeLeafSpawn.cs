@@ -136,7 +136,7 @@ public class TreeLeafSpawn : MonoBehaviour
             if (dir > 0f)
             {
                 tree.transform.Rotate(0f, speed * Time.deltaTime, 0f);
-                if (tree.transform.rotation.eulerAngles.y > starty + 3f)
+                if (Mathf.DeltaAngle(starty, tree.transform.rotation.eulerAngles.y) > 3f)
                 {
                     dir = -1f;
                 }
@@ -144,7 +144,7 @@ public class TreeLeafSpawn : MonoBehaviour
             else
             {
                 tree.transform.Rotate(0f, -speed * Time.deltaTime, 0f);
-                if (tree.transform.rotation.eulerAngles.y < starty - 3f)
+                if (Mathf.DeltaAngle(starty, tree.transform.rotation.eulerAngles.y) < -3f)
                 {
                     dir = +1f;
                 }
@@ -172,7 +172,7 @@ public class TreeLeafSpawn : MonoBehaviour
                 if (dir > 0f)
                 {
                     tree.transform.Rotate(0f, windSpeed * Time.deltaTime, 0f);
-                    if (tree.transform.rotation.eulerAngles.y > starty + 3f)
+                    if (Mathf.DeltaAngle(starty, tree.transform.rotation.eulerAngles.y) > 3f)
                     {
                         dir = -1f;
                     }
@@ -180,7 +180,7 @@ public class TreeLeafSpawn : MonoBehaviour
                 else
                 {
                     tree.transform.Rotate(0f, -windSpeed * Time.deltaTime, 0f);
-                    if (tree.transform.rotation.eulerAngles.y < starty - 3f)
+                    if (Mathf.DeltaAngle(starty, tree.transform.rotation.eulerAngles.y) < -3f)
                     {
                         dir = +1f;
                     }
