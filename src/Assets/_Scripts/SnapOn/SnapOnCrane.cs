@@ -80,19 +80,22 @@ public class SnapOnCrane : SnapOnBase
             isHalfUp = false;
         }
 
+        Vector3 scaleEuler = scaleTransform.eulerAngles;
+        scaleEuler.x = startScaleRotX + Mathf.DeltaAngle(startScaleRotX, scaleEuler.x);
+
         if (isUp)
         {
-            scaleTransform.eulerAngles = Vector3.MoveTowards(scaleTransform.eulerAngles, new Vector3(startScaleRotX - 20, scaleTransform.eulerAngles.y, scaleTransform.eulerAngles.z), 25f * Time.deltaTime);
+            scaleTransform.eulerAngles = Vector3.MoveTowards(scaleEuler, new Vector3(startScaleRotX - 20, scaleTransform.eulerAngles.y, scaleTransform.eulerAngles.z), 25f * Time.deltaTime);
         }
         else
         {
             if (isHalfUp)
             {
-                scaleTransform.eulerAngles = Vector3.MoveTowards(scaleTransform.eulerAngles, new Vector3(startScaleRotX - 2, scaleTransform.eulerAngles.y, scaleTransform.eulerAngles.z), 5f * Time.deltaTime);
+                scaleTransform.eulerAngles = Vector3.MoveTowards(scaleEuler, new Vector3(startScaleRotX - 2, scaleTransform.eulerAngles.y, scaleTransform.eulerAngles.z), 5f * Time.deltaTime);
             }
             else
             {
-                scaleTransform.eulerAngles = Vector3.MoveTowards(scaleTransform.eulerAngles, new Vector3(startScaleRotX, scaleTransform.eulerAngles.y, scaleTransform.eulerAngles.z), 25f * Time.deltaTime);
+                scaleTransform.eulerAngles = Vector3.MoveTowards(scaleEuler, new Vector3(startScaleRotX, scaleTransform.eulerAngles.y, scaleTransform.eulerAngles.z), 25f * Time.deltaTime);
             }
         }
 
