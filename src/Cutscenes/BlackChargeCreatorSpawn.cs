@@ -245,6 +245,7 @@ public class BlackChargeCreatorSpawn : MonoBehaviour
     public void ResetPuzzle(bool newIsDone) {
         if (!newIsDone) {
             StopAllCoroutines();
+            checkForRealFire = false;
             
             if (inkCharge != null) {
                 Destroy(inkCharge);
