@@ -55,21 +55,21 @@ public class GauntletBusPuzzle : MonoBehaviour {
             buses[i].transform.localPosition = Vector3.zero;
             buses[i].transform.localRotation = Quaternion.identity;
 
-            Vector3 wheel1Pos = buses[i].transform.Find("wheel").position;
+            Vector3 wheel1Pos = buses[i].transform.Find("wheel").localPosition;
             wheel1Pos.x *= 0.5f;
-            buses[i].transform.Find("wheel").position = wheel1Pos;
+            buses[i].transform.Find("wheel").localPosition = wheel1Pos;
 
-            Vector3 wheel2Pos = buses[i].transform.Find("wheel 2").position;
+            Vector3 wheel2Pos = buses[i].transform.Find("wheel 2").localPosition;
             wheel2Pos.x *= 0.5f;
-            buses[i].transform.Find("wheel 2").position = wheel2Pos;
+            buses[i].transform.Find("wheel 2").localPosition = wheel2Pos;
 
-            Vector3 wheel3Pos = buses[i].transform.Find("wheel 3").position;
+            Vector3 wheel3Pos = buses[i].transform.Find("wheel 3").localPosition;
             wheel3Pos.x *= 0.5f;
-            buses[i].transform.Find("wheel 3").position = wheel3Pos;
+            buses[i].transform.Find("wheel 3").localPosition = wheel3Pos;
 
-            Vector3 wheel4Pos = buses[i].transform.Find("wheel 4").position;
+            Vector3 wheel4Pos = buses[i].transform.Find("wheel 4").localPosition;
             wheel4Pos.x *= 0.5f;
-            buses[i].transform.Find("wheel 4").position = wheel4Pos;
+            buses[i].transform.Find("wheel 4").localPosition = wheel4Pos;
 
 
             InkedUtils.DissolveImmediate(buses[i], 1);
