@@ -5,6 +5,7 @@ public class WindSnow : MonoBehaviour
     float snowSpeed;
     Vector3 snowDirection;
     float smoothSnowSpeed;
+    bool windChanged;
 
     public float directionStrengthParam = 0.1f;
     public float emissionRateParam = 10.0f;
@@ -22,10 +23,12 @@ public class WindSnow : MonoBehaviour
     {
         transform.position = CameraFollow.cameraFollow.transform.position + new Vector3(5f, 16f, -5f);
 
+        float previousSnowSpeed = smoothSnowSpeed;
         smoothSnowSpeed = Mathf.MoveTowards(smoothSnowSpeed, snowSpeed, 5f * Time.deltaTime);
 
-        if (smoothSnowSpeed != snowSpeed)
+        if (previousSnowSpeed != smoothSnowSpeed || windChanged)
         {
+            windChanged = false;
             var vel = this.GetComponent<ParticleSystem>().velocityOverLifetime;
             var x = vel.x;
             x.constantMax = directionStrengthParam * smoothSnowSpeed * this.snowDirection.x;
@@ -45,6 +48,7 @@ public class WindSnow : MonoBehaviour
     {
         this.snowSpeed = WindManager.GetWindSpeed();
         this.snowDirection = WindManager.GetWindDirection();
+        this.windChanged = true;
 
         var emiss = this.GetComponent<ParticleSystem>().emission;
         emiss.rate = new ParticleSystem.MinMaxCurve { constant = emissionRateParam * this.snowSpeed };
