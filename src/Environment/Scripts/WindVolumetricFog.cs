@@ -4,6 +4,7 @@ public class WindVolumetricFog : MonoBehaviour
 {
     float windSpeed;
     Vector3 windDirection;
+    Vector3 appliedWindDirection;
     float smoothWindSpeed;
 
     public float worldMovementSpeedParam = 0.1f;
@@ -20,6 +21,7 @@ public class WindVolumetricFog : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        float previousWindSpeed = smoothWindSpeed;
         smoothWindSpeed = Mathf.MoveTowards(smoothWindSpeed, windSpeed, 5f * Time.deltaTime);
 
         if (Vector3.Distance(transform.position, Samuel.samuelTran.position) < windEffectRadius)
@@ -27,7 +29,7 @@ public class WindVolumetricFog : MonoBehaviour
             transform.position += windDirection * smoothWindSpeed * worldMovementSpeedParam * Time.deltaTime;
         }
 
-        if (smoothWindSpeed != windSpeed)
+        if (previousWindSpeed != smoothWindSpeed || appliedWindDirection != windDirection)
         {
             var vel = GetComponent<ParticleSystem>().velocityOverLifetime;
             var x = vel.x;
@@ -39,6 +41,7 @@ public class WindVolumetricFog : MonoBehaviour
             var z = vel.z;
             z.constantMax = 0.2f * smoothWindSpeed * this.windDirection.z;
             vel.z = z;
+            appliedWindDirection = windDirection;
         }
     }
 
