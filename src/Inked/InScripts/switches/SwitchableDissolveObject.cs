@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class SwitchableDissolveObject : Switchable
@@ -23,7 +24,12 @@ public class SwitchableDissolveObject : Switchable
             gameObject.SetActive(true);
         }
 
-        StartCoroutine(InkedUtils.Dissolve(gameObject, finalLevel, duration));
+        StartCoroutine(DissolveThenHide());
+    }
+
+    private IEnumerator DissolveThenHide()
+    {
+        yield return StartCoroutine(InkedUtils.Dissolve(gameObject, finalLevel, duration));
 
         if (finalLevel == 1f)
         {
