@@ -108,8 +108,10 @@ namespace Inked.Tests
             door.closeDuration = 1f;
             door.triggerCenter = new Vector3(-10f, -4f, 5f);
             door.triggerDimensions = new Vector3(2f, 2f, 2f);
+            door.canBeBlocked = true;
             SwitchLever lever = World.Lever(new Vector3(1f, 0f, 0f), door);
             Engine.Run(3f);
+            Vector3 atLever = Samuel.samuelTran.position;
 
             World.Tap("Interact");
             Engine.Run(6f);
@@ -119,6 +121,28 @@ namespace Inked.Tests
             Engine.Run(3f);
             Assert.Equal(new Vector3(10f, 1f, 0f), door.transform.position);
             Assert.False(lever.isSwitched);
+
+            // Blocked once while closing, it still closes behind Sam the next time.
+            Samuel.samuelTran.position = atLever;
+            Engine.Run(1f);
+            World.Tap("Interact");
+            Engine.Run(6f);
+            GameObject blue = World.Block("BlueCube", new Vector3(10f, 0.5f, 0f));
+            Samuel.samuelTran.position = new Vector3(0f, 0f, 5f);
+            Engine.Run(3f);
+            Assert.InRange(door.transform.position.y, 1.45f, 1.55f);
+            Object.Destroy(blue);
+            Engine.Run(3f);
+            Assert.Equal(new Vector3(10f, 1f, 0f), door.transform.position);
+
+            Samuel.samuelTran.position = atLever;
+            Engine.Run(1f);
+            World.Tap("Interact");
+            Engine.Run(6f);
+            Assert.Equal(new Vector3(10f, 4f, 0f), door.transform.position);
+            Samuel.samuelTran.position = new Vector3(0f, 0f, 5f);
+            Engine.Run(3f);
+            Assert.Equal(new Vector3(10f, 1f, 0f), door.transform.position);
             Assert.Empty(Engine.exceptions);
         }
 

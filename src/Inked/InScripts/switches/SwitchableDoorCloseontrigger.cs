@@ -4,6 +4,7 @@ using System.Collections;
 public class SwitchableDoorCloseontrigger : SwitchableDoor {
 
     private bool isOpen = false;
+    private Coroutine closeRoutine;
     public Vector3 triggerCenter;
     public Vector3 triggerDimensions;
 
@@ -21,6 +22,11 @@ public class SwitchableDoorCloseontrigger : SwitchableDoor {
 
         if (isOpen == false)
         {
+            if (closeRoutine != null)
+            {
+                StopCoroutine(closeRoutine);
+                closeRoutine = null;
+            }
             StartCoroutine(OpenDoor());
             isOpen = true;
         }
@@ -28,7 +34,7 @@ public class SwitchableDoorCloseontrigger : SwitchableDoor {
 
     IEnumerator CheckPlayer()
     {
-        while (isBlocked == false)
+        while (true)
         {
             if (isOpen == true)
             {
@@ -43,7 +49,7 @@ public class SwitchableDoorCloseontrigger : SwitchableDoor {
                             lastSwitch.ResetSwitch();
                         }
 
-                        StartCoroutine(CloseDoor());
+                        closeRoutine = StartCoroutine(CloseDoor());
                         isOpen = false;
                     }
                 }
