@@ -9,6 +9,9 @@ public class Firefly : MonoBehaviour {
 	public DestinationPoint[] destinationPoints;
 	private float yOffset = 0;
 	private Vector3 startPosition;
+	private Vector3 startScale;
+	private UndergroundLight startLight;
+	private float startLightRange;
 	private float direction = 1f;
 
 	[Serializable]
@@ -31,6 +34,9 @@ public class Firefly : MonoBehaviour {
 			StartCoroutine(StartPatrolling());
 		}
 		startPosition = transform.position;
+		startScale = transform.localScale;
+		startLight = GetComponentInChildren<UndergroundLight>();
+		if (startLight != null) startLightRange = startLight.lightRange;
 		GetComponentInChildren<Animator>().SetFloat("speed", 10f * UnityEngine.Random.Range(1f, 1.3f));
 	}
 	
@@ -156,6 +162,8 @@ public class Firefly : MonoBehaviour {
 	public void ResetFirefly() {
 		StopAllCoroutines();
 		transform.position = startPosition;
+		transform.localScale = startScale;
+		if (startLight != null) startLight.lightRange = startLightRange;
 		if (fireflyType == FireflyType.Follow) {
 			StartCoroutine(StartFollow());
 		} else if (fireflyType == FireflyType.Patrolling) {
