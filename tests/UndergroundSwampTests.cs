@@ -157,7 +157,8 @@ namespace Inked.Tests
 
         // Sam walking into the swamp's bounds: the rain starts, the Creator smashes the table,
         // the rain sound and then the music play, and the water rises to its middle height (the
-        // puzzle is done), then on, slower, to its top.
+        // puzzle is done), then on, slower, to its top. A checkpoint load from before it makes it
+        // not done again.
         [Fact]
         public void SamEnteringSwampCreatorRainStartsTheRainAndRaisesTheWaterInTwoStages()
         {
@@ -195,6 +196,10 @@ namespace Inked.Tests
             Assert.InRange(water.transform.position.y, -0.9f, 0.9f);
             Engine.Run(4f);
             Assert.Equal(1f, water.transform.position.y, 1);
+
+            swamp.ResetPuzzle(false);
+            Assert.False(swamp.IsDone());
+            Assert.Equal(-2f, water.transform.position.y);
             Assert.Empty(Engine.exceptions);
         }
 

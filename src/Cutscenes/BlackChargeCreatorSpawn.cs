@@ -246,6 +246,7 @@ public class BlackChargeCreatorSpawn : MonoBehaviour
         if (!newIsDone) {
             StopAllCoroutines();
             checkForRealFire = false;
+            isDone = false;
             
             if (inkCharge != null) {
                 Destroy(inkCharge);

@@ -110,6 +110,7 @@ public class SwampCreatorRain : MonoBehaviour
 
 		if (!newIsDone && !isSkipped)
 		{
+			isDone = false;
 			StartCoroutine(CheckTrigger());
 
 			waterTranform.position = startWaterPosition;

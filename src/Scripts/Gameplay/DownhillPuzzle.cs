@@ -107,6 +107,7 @@ public class DownhillPuzzle : MonoBehaviour
     {
         if(!newIsDone)
         {
+            isDone = false;
             for(int i = 0; i < isBusSpawned.Length; i++)
             {
                 isBusSpawned[i] = false;
