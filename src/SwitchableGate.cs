@@ -120,8 +120,8 @@ public class SwitchableGate : Switchable
         while (i < 1f)
         {
             i += Time.deltaTime / dur;
-            gateLeft.MoveRotation(Quaternion.Euler(new Vector3(Mathf.Lerp(curLeftStartEuler.x, startEulerLeft.x + finalEulerLeft.x, i), Mathf.Lerp(curLeftStartEuler.y, startEulerLeft.y + finalEulerLeft.y, i), Mathf.Lerp(curLeftStartEuler.z, startEulerLeft.z + finalEulerLeft.z, i))));
-            gateRight.MoveRotation(Quaternion.Euler(new Vector3(Mathf.Lerp(curRightStartEuler.x, startEulerRight.x + finalEulerRight.x, i), Mathf.Lerp(curRightStartEuler.y, startEulerRight.y + finalEulerRight.y, i), Mathf.Lerp(curRightStartEuler.z, startEulerRight.z + finalEulerRight.z, i))));
+            gateLeft.MoveRotation(Quaternion.Euler(new Vector3(Mathf.LerpAngle(curLeftStartEuler.x, startEulerLeft.x + finalEulerLeft.x, i), Mathf.LerpAngle(curLeftStartEuler.y, startEulerLeft.y + finalEulerLeft.y, i), Mathf.LerpAngle(curLeftStartEuler.z, startEulerLeft.z + finalEulerLeft.z, i))));
+            gateRight.MoveRotation(Quaternion.Euler(new Vector3(Mathf.LerpAngle(curRightStartEuler.x, startEulerRight.x + finalEulerRight.x, i), Mathf.LerpAngle(curRightStartEuler.y, startEulerRight.y + finalEulerRight.y, i), Mathf.LerpAngle(curRightStartEuler.z, startEulerRight.z + finalEulerRight.z, i))));
             yield return new WaitForFixedUpdate();
         }
         doorEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
@@ -169,8 +169,8 @@ public class SwitchableGate : Switchable
             if(isBlocked)
             {
                 //0.01f ist eine art 0f, damit close door angestoßen wird
-                gateLeft.MoveRotation(Quaternion.Euler(Vector3.Lerp(curLeftStartEuler, startEulerLeft, i - 0.01f)));
-                gateRight.MoveRotation(Quaternion.Euler(Vector3.Lerp(curRightStartEuler, startEulerRight, i - 0.01f)));
+                gateLeft.MoveRotation(Quaternion.Lerp(Quaternion.Euler(curLeftStartEuler), Quaternion.Euler(startEulerLeft), i - 0.01f));
+                gateRight.MoveRotation(Quaternion.Lerp(Quaternion.Euler(curRightStartEuler), Quaternion.Euler(startEulerRight), i - 0.01f));
 
                 CameraFollow.cameraFollow.BigShake(0f, 0f);
                 doorEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
